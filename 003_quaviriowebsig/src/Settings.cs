@@ -1,0 +1,33 @@
+using System.Drawing;
+using System.IO;
+
+namespace quavirio.websig
+{
+  public static class Settings
+  {
+    public static byte[]? Logo {
+      get => _logo;
+      set => _logo = value;
+    }
+
+    public static int X {
+      get => _x;
+    }
+
+    public static int Y {
+      get => _y;
+    }
+
+    private static byte[]? _logo = null;
+    private static int _x = 0;
+    private static int _y = 0;
+
+    static Settings()
+    {
+      _logo = File.ReadAllBytes(Path.Combine("pict", "pieczec_wizualizacja.jpeg"));
+      var bmp = new Bitmap(new MemoryStream(_logo));
+      _y = bmp.Height;
+      _x = bmp.Width;
+    }
+  }
+}

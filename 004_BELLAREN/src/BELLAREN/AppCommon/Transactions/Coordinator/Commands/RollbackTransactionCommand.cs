@@ -1,0 +1,19 @@
+#region using
+
+using System.Runtime.Serialization;
+using BELLAREN.AppCommon.Transactions.Common;
+using BELLAREN.Infrastructure.Commands;
+
+#endregion
+
+namespace BELLAREN.AppCommon.Transactions.Coordinator.Commands
+{
+   /// <summary>
+   /// Command to rollback transaction.
+   /// </summary>
+   [DataContract]
+   [HttpCommand("/transactions/transaction/rollback")]
+   public class RollbackTransactionCommand : TransactionCommandBase
+   {
+   }
+}

@@ -1,0 +1,101 @@
+using Grace.DependencyInjection;
+using Grace.DependencyInjection.Extensions;
+using BELLAREN.App.Host;
+using BELLAREN.Infrastructure;
+using BELLAREN.Infrastructure.Configuration;
+using BELLAREN.Infrastructure.IoC;
+using BELLAREN.Infrastructure.Logging;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using setti = BELLAREN.AppCommon.Resources.Settings;
+
+/// <summary>
+/// Публичный модуль регистрации интерфейсов для работы с Grace
+/// </summary>
+internal class GraceContainerModule : StartupModuleBase, IHostBuilderInitializer
+         , IServiceCollectionInitialized, IContainerAccess, IIocModule
+{
+    static ILogger _logger = LogManager.Get(setti.GraceIocModule);
+
+    private GraceContainerAdapter _ioc;
+
+    #region Implement of IoCModuleBase
+
+    public override string Name => setti.GraceIocModule;
+
+    public IContainer Container
+    {
+        get { return _ioc; }
+    }
+
+    /// <summary>
+    /// The input comes from the host's ConfigureContainer callback; null makes a default Grace
+    /// container.
+    /// </summary>
+    public void ConfigureContainer(object input)
+    {
+        #region Создаём дефолтный контейнер, если его нет
+        if (input == null)
+        {
+            input = new DependencyInjectionContainer(new InjectionScopeConfiguration());
+        }
+        #endregion
+
+        _logger.Trace(setti.startLog);
+        // A non-null input that is not a DependencyInjectionContainer becomes null here, and the
+        // adapter gets a null container.
+        var injectionScope = input as DependencyInjectionContainer;
+        _ioc = new GraceContainerAdapter(injectionScope);
+        _ioc.container.Configure(new_ioc_registration);
+    }
+    #endregion
+
+    #region Second overridings
+    public void InitializeHostBuilder(IHostBuilder builder)
+    {
+        _logger.Trace("GraceIoC.InitializeHostBuilder");
+        //Регистрируем провайдер приложения
+        builder.UseServiceProviderFactory(new GraceServiceProviderFactory(null));
+        //Регистрируем провайдер функций BELLAREN
+        builder.ConfigureContainer<object>((builderContext, container) =>
+        {
+            // Every module in the startup tree that implements IServiceCollectionInitialized gets
+            // the container, this module included, which is how ConfigureContainer runs here.
+            StartupModuleTree.Root.Each((startup) =>
+            {
+                if (startup is IServiceCollectionInitialized module)
+                {
+                    module.ConfigureContainer(container);
+                }
+            }, "IServiceCollectionInitialized");
+        });
+    }
+    #endregion
+
+    /// <summary>
+    /// Создание нового модуля Ioc контейнера
+    /// </summary>
+    /// <param name="registrationBlock"></param>
+    private void new_ioc_registration(IExportRegistrationBlock registrationBlock)
+    {
+        _logger.Trace("GraceIoC.new_ioc_registration.start");
+        var builder = new RegistrationBuilder(registrationBlock);
+        _logger.Trace("GraceIoC.new_ioc_registration.registrationContainerModules");
+        //Регистрируем 
+        registrationBlock.ExportInstance<IContainerAccess>(this);
+        // One GraceContainerScope per lifetime scope.
+        registrationBlock.Export<GraceContainerScope>().As<IContainerScope>().Lifestyle.SingletonPerScope();
+        _logger.Trace("GraceIoC.new_ioc_registration.end");
+        // The startup modules add their registrations only after the core exports above.
+        StartupModuleTree.Root.Each((startup) =>
+        {
+            startup.Configure(builder);
+        }, "new_ioc_registration");
+
+    }
+
+    public void AfterInitializeServiceCollection(IServiceCollectionContext context)
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using System.Threading.Tasks;
+using EasyNetQ;
+
+internal interface IBusConnector : IDisposable
+{
+    Task<IAdvancedBus> SetupAndBuild(string connectionString);
+}

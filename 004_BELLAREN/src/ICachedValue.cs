@@ -1,0 +1,17 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+internal interface ICachedValue<T>
+{
+    bool HasValue { get; }
+
+    Task<T> GetValueAsync();
+
+    void SetValue(T value = default);
+
+    void SetDefault(T value = default);
+
+    bool TryWait(Task task, CancellationToken cancellationToken);
+
+    void Cancel(CancellationToken cancellationToken);
+}

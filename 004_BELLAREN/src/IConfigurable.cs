@@ -1,0 +1,4 @@
+internal interface IConfigurable
+{
+    void SetConfiguration(LockSettings settings);
+}

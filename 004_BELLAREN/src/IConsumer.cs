@@ -1,0 +1,4 @@
+internal interface IConsumer<in T>
+{
+    void Consume(T item);
+}

@@ -1,0 +1,9 @@
+using Medallion.Threading;
+using StackExchange.Redis;
+
+internal interface IDistributedLockProvider
+{
+    IDistributedLock Create(string lockName, IDatabase database);
+
+    IDistributedSemaphore CreateSemaphore(string lockName, int semaphoreCount, IDatabase database);
+}

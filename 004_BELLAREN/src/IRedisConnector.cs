@@ -1,0 +1,7 @@
+using System.Threading.Tasks;
+using StackExchange.Redis;
+
+internal interface IRedisConnector
+{
+    Task<IConnectionMultiplexer> CreateConnectionAsync(string connectionString);
+}

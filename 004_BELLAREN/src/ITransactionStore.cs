@@ -1,0 +1,14 @@
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using BELLAREN.AppCommon.Transactions.Coordinator;
+
+internal interface ITransactionStore
+{
+    /// <summary>
+    /// The bool results of Persist and Delete report whether the store operation succeeded.
+    /// </summary>
+    Task<bool> Persist(Transaction transaction);
+    Task<ReadOnlyCollection<Transaction>> GetAll();
+    Task<Transaction> Get(string transactionId);
+    Task<bool> Delete(string transactionId);
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Threading.Tasks;
+using BELLAREN.Infrastructure.IoC;
+using BELLAREN.Infrastructure.Migrations;
+
+internal interface IUpgradeModuleRunner : IConsumer<IUpgradeModuleRunner>
+{
+    Task InvokeAsync(IContainerScope scope, IUpgradeModuleDescriptor module, Func<Task> next);
+}

@@ -1,0 +1,54 @@
+using System;
+using BELLAREN.AppCommon.Common.Security;
+using BELLAREN.AppCommon.Transactions.Coordinator;
+using BELLAREN.Infrastructure;
+using JetBrains.Annotations;
+
+/// <summary>
+/// Supplies the user and queue context when transaction work is replayed through messaging.
+/// </summary>
+class TransactionContextValues: IContextValuesProvider
+{
+    private readonly string _userName;
+    private readonly string _queueId;
+
+    public TransactionContextValues([NotNull]Transaction transaction)
+    {
+        _userName = transaction.TransactionOwner;
+        _queueId = transaction.TransactionQueue;
+    }
+
+    public TransactionContextValues([NotNull]string userName, string queueId)
+    {
+        _userName = userName;
+        _queueId = queueId;
+    }
+
+    public ActionSource ActionSource => ActionSource.Messaging;
+
+    /// <summary>
+    /// Answers only the user-name and queue-id keys; every other name yields null.
+    /// </summary>
+    public string GetValue(string name)
+    {
+        if (name == ContextValuesNames.UserName)
+        { 
+            return _userName;
+        }
+        if (name == ContextValuesNames.QueueId)
+        {
+            return _queueId;
+        }
+        return null;
+    }    
+
+    public event EventHandler Disposed;
+
+    /// <summary>
+    /// Only raises Disposed; no resources are held here.
+    /// </summary>
+    public void Dispose() 
+    {
+        Disposed?.Invoke(this, EventArgs.Empty);
+    }
+}

@@ -1,0 +1,23 @@
+namespace BELLAREN.Infrastructure.CommandGateway
+{
+    /// <summary>
+    /// Rodzaj kanału.
+    /// </summary>
+    public enum ChannelDescriptorType
+    {
+        /// <summary>
+        /// Kanał typu kolejka.
+        /// </summary>
+        QUEUE,
+
+        /// <summary>
+        /// Kanał typu Http.
+        /// </summary>
+        HTTP,
+
+        /// <summary>
+        /// Kanał bezpośredni - in-process.
+        /// </summary>
+        INPROC
+    }
+}

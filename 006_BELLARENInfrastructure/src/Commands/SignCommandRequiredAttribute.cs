@@ -1,0 +1,11 @@
+using System;
+
+namespace BELLAREN.Infrastructure.Commands
+{
+    /// <summary>
+    /// Wymaganie aby każda komenda była podpisywana
+    /// </summary>
+    public class SignCommandRequiredAttribute : Attribute
+    {
+    }
+}

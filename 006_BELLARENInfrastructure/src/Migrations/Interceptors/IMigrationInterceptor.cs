@@ -1,0 +1,34 @@
+using System.Threading.Tasks;
+using BELLAREN.Infrastructure.IoC;
+
+namespace BELLAREN.Infrastructure.Migrations.Interceptors;
+
+/// <summary>
+/// Interceptor migracji.
+/// </summary>
+public interface IMigrationInterceptor
+{
+    /// <summary>
+    /// Kolejnośc wykonywania akcji przez interceptor. Rosnąco
+    /// </summary>
+    int Order { get; }
+
+    /// <summary>
+    /// Akcja "pierwsza" przed migracją
+    /// </summary>
+    /// <param name="scope">Aktualny scope kontenera IoC</param>
+    Task PreUpgrade(IContainerScope scope);
+
+    /// <summary>
+    /// Jeżeli wywoła akcję next() to wykona się deepowany metoda "upgrade"
+    /// </summary>
+    /// <param name="scope">Aktualny scope kontenera IoC</param>
+    /// <param name="next">Callback wykonujący właściwną akcję</param>
+    Task Upgrade(IContainerScope scope, System.Func<Task> next);
+
+    /// <summary>
+    /// Akcja "ostatnia" - po migracji
+    /// </summary>
+    /// <param name="scope">Aktualny scope kontenera IoC</param>
+    Task PostUpgrade(IContainerScope scope);
+}

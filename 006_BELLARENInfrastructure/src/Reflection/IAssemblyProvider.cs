@@ -1,0 +1,8 @@
+using System.Reflection;
+
+namespace BELLAREN.Infrastructure.Reflection;
+
+public interface IAssemblyProvider
+{
+    Assembly GetEntryAssembly();
+}

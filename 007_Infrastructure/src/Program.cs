@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty entry point. Nothing runs here.
+/// </summary>
+internal class Program
+{
+    public static void Main(string[] args)
+    {
+    }
+}

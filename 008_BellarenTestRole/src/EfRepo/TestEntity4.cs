@@ -1,0 +1,16 @@
+using BELLAREN.Data.Core;
+using BELLAREN.Types;
+using BELLAREN.Data.Core;
+
+namespace BellarenTestRole.EfRepo
+{
+    /// <summary>
+    /// Adds no members and is mapped to its own table.
+    /// </summary>
+    public class TestEntity4 : TestEntity3
+    {
+        public TestEntity4()
+        {
+        }
+    }
+}

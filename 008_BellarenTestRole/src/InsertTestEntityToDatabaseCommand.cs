@@ -1,0 +1,18 @@
+using BELLAREN.Infrastructure.Commands;
+using BELLAREN.Infrastructure.OpenApi;
+using System.Runtime.Serialization;
+
+namespace BellarenTestRole
+{
+    /// <summary>
+    /// Routed at /test-command2; Atr1 is carried through to the stored entity.
+    /// </summary>
+    [DataContract]
+    [HttpCommand("/test-command2")]
+    [OpenApiTags("test")]
+    public class InsertTestEntityToDatabaseCommand : CommandDtoBase
+    {
+        public string? Id { get; set; }
+        public string? Atr1 { get; set; }
+    }
+}
