@@ -1,0 +1,9 @@
+namespace BELLAREN.Infrastructure.Commands
+{
+    /// <summary>
+    /// Marker of a command or query message.
+    /// </summary>
+    public interface ICommandDto : IAction
+    {
+    }
+}
