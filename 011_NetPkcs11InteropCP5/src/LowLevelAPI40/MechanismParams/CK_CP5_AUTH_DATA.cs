@@ -14,10 +14,8 @@ namespace Net.Pkcs11Interop.CP5.LowLevelAPI40.MechanismParams
         /// ModulusLen gives the number of bytes at Modulus.
         /// </summary>
         public uint ModulusLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public IntPtr Modulus;
         public uint PublicExponentLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public IntPtr PublicExponent;
         /// <summary>
         /// A single byte; sequential layout pads the struct after it to pointer alignment.

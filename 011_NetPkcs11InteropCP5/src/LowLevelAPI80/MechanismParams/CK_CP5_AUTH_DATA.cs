@@ -14,10 +14,8 @@ namespace Net.Pkcs11Interop.CP5.LowLevelAPI80.MechanismParams
         /// default packing no padding falls between fields.
         /// </summary>
         public ulong ModulusLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public IntPtr Modulus;
         public ulong PublicExponentLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public IntPtr PublicExponent;
         /// <summary>
         /// Default packing pads after this byte, so the struct size differs from the Pack = 1

@@ -14,10 +14,8 @@ namespace Net.Pkcs11Interop.CP5.LowLevelAPI81.MechanismParams
         /// bytes on 64-bit.
         /// </summary>
         public ulong ModulusLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public IntPtr Modulus;
         public ulong PublicExponentLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public IntPtr PublicExponent;
         public byte Protocol;
     };
