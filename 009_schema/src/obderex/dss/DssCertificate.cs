@@ -33,6 +33,8 @@ namespace obderex.dss
             ALL = 0,
             ROOT = 1,
             INTERMIDIATE = 2,
+            Valid = 3,
+            All = ALL,
         }
         public async Task<IEnumerable<X509Certificate>> GetCountryQcCaCertificatesX509(string country, CertificatesRange range = CertificatesRange.ALL)
         {
@@ -76,6 +78,9 @@ namespace obderex.dss
                         break;
                     case CertificatesRange.INTERMIDIATE:
                         certs = tsl.GetQIntermidiateCertificates();
+                        break;
+                    case CertificatesRange.Valid:
+                        certs = tsl.GetQValidCertificates();
                         break;
                     default:
                         certs = tsl.GetQAllCertificates();

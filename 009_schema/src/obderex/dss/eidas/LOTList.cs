@@ -16,7 +16,7 @@ namespace obderex.dss.eidas
 {
     public class LOTList : TSList
     {
-        public static readonly string DEF_LOTL = @"https://ec.europa.eu/tools/lotl/eu-lotl.xml";
+        public static readonly string DEF_LOTL = Environment.GetEnvironmentVariable("DSS_LOTL_URL") ?? @"https://ec.europa.eu/tools/lotl/eu-lotl.xml";
         TrustStatusListType _tsp;
         private LOTList(TrustStatusListType tsp):
             base(tsp)
@@ -109,7 +109,7 @@ namespace obderex.dss.eidas
             Collection<TSProvider> providers = new Collection<TSProvider>();
             foreach (var item in tsUris)
             {
-                var prSingle = base.GetTSProviders();
+                var prSingle = TSList.GetInstance(new Uri(item.Value)).GetAwaiter().GetResult().GetTSProviders();
                 foreach(var provider in prSingle)
                 {
                     providers.Add(provider);
@@ -166,7 +166,7 @@ namespace obderex.dss.eidas
                 prov.Information.TradeName = info?.TSPTradeName?[0].Value;
                 foreach (var service in provider.TSPServices)
                 {
-                    TSPService tService = new TSPService() { ServiceType = service.ServiceInformation.ServiceTypeIdentifier };
+                    TSPService tService = new TSPService() { ServiceType = service.ServiceInformation.ServiceTypeIdentifier, ServiceStatus = service.ServiceInformation.ServiceStatus };
                     foreach(var name in service.ServiceInformation.ServiceName)
                     {
                         if(string.Equals(Country, name.lang, StringComparison.OrdinalIgnoreCase))
@@ -218,7 +218,12 @@ namespace obderex.dss.eidas
             return getCertyficatesForProvider(new string[] { TSProvider.CA_QC });
         }
 
-        protected IEnumerable<byte[]> getCertyficatesForProvider(string[] types)
+        public IEnumerable<byte[]> GetQValidCertificates()
+        {
+            return getCertyficatesForProvider(new string[] { TSProvider.CA_QC, TSProvider.RootCA_QC }, TSProvider.Granted);
+        }
+
+        protected IEnumerable<byte[]> getCertyficatesForProvider(string[] types, string status = null)
         {
             Collection<byte[]> certs = new Collection<byte[]>();
             var prov = GetTSProviders();
@@ -228,7 +233,7 @@ namespace obderex.dss.eidas
                 {
                     foreach(var service in curr.Services)
                     {
-                        if(string.Equals(service.ServiceType, type))
+                        if(string.Equals(service.ServiceType, type) && (status == null || string.Equals(service.ServiceStatus, status)))
                         {
                             if(service.X509Cert != null)
                             {
