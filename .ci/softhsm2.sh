@@ -6,6 +6,10 @@
 #   VHSM_SOFTHSM_UTIL    softhsm2-util
 #   VHSM_SOFTHSM_LABEL   the label of the initialized token
 #   VHSM_SOFTHSM_PIN     its user PIN (the SO PIN is the same)
+#   VHSM_PKCS11_LIB      a copy of the library for the PKCS11 type (a library is initialized once per
+#   VHSM_UTIMACO_LIB     process and path, so each backend type gets its own copy); the Utimaco
+#                        CryptoServer cannot be had, SoftHSM2 stands in for its standard PKCS#11 calls
+#   VHSM_UTIMACO_LABEL   a second token, used through the UTIMACO type
 if ! command -v softhsm2-util >/dev/null 2>&1; then
     export DEBIAN_FRONTEND=noninteractive
     apt-get update
@@ -34,4 +38,15 @@ VHSM_SOFTHSM_PIN="1234"
 SOFTHSM2_CONF="$SOFTHSM2_CONF" "$VHSM_SOFTHSM_UTIL" --init-token --free \
     --label "$VHSM_SOFTHSM_LABEL" --pin "$VHSM_SOFTHSM_PIN" --so-pin "$VHSM_SOFTHSM_PIN" >/dev/null
 
+VHSM_UTIMACO_LABEL="vhsm-ci-utimaco"
+SOFTHSM2_CONF="$SOFTHSM2_CONF" "$VHSM_SOFTHSM_UTIL" --init-token --free \
+    --label "$VHSM_UTIMACO_LABEL" --pin "$VHSM_SOFTHSM_PIN" --so-pin "$VHSM_SOFTHSM_PIN" >/dev/null
+
+mkdir -p "$VHSM_SOFTHSM_DIR/lib/native" "$VHSM_SOFTHSM_DIR/lib/utimaco"
+VHSM_PKCS11_LIB="$VHSM_SOFTHSM_DIR/lib/native/libsofthsm2.so"
+VHSM_UTIMACO_LIB="$VHSM_SOFTHSM_DIR/lib/utimaco/libsofthsm2.so"
+cp -L "$VHSM_SOFTHSM_LIB" "$VHSM_PKCS11_LIB"
+cp -L "$VHSM_SOFTHSM_LIB" "$VHSM_UTIMACO_LIB"
+
 export SOFTHSM2_CONF VHSM_SOFTHSM_DIR VHSM_SOFTHSM_LIB VHSM_SOFTHSM_UTIL VHSM_SOFTHSM_LABEL VHSM_SOFTHSM_PIN
+export VHSM_PKCS11_LIB VHSM_UTIMACO_LIB VHSM_UTIMACO_LABEL

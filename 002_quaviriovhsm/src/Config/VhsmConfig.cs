@@ -41,7 +41,7 @@ namespace quavirio.vhsm.Config
             // null reference below.
             VhsmConfig vhsmConfig = Json.Deserialize<VhsmConfig>(ding);
 
-            string cfgDirectory = Dirs.GetDirectoryName(cfg);
+            string cfgDirectory = Dirs.GetDirectoryName(Dirs.GetFullPath(cfg));
             cfgDirectory = Dirs.GetFullPath(cfgDirectory);
             // Cryptoki is the only path whose absence is an error; it is tried as given, then
             // relative to the settings folder.

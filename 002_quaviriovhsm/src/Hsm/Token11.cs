@@ -86,7 +86,7 @@ namespace quavirio.vhsm.Hsm
 
         public void AddCerts(X509Certificate[] certs)
         {
-            this.AddChain(Certs.toList(certs), null);
+            this.AddChain(new List<X509Certificate>(certs), null);
         }
 
         public X509Certificate GetCertificate(byte[] hash = null)

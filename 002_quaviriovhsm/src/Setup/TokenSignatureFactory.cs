@@ -30,9 +30,9 @@ namespace quavirio.vhsm.Setup
       _token11.Pin = pin;
       _pubKey = pubKey;
       _pin = pin;
-      // The signature algorithm identifier follows the key type of the public key and the chosen
-      // hash.
-      _algorithmID = new AlgorithmIdentifier(AlgorithmUtil.CombineAlgorithmIdentifier(pubKey, hashAlgorithmName));
+      // The signature algorithm identifier follows the key type of the public key, the chosen
+      // hash and the RSA padding.
+      _algorithmID = AlgorithmUtil.SignatureAlgorithmIdentifier(pubKey, hashAlgorithmName);
     }
 
     public object AlgorithmDetails => _algorithmID;

@@ -29,22 +29,12 @@ namespace quavirio.vhsm.Store
 
         /// <summary>
         /// The algorithm follows the token's public key: ECDSA with SHA-256 for EC keys, otherwise
-        /// RSA with SHA-256.
+        /// RSA (PKCS#1 or PSS, as IToken.RSA_SIGNATURE_PADDING) with SHA-256.
         /// </summary>
         public static TokenSignatureFactory GetInstance(IToken token11, X509Certificate cert)
         {
             AsymmetricKeyParameter pK = token11.GetPublicKey(null);
-            DerObjectIdentifier oid;
-            if (pK is ECPublicKeyParameters)
-            {
-                oid = X9ObjectIdentifiers.ECDsaWithSha256;
-            }
-            else
-            {
-                oid = PkcsObjectIdentifiers.Sha256WithRsaEncryption;
-            }
-
-            return GetInstance(new AlgorithmIdentifier(oid), token11, cert);
+            return GetInstance(quavirio.vhsm.Util.AlgorithmUtil.SignatureAlgorithmIdentifier(pK, HashAlgorithmName.SHA256), token11, cert);
         }
 
         private TokenSignatureFactory(AlgorithmIdentifier algId, IToken token11, X509Certificate cert)
@@ -66,7 +56,7 @@ namespace quavirio.vhsm.Store
     }
 
     /// <summary>
-    /// Collects all input in memory and hashes and signs it on the token only when the signature is
+    /// Collects all input in memory and signs it on the token only when the signature is
     /// requested.
     /// </summary>
     internal class TokenSigner : ISigner
@@ -99,10 +89,9 @@ namespace quavirio.vhsm.Store
 
         public byte[] GenerateSignature()
         {
-            // The token hashes the data and then signs the digest; the hash is fixed to SHA-256
-            // whatever the OID says.
-            byte[] bHashData = _token11.Digest(_buffer, HashAlgorithmName.SHA256);
-            return _token11.Signature(bHashData, _cert.GetPublicKey(), HashAlgorithmName.SHA256);
+            // The token hashes the data itself and signs it; the hash is fixed to SHA-256
+            // whatever the OID says. Without a signing certificate the token's own key is used.
+            return _token11.Signature(_buffer, _cert?.GetPublicKey() ?? _token11.GetPublicKey(), HashAlgorithmName.SHA256);
         }
 
         /// <summary>
@@ -125,7 +114,7 @@ namespace quavirio.vhsm.Store
 
         public bool VerifySignature(byte[] signature)
         {
-            return _token11.Verification(_buffer, signature, _cert.GetPublicKey(), HashAlgorithmName.SHA256);
+            return _token11.Verification(_buffer, signature, _cert?.GetPublicKey() ?? _token11.GetPublicKey(), HashAlgorithmName.SHA256);
         }
     }
 }

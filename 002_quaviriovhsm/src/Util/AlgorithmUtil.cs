@@ -172,6 +172,22 @@ namespace quavirio.vhsm.Util
         }
 
         /// <summary>
+        /// Signature algorithm identifier for certificates, CRLs and requests: RSASSA-PSS with its
+        /// parameters when IToken.RSA_SIGNATURE_PADDING is PSS and the key is RSA, otherwise the OID
+        /// from CombineAlgorithmIdentifier.
+        /// </summary>
+        public static AlgorithmIdentifier SignatureAlgorithmIdentifier(AsymmetricKeyParameter key, HashAlgorithmName han)
+        {
+            if (key is RsaKeyParameters && IToken.RSA_SIGNATURE_PADDING == RSASignaturePadding.Pss)
+            {
+                AlgorithmIdentifier hash = new AlgorithmIdentifier(Org.BouncyCastle.Security.DigestUtilities.GetObjectIdentifier(NameOfAlgorithm(han)), DerNull.Instance);
+                return new AlgorithmIdentifier(PkcsObjectIdentifiers.IdRsassaPss,
+                    new RsassaPssParameters(hash, new AlgorithmIdentifier(PkcsObjectIdentifiers.IdMgf1, hash), new DerInteger(HashLen(han)), new DerInteger(1)));
+            }
+            return new AlgorithmIdentifier(CombineAlgorithmIdentifier(key, han));
+        }
+
+        /// <summary>
         /// Chooses the signature OID from the key class and the hash; only RSA and EC keys with
         /// SHA-1 or SHA-2 are accepted, everything else throws.
         /// </summary>

@@ -35,26 +35,27 @@ namespace quavirio.vhsm.Util
             {
                 res = new List<X509Certificate>(certs);
             }
-            res.Sort(new Comparison<X509Certificate>(compareCerts));
+            // The chain is walked from a leaf (a certificate that issued none of the others) up
+            // through its issuers; certificates of other chains follow the same way.
+            List<X509Certificate> rest = new List<X509Certificate>(res);
+            res.Clear();
+            while (rest.Count > 0)
+            {
+                X509Certificate cert = rest.FirstOrDefault(c => !rest.Any(o => o != c && isIssuer(c, o))) ?? rest[0];
+                while (cert != null)
+                {
+                    res.Add(cert);
+                    rest.Remove(cert);
+                    X509Certificate current = cert;
+                    cert = rest.FirstOrDefault(o => isIssuer(o, current));
+                }
+            }
             return (res);
         }
 
-        private static int compareCerts(X509Certificate cert1, X509Certificate cert2)
+        private static bool isIssuer(X509Certificate issuer, X509Certificate cert)
         {
-            // Only issuer/subject links between two certificates are compared, so the order holds
-            // between linked neighbours; unrelated pairs count as equal.
-            if (cert1.IssuerDN.Equals(cert2.SubjectDN))
-            {
-                return -1;
-            }
-            else if (cert1.SubjectDN.Equals(cert2.IssuerDN))
-            {
-                return 1;
-            }
-            else
-            {
-                return 0;
-            }
+            return cert.IssuerDN.Equals(issuer.SubjectDN) && !cert.SubjectDN.Equals(cert.IssuerDN);
         }
 
         public static bool Verify(X509Certificate cert, AsymmetricKeyParameter key)

@@ -43,7 +43,7 @@ namespace quavirio.vhsm.Util
                 process.StartInfo = new ProcessStartInfo
                 {
                     FileName = Shell,
-                    Arguments = Args + " " + command,
+                    ArgumentList = { Args, command },
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true,

@@ -83,8 +83,12 @@ namespace quavirio.vhsm.Util
 
                     foreach (DistributionPoint dp in distributionPoints)
                     {
+                        if (dp.DistributionPointName == null || dp.DistributionPointName.PointType != DistributionPointName.FullName)
+                        {
+                            continue;
+                        }
                         GeneralNames gns =
-                            GeneralNames.GetInstance(dp.GetEncoded());
+                            GeneralNames.GetInstance(dp.DistributionPointName.Name);
                         foreach (var gn in gns.GetNames())
                         {
                             if (gn.TagNo == GeneralName.UniformResourceIdentifier)
@@ -228,8 +232,7 @@ namespace quavirio.vhsm.Util
             }
             else
             {
-                BigInteger lastCrlNum =
-                    new BigInteger(crl.GetExtensionValue(X509Extensions.CrlNumber).GetDerEncoded());
+                BigInteger lastCrlNum = crlNumber(crl);
                 return UpdateCrl(serialRevoced != null ? serialRevoced : BigInteger.One.Negate(), reason,
                     getCrlEntries(crl), lastCrlNum);
             }
@@ -243,9 +246,8 @@ namespace quavirio.vhsm.Util
             BigInteger nextCrlSerial)
         {
             X509V2CrlGenerator generator = new X509V2CrlGenerator();
-            // The issuer is taken from IssuerDN of the signing certificate, not SubjectDN as Sign
-            // uses.
-            generator.SetIssuerDN(signCert.IssuerDN);
+            // The CRL issuer is the signing certificate's subject, as for certificates from Sign.
+            generator.SetIssuerDN(signCert.SubjectDN);
             int days = GetPeriodDays(CertType.Crl);
             Validity validity = new Validity(days, signCert);
             generator.SetThisUpdate(validity.NotBefore);
@@ -254,9 +256,8 @@ namespace quavirio.vhsm.Util
             {
                 foreach (X509CrlEntry extEntry in entries)
                 {
-                    int extReason = BitConverter.ToInt32(extEntry
-                        .GetExtensionValue(X509Extensions.ReasonCode)
-                        .GetDerEncoded());
+                    int extReason = DerEnumerated.GetInstance(X509ExtensionUtilities.FromExtensionValue(extEntry
+                        .GetExtensionValue(X509Extensions.ReasonCode))).IntValueExact;
                     generator.AddCrlEntry(extEntry.SerialNumber, extEntry.RevocationDate, extReason);
                 }
             }
@@ -287,8 +288,7 @@ namespace quavirio.vhsm.Util
         /// </summary>
         public X509Crl ClearCrl(BigInteger serialCleared, X509Crl crl)
         {
-            BigInteger nextCrlSerial = new BigInteger(
-                crl.GetExtensionValue(X509Extensions.CrlNumber).GetDerEncoded()).Add(BigInteger.One);
+            BigInteger nextCrlSerial = crlNumber(crl).Add(BigInteger.One);
 
             ISet<X509CrlEntry> entries = getCrlEntries(crl);
             foreach (X509CrlEntry entry in entries)
@@ -303,6 +303,12 @@ namespace quavirio.vhsm.Util
             }
 
             return UpdateCrl(BigInteger.One.Negate(), -1, entries, nextCrlSerial);
+        }
+
+        private static BigInteger crlNumber(X509Crl crl)
+        {
+            return DerInteger.GetInstance(X509ExtensionUtilities.FromExtensionValue(
+                crl.GetExtensionValue(X509Extensions.CrlNumber))).PositiveValue;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
@@ -775,6 +776,74 @@ namespace quavirio.vhsm.Hsm.FolderHsm
             File.WriteAllBytes(p12Path, buffer.ToArray());
         }
 
+        public IList<IToken> GetTokens(int limit)
+        {
+            // Tokeny bez PIN-u: certyfikaty są czytane z plików .cert
+            return GetSlots().Take(limit).Select(s => (IToken)new Token12(this, s.Num, s.Label, null)).ToList();
+        }
+
+        public IList<IToken> GetTokens(byte[] certHash)
+        {
+            return GetSlots().Where(s => GetCert(certHash, s.Num, null) != null)
+                .Select(s => (IToken)new Token12(this, s.Num, s.Label, null)).ToList();
+        }
+
+        public Slot11 GetSlot(string label)
+        {
+            return GetSlots().FirstOrDefault(s => string.Equals(s.Label, label));
+        }
+
+        public Slot11 GetSlot(ulong slot)
+        {
+            return Directory.Exists(Slot2Link(slot)) ? new Slot11 { Num = slot, Label = Label(slot) } : null;
+        }
+
+        /// <summary>
+        /// Sloty to podkatalogi o nazwach liczbowych w katalogu tokenów.
+        /// </summary>
+        public IList<Slot11> GetSlots()
+        {
+            List<Slot11> slots = new List<Slot11>();
+            foreach (string dir in Directory.GetDirectories(_tokensPlace))
+            {
+                if (ulong.TryParse(Dirs.GetLastPartDirectory(dir), out ulong num))
+                {
+                    slots.Add(new Slot11 { Num = num, Label = Label(num) });
+                }
+            }
+            return slots;
+        }
+
+        public X509Certificate GetCert(X509Name subject, ulong slot, string userPin)
+        {
+            return GetAllCertificates(slot, userPin).FirstOrDefault(c => c.SubjectDN.Equivalent(subject));
+        }
+
+        public AsymmetricKeyParameter GetPublicKey(string alias, ulong slot, string userPin)
+        {
+            return GetKeyPair(slot, userPin).Public;
+        }
+
+        public AsymmetricKeyParameter GetPrivateKey(ulong slot, string userPin)
+        {
+            return GetKeyPair(slot, userPin).Private;
+        }
+
+        public int GetPrivKeysNumber(ulong slot, string userPin)
+        {
+            return KeyPairPlace(slot) != null ? 1 : 0;
+        }
+
+        public bool IsKeyPair(AsymmetricKeyParameter pubKey, ulong slotNum, string userPin)
+        {
+            return KeyPairPlace(slotNum) != null && GetKeyPair(slotNum, userPin).Public.Equals(pubKey);
+        }
+
+        public string GetAlias(string label)
+        {
+            return ALIAS;
+        }
+
         public string Address()
         {
             return _tokensPlace;
@@ -784,11 +853,11 @@ namespace quavirio.vhsm.Hsm.FolderHsm
         {
             switch (keyLen)
             {
-                case (uint)KeyLen.KL224:
+                case (uint)KeyLen.EC_224:
                     return SecObjectIdentifiers.SecP224r1;
-                case (uint)KeyLen.KL384:
+                case (uint)KeyLen.EC_384:
                     return SecObjectIdentifiers.SecP384r1;
-                case (uint)KeyLen.KL521:
+                case (uint)KeyLen.EC_521:
                     return SecObjectIdentifiers.SecP521r1;
                 default:
                     return SecObjectIdentifiers.SecP224r1;

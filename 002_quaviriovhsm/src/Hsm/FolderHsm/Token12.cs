@@ -274,13 +274,8 @@ namespace quavirio.vhsm.Hsm.FolderHsm
 
         public bool Verification(byte[] hash, byte[] signature, AsymmetricKeyParameter pubKey, HashAlgorithmName hashAlgorithm)
         {
-            // The given public key is ignored; verification always uses the key of the loaded
-            // certificate, which must be set.
-            ISigner signer = SignerUtilities.GetSigner(NameOfAlgorithm(hashAlgorithm));
-            signer.Init(false, _certificate.Certificate.GetPublicKey());
-            signer.BlockUpdate(hash, 0, hash.Length);
-
-            return signer.VerifySignature(signature);
+            // Verified with the given public key under the same algorithm name the folder signs with.
+            return _pkcs12Folder.Verify(hash, signature, pubKey, hashAlgorithm);
         }
 
         /// <summary>
@@ -324,6 +319,31 @@ namespace quavirio.vhsm.Hsm.FolderHsm
             byte[] hash = new byte[digest.GetDigestSize()];
             digest.DoFinal(hash, 0);
             return hash;
+        }
+
+        public ITokenInfo GetInfo()
+        {
+            string slotPath = _pkcs12Folder.Slot2Link(_slot);
+            return new Token11Info
+            {
+                SlotNumber = _slot,
+                SlotDescription = slotPath,
+                IsTokenPresent = Directory.Exists(slotPath) && _pkcs12Folder.Label(_slot) != null,
+                TokenLabel = _label,
+                TokenModel = "PKCS12Folder",
+                IsTokenInitialized = Directory.Exists(slotPath) && _pkcs12Folder.KeyPairPlace(_slot) != null
+            };
+        }
+
+        public string PrintInfo()
+        {
+            String rv = string.Format("Label : {0}\nSlot :\n\tNum : {1}\n", _label, _slot);
+            X509Certificate x = _pkcs12Folder.GetCert((byte[])null, _slot, _pin);
+            if (x != null)
+            {
+                rv += string.Format("\tSubject : {0}\n\tIssuer : {1}\n\tSerial : {2}", x.SubjectDN, x.IssuerDN, x.SerialNumber);
+            }
+            return rv;
         }
 
         public KeyType GetKeyType()
