@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure.Utility;
+using Nito.AsyncEx.Synchronous;
 
 /// <summary>
 /// An async-compatible auto-reset event.

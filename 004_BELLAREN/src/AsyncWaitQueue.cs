@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Nito.Collections;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;

@@ -112,9 +112,9 @@ internal class EfCoreTracingConfigurer : ITracerProviderConfigurer
         {
             // find where the first element is after the starter
             var queryWalker = new CommandTextReader(sql);
-            queryWalker.ReadNext();
+            queryWalker.MoveNext();
 
-            ReadOnlySpan<char> firstElement = queryWalker.Statement;
+            ReadOnlySpan<char> firstElement = queryWalker.Current;
             ReadOnlySpan<char> operationNameSpan = firstElement[3..];
 
             if (operationNameSpan.Length > 0)

@@ -10,7 +10,6 @@ using BELLAREN.Infrastructure.Http;
 using BELLAREN.Infrastructure.HttpClient;
 using BELLAREN.Infrastructure.IoC;
 using BELLAREN.Infrastructure.Logging;
-using BELLAREN.Infrastructure.Text;
 
 #nullable enable
 

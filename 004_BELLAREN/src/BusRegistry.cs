@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using EasyNetQ;
-using EasyNetQ.DI;
+using Microsoft.Extensions.DependencyInjection;
 using BELLAREN.Infrastructure.Logging;
 using ILogger = BELLAREN.Infrastructure.Logging.ILogger;
 
@@ -17,7 +17,14 @@ internal class BusRegistry : IBusConnector, IDisposable
     private readonly ConcurrentDictionary<string, IAdvancedBus> busCache =
         new ConcurrentDictionary<string, IAdvancedBus>();
 
-    public Task<IAdvancedBus> GetBus(string connectionString)
+    /// <summary>
+    /// EasyNetQ 8 builds the bus in a service provider; the provider owns the bus and is disposed
+    /// in its place.
+    /// </summary>
+    private readonly ConcurrentDictionary<string, ServiceProvider> busProviders =
+        new ConcurrentDictionary<string, ServiceProvider>();
+
+    public Task<IAdvancedBus> CreateConnection(string connectionString)
     {
         // Double-checked lock: createBus runs inside the lock, so at most one bus is created per
         // string.
@@ -47,11 +54,12 @@ internal class BusRegistry : IBusConnector, IDisposable
         log.Trace("Creating RedisBus for connection with hash {connHash}", connectionString.GetHashCode());
 
         // Routes EasyNetQ's library logging into the application logger through LoggerAdapter.
-        var bus = RabbitHutch.CreateBus(connectionString,
-                                        c => c.Register(typeof(EasyNetQ.Logging.ILogger<>), typeof(LoggerAdapter<>),
-                                                        Lifetime.Singleton)
-                                       );
-
+        var services = new ServiceCollection();
+        services.AddEasyNetQ(connectionString);
+        services.AddSingleton(typeof(Microsoft.Extensions.Logging.ILogger<>), typeof(LoggerAdapter<>));
+        var provider = services.BuildServiceProvider();
+        busProviders[connectionString] = provider;
+        var bus = provider.GetRequiredService<IBus>();
         return bus.Advanced;
     }
 
@@ -63,10 +71,11 @@ internal class BusRegistry : IBusConnector, IDisposable
         }
 
         // Buses are disposed before the cache is cleared, so a later GetBus creates new ones.
-        foreach (var (_, value) in busCache)
+        foreach (var (_, value) in busProviders)
         {
             value?.Dispose();
         }
+        busProviders.Clear();
 
         busCache.Clear();
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.CommandGateway.ChannelResolvers;
 using BELLAREN.Infrastructure.CommandGateway.Interceptors;
 using BELLAREN.Infrastructure.CommandGateway.ServiceChannels;

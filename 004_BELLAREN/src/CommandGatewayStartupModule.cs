@@ -30,6 +30,7 @@ internal class CommandGatewayStartupModule : StartupModuleBase
         // each descriptor type to its concrete channel.
         builder.Register<HttpCommandChannel>().As<IServiceChannel>().Scoped();
         builder.Register<DirectCommandChannel>().As<IServiceChannel>().Scoped();
+        builder.Register<MessageQueueChannel>().As<IQueueServiceChannel>().Scoped();
 
         builder.Register<ServiceChannelMap>().As<IServiceChannelMap>().Singleton();
 
@@ -38,14 +39,14 @@ internal class CommandGatewayStartupModule : StartupModuleBase
     }
 
     /// <summary>
-    /// Runs after Configure, once the container can resolve the map. Mapping: Internal to
-    /// MessageQueueChannel, Http to HttpCommandChannel, XmlHttp to DirectCommandChannel.
+    /// Runs after Configure, once the container can resolve the map. Mapping: Queue to
+    /// MessageQueueChannel, Http to HttpCommandChannel, LocalService to DirectCommandChannel.
     /// </summary>
     public override Task StartAsync(IStartupContext context)
     {
-        context.Container.Resolve<IServiceChannelMap>().RegisterServiceChannel<MessageQueueChannel>(ChannelDescriptorType.Internal);
+        context.Container.Resolve<IServiceChannelMap>().RegisterServiceChannel<MessageQueueChannel>(ChannelDescriptorType.Queue);
         context.Container.Resolve<IServiceChannelMap>().RegisterServiceChannel<HttpCommandChannel>(ChannelDescriptorType.Http);
-        context.Container.Resolve<IServiceChannelMap>().RegisterServiceChannel<DirectCommandChannel>(ChannelDescriptorType.XmlHttp);
+        context.Container.Resolve<IServiceChannelMap>().RegisterServiceChannel<DirectCommandChannel>(ChannelDescriptorType.LocalService);
 
         return Task.CompletedTask;
     }

@@ -31,14 +31,14 @@ internal class CommandHandlerInterceptorPipeline : ICommandHandlerInterceptors
 
     public async Task PreHandle(IContainerScope scope, ICommandDto command)
     {
-        using (var span = tracer.StartSpan($"{nameof(CommandProcessor)}.{nameof(PreHandle)}"))
+        using (var span = tracer.StartSpan($"CommandProcessor.{nameof(PreHandle)}"))
             foreach (var item in interceptors)
                 await item.PreHandle(scope, command);
     }
 
     public async Task<object> Handle(IContainerScope scope, ICommandDto command, Func<Task<object>> handle)
     {
-        using (var span = tracer.StartSpan($"{nameof(CommandProcessor)}.{nameof(Handle)}"))
+        using (var span = tracer.StartSpan($"CommandProcessor.{nameof(Handle)}"))
             return resultChain != null
                  ? await resultChain.HandleCommandAsync(scope, command, handle)
                  : await handle();
@@ -49,9 +49,9 @@ internal class CommandHandlerInterceptorPipeline : ICommandHandlerInterceptors
         // With no interceptors the incoming result is returned unchanged.
         object output = result;
 
-        using (var span = tracer.StartSpan($"{nameof(CommandProcessor)}.{nameof(PostHandle)}"))
+        using (var span = tracer.StartSpan($"CommandProcessor.{nameof(PostHandle)}"))
             foreach (var item in interceptors)
-                output = await item.PostHandle(scope, command, result);
+                output = await item.PostHandle(scope, command, output);
 
         return output;
     }

@@ -39,10 +39,10 @@ internal class ContextCommandMessageHandler : TypedMessageReceiver<ContextComman
 
         // The type name must be resolvable from loaded assemblies, otherwise the message is
         // rejected.
-        var messageType = Type.GetType(dto.MessageType);
+        var messageType = Type.GetType(dto.CommandFullType);
         if (messageType == null)
         {
-            throw new InvalidOperationException("Impossible de trouver le type a partir de '" + dto.MessageType);
+            throw new InvalidOperationException("Impossible de trouver le type a partir de '" + dto.CommandFullType);
         }
 
         if (!typeof(ICommandDto).IsAssignableFrom(messageType))
@@ -55,7 +55,7 @@ internal class ContextCommandMessageHandler : TypedMessageReceiver<ContextComman
         // must be registered.
         var messageFormat = context.GetValue("MessageFormat");
         var command = this._messageFormatterFactory.GetFormatter(messageFormat)
-            .DeserializeContextEventMessage(dto.Message, messageType);
+            .DeserializeContextEventMessage(dto.Body, messageType);
 
         // Checked again after deserialization because the formatter may return null or another
         // type.

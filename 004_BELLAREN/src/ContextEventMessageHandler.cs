@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using BELLAREN.AppCommon.Commands;
 using BELLAREN.AppCommon.Events;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.Add.Messaging;
@@ -43,18 +44,18 @@ internal class ContextEventMessageHandler : TypedMessageReceiver<ContextEventMes
     {
         // Type.GetType returns null for a name it cannot resolve, so the message is refused rather
         // than failing later in deserialisation.
-        var messageType = Type.GetType(message.EventType);
+        var messageType = Type.GetType(message.EventFullType);
         if (messageType == null)
-            throw new InvalidOperationException("Cannot deserialise message type from: " + message.EventType);
+            throw new InvalidOperationException("Cannot deserialise message type from: " + message.EventFullType);
         // Only concrete IEvent types are accepted, since the formatter must create a new instance
         // of the named type.
         if (!typeof(IEvent).IsAssignableFrom(messageType) || messageType.IsAbstract || messageType.IsInterface)
-            throw new InvalidOperationException("Message type is not an event type: " + message.EventType);
+            throw new InvalidOperationException("Message type is not an event type: " + message.EventFullType);
 
         // The formatter is chosen per message from its Formatter header, so senders with different
         // formats can share this receiver.
         var messageFormatter = _messageFormatterFactory.GetFormatter(messageContext.GetValue(MessagingHeader.Formatter));
-        var deserialisedEvent = messageFormatter.DeserializeContextEventMessage(message.SerialisedEventJson, messageType);
+        var deserialisedEvent = messageFormatter.DeserializeContextEventMessage(message.Body, messageType);
         var evt = deserialisedEvent as IEvent;
         if (evt == null)
             throw new InvalidOperationException("Cannot deserialise message from: " +
@@ -70,7 +71,7 @@ internal class ContextEventMessageHandler : TypedMessageReceiver<ContextEventMes
         using var scope = _containerAccess.Container.CreateScope();
         // Message context is set before anything else is resolved, so later scoped services can
         // read the incoming message values.
-        scope.Resolve<IContextProvider>().Set(new MessageContextValues(message, messageContext));
+        scope.Resolve<IContextProvider>().Set(new ContextCommandMessageDtoContextValuesProvider(message, messageContext));
         scope.Resolve<IActionsScopeHistory>()?.Register(evt);
         var dispatcher = scope.Resolve<IEventDispatcher>();
         // Order is fixed: every pre-receive step completes, then the receive chain wrapping

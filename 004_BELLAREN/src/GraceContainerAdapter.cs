@@ -7,7 +7,6 @@ using Grace.DependencyInjection;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.IoC;
 using BELLAREN.Infrastructure.Logging;
-using BELLAREN.Infrastructure.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 
 /// <summary>Wraps a Grace dependency injection container behind an IContainer.</summary>

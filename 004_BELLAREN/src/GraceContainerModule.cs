@@ -1,6 +1,7 @@
 using Grace.DependencyInjection;
 using Grace.DependencyInjection.Extensions;
 using BELLAREN.App.Host;
+using BELLAREN.AppCommon.Startup;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.Configuration;
 using BELLAREN.Infrastructure.IoC;
@@ -61,7 +62,7 @@ internal class GraceContainerModule : StartupModuleBase, IHostBuilderInitializer
         {
             // Every module in the startup tree that implements IServiceCollectionInitialized gets
             // the container, this module included, which is how ConfigureContainer runs here.
-            StartupModuleTree.Root.Each((startup) =>
+            StartupModules.Instance.Each((startup) =>
             {
                 if (startup is IServiceCollectionInitialized module)
                 {
@@ -87,7 +88,7 @@ internal class GraceContainerModule : StartupModuleBase, IHostBuilderInitializer
         registrationBlock.Export<GraceContainerScope>().As<IContainerScope>().Lifestyle.SingletonPerScope();
         _logger.Trace("GraceIoC.new_ioc_registration.end");
         // The startup modules add their registrations only after the core exports above.
-        StartupModuleTree.Root.Each((startup) =>
+        StartupModules.Instance.Each((startup) =>
         {
             startup.Configure(builder);
         }, "new_ioc_registration");

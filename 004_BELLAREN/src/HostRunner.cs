@@ -5,7 +5,7 @@ using BELLAREN.AppCommon.Logging;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.IoC;
 using BELLAREN.Infrastructure.Logging;
-using BELLAREN.Infrastructure.Tasks;
+using BELLAREN.AppCommon.Startup;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using System;
@@ -31,7 +31,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
         {
             // Installed before the logger below is fetched, so that logger comes from this
             // factory.
-            LogManager.SetLoggerFactory( NLogLoggerFactory.I() );
+            LogManager.SetLoggerFactory( CachedLoggerFactory.Instance );
         }
 
         log = LogManager.Get( StringTable.GetString( 20266 ) );
@@ -92,7 +92,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
     /// <returns>
     /// Returns a task that can be awaited.
     /// </returns>
-    public async Task StopAsync( string[]? args = null, CancellationToken cancellationToken = default )
+    public async Task StartAsync( string[]? args = null, CancellationToken cancellationToken = default )
     {
         try
         {
@@ -166,7 +166,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
 
         // AddAdditionalModule is generic in the module type, so it is closed over the runtime Type
         // through reflection.
-        method.MakeGenericMethod( moduleType ).Invoke( null, new object[] { ApplicationModuleManager.Instance() } );
+        method.MakeGenericMethod( moduleType ).Invoke( null, new object[] { StartupModules.Instance } );
     }
 
     #endregion
@@ -211,7 +211,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
         LoggingManager.PreBuildFlush();
 
         // Prepare our core services
-        BuildManager.EnsureFlushed( ApplicationModuleManager.Instance() );
+        BuildManager.EnsureFlushed( StartupModules.Instance );
 
         // The default builder is created after the flushes above, so it starts from a flushed
         // logging and build state.
@@ -238,7 +238,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
         services.AddSingleton<IServiceIdentity>( this );
 
         // Modules that do not implement IServiceCollectionInitializer are skipped.
-        ApplicationModuleManager.Instance().Each( module =>
+        StartupModules.Instance.Each( module =>
         {
             // Make sure the module implements it before trying to cast it
             if (module is IServiceCollectionInitializer init)
@@ -261,7 +261,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
         log.Trace( "Initializing modules..."  );
 
         // NOTE: Leave sequential because of strong ordering requirements
-        return ApplicationModuleManager.Instance().EachAsync((module) => module.StartAsync(context), StringTable.GetString( 21295 ));
+        return StartupModules.Instance.EachAsync((module) => module.StartAsync(context), StringTable.GetString( 21295 ));
     }
 
 
@@ -274,7 +274,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
     private static void ConfigureHostBuilder( IHostBuilder builder )
     {
         // Modules run in manager order, and later modules can change what earlier ones set.
-        ApplicationModuleManager.Instance().Each((module) =>
+        StartupModules.Instance.Each((module) =>
         {
             //  If the module is a host initializer, then allow it to initialize the builder now.
             (module as IHostBuilderInitializer)?.InitializeHostBuilder( builder );
@@ -325,7 +325,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
     {
         // Notify all our modules that our container is built.  They may not attach
         // to it, but we send this through for completeness
-        return GetContainer( host ).Resolve<MigrationRunner>().GoAsync();
+        return GetContainer( host ).Resolve<MigrationRunner>().RunAsync();
     }
 
     #region IDisposable Members
@@ -338,7 +338,7 @@ internal class HostRunner : IServiceIdentity, ILifecycleHost
         // Cancelled before the modules are disposed, so code watching the token sees cancellation
         // before its resources go away.
         this.cancelTokenSource.Cancel( false );
-        ApplicationModuleManager.Instance().Each( m => m.Dispose() );
+        StartupModules.Instance.Each( m => m.Dispose(), "Dispose" );
 
         // The generic host is disposed last, after the modules have been disposed.
         this.bellarenHost?.Dispose();

@@ -4,5 +4,5 @@ using EasyNetQ;
 
 internal interface IBusConnector : IDisposable
 {
-    Task<IAdvancedBus> SetupAndBuild(string connectionString);
+    Task<IAdvancedBus> CreateConnection(string connectionString);
 }

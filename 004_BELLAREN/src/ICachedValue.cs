@@ -11,7 +11,7 @@ internal interface ICachedValue<T>
 
     void SetDefault(T value = default);
 
-    bool TryWait(Task task, CancellationToken cancellationToken);
+    bool TryCancel(Task task, CancellationToken cancellationToken);
 
     void Cancel(CancellationToken cancellationToken);
 }

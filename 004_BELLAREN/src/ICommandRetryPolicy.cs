@@ -2,11 +2,11 @@ using BELLAREN.Infrastructure.Commands;
 
 internal interface ICommandRetryPolicy
 {
-    bool IsRetryable(ICommandDto command);
+    bool IsTransaction(ICommandDto command);
     bool ShouldSkip(ICommandDto command);
     /// <summary>
     /// Nullable; null means no delay value is given for this command.
     /// </summary>
     int? GetRetryDelay(ICommandDto command);
-    void Reset();
+    void Subscribe();
 }

@@ -3,7 +3,7 @@ using StackExchange.Redis;
 
 internal interface IDistributedLockProvider
 {
-    IDistributedLock Create(string lockName, IDatabase database);
+    IDistributedLock CreateLock(string lockName, IDatabase database);
 
     IDistributedSemaphore CreateSemaphore(string lockName, int semaphoreCount, IDatabase database);
 }

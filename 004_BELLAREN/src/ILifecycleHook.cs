@@ -4,7 +4,7 @@ using BELLAREN.Infrastructure.IoC;
 
 internal interface ILifecycleHook
 {
-    Task StartAsync(IContainerScope scope);
+    Task PreUpgradeAsync(IContainerScope scope);
 
     Task ExecuteAsync(IContainerScope scope, Func<Task> next);
 

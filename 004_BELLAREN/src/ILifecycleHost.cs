@@ -14,7 +14,7 @@ internal interface ILifecycleHost
     /// Arguments are optional, so the host can start without command-line input.
     /// </summary>
     Task StartAsync(string[] args = null, CancellationToken cancellationToken = default);
-    Task StopAsync(string[] args = null, CancellationToken cancellationToken = default);
+    Task RunAsync(string[] args = null, CancellationToken cancellationToken = default);
     Task ShutdownAsync(CancellationToken cancellationToken = default);
     void Reset();
 }

@@ -4,5 +4,5 @@ using BELLAREN.Infrastructure.IoC;
 
 internal interface IScopedInvoker : IConsumer<IScopedInvoker>
 {
-    Task InvokeAsync(IContainerScope scope, Func<Task> next);
+    Task UpgradeAsync(IContainerScope scope, Func<Task> next);
 }

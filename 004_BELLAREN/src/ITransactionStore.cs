@@ -9,6 +9,7 @@ internal interface ITransactionStore
     /// </summary>
     Task<bool> Persist(Transaction transaction);
     Task<ReadOnlyCollection<Transaction>> GetAll();
-    Task<Transaction> Get(string transactionId);
+    Task<Transaction> GetTransaction(string transactionId);
+    Task<Transaction> GetWithCommandsInProgressOrFail(string transactionId);
     Task<bool> Delete(string transactionId);
 }

@@ -5,5 +5,5 @@ using BELLAREN.Infrastructure.Migrations;
 
 internal interface IUpgradeModuleRunner : IConsumer<IUpgradeModuleRunner>
 {
-    Task InvokeAsync(IContainerScope scope, IUpgradeModuleDescriptor module, Func<Task> next);
+    Task UpgradeAsync(IContainerScope scope, IUpgradeModuleDescriptor module, Func<Task> next);
 }

@@ -14,9 +14,9 @@ internal class InMemoryTransactionStore : ITransactionStore,
     {
         // Returns false for a null transaction or a blank Id. An existing Id is never overwritten;
         // TryAdd returns false instead.
-        if (!string.IsNullOrWhiteSpace(transaction?.Id))
+        if (!string.IsNullOrWhiteSpace(transaction?.TransactionId))
         {
-            return System.Threading.Tasks.Task.FromResult(_transactions.TryAdd(transaction.Id, transaction));
+            return System.Threading.Tasks.Task.FromResult(_transactions.TryAdd(transaction.TransactionId, transaction));
         }
         return System.Threading.Tasks.Task.FromResult(false);
     }
@@ -26,7 +26,7 @@ internal class InMemoryTransactionStore : ITransactionStore,
         // entries.
         return System.Threading.Tasks.Task.FromResult(_transactions.Values.ToList().AsReadOnly());
     }
-    public System.Threading.Tasks.Task<BELLAREN.AppCommon.Transactions.Coordinator.Transaction> Get(string key)
+    public System.Threading.Tasks.Task<BELLAREN.AppCommon.Transactions.Coordinator.Transaction> GetTransaction(string key)
     {
         // ConcurrentDictionary throws ArgumentNullException for a null key. A missing key yields a
         // null result.
@@ -37,6 +37,14 @@ internal class InMemoryTransactionStore : ITransactionStore,
 
         return System.Threading.Tasks.Task.FromResult((BELLAREN.AppCommon.Transactions.Coordinator.Transaction)null);
     }
+    /// <summary>
+    /// The stored transaction, or null when there is none under the id (the caller fails then).
+    /// </summary>
+    public System.Threading.Tasks.Task<BELLAREN.AppCommon.Transactions.Coordinator.Transaction> GetWithCommandsInProgressOrFail(string transactionId)
+    {
+        return string.IsNullOrWhiteSpace(transactionId) ? System.Threading.Tasks.Task.FromResult((BELLAREN.AppCommon.Transactions.Coordinator.Transaction)null) : GetTransaction(transactionId);
+    }
+
     public System.Threading.Tasks.Task<bool> Delete(string transactionId)
     {
         return System.Threading.Tasks.Task.FromResult(_transactions.TryRemove(transactionId, out BELLAREN.AppCommon.Transactions.Coordinator.Transaction _));

@@ -35,7 +35,7 @@ class InterceptedUpgradeModule : IUpgradeModuleLifecycle
         // Without a runner the step runs directly, with nothing wrapped around it.
         if (_executor != null)
         {
-            return _executor.ExecuteAsync(moduleContainer, upgradeModuleDescriptor, actionExecutor);
+            return _executor.UpgradeAsync(moduleContainer, upgradeModuleDescriptor, actionExecutor);
         }
 
         return actionExecutor();

@@ -6,4 +6,5 @@ internal class LockSettings
     public string LockName { get; set; }
     public string Configuration { get; set; }
     public int? DatabaseId { get; set; }
+    public int? MaxConnectionsCount { get; set; }
 }

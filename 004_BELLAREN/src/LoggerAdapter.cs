@@ -4,44 +4,42 @@ using BELLAREN.Infrastructure.Logging;
 /// <summary>
 /// Bridges EasyNetQ log calls to the application logger, mapping each level one to one.
 /// </summary>
-internal class LoggerAdapter<T> : EasyNetQ.Logging.ILogger<T>, EasyNetQ.Logging.ILogger
+internal class LoggerAdapter<T> : Microsoft.Extensions.Logging.ILogger<T>
 {
     private readonly ILogger log = LogManager.Get(StringTable.GetString(26051));
 
-    public bool Log(EasyNetQ.Logging.LogLevel logLevel, Func<string>? messageFunc, Exception? exception = null,
-                    params object[] args)
+    public IDisposable BeginScope<TState>(TState state) where TState : notnull => null;
+
+    public bool IsEnabled(Microsoft.Extensions.Logging.LogLevel logLevel)
+    {
+        return log.IsEnabled(EasyNetQLogLevelAdapted(logLevel));
+    }
+
+    public void Log<TState>(Microsoft.Extensions.Logging.LogLevel logLevel, Microsoft.Extensions.Logging.EventId eventId, TState state,
+                            Exception? exception, Func<TState, Exception?, string> formatter)
     {
         var logLevelAdapted = EasyNetQLogLevelAdapted(logLevel);
-        // A null message function is EasyNetQ's way of asking whether the level is enabled;
-        // nothing is logged in that case.
-        if (messageFunc is null)
-        {
-            return log.IsEnabled(logLevelAdapted);
-        }
-
-        logMessage(logLevelAdapted, messageFunc.Invoke(), exception, args);
-
-        return true;
+        logMessage(logLevelAdapted, formatter(state, exception), exception, Array.Empty<object>());
     }
 
     /// <summary>
     /// Unknown levels fall back to Trace.
     /// </summary>
-    private static LogLevel EasyNetQLogLevelAdapted(EasyNetQ.Logging.LogLevel logLevel)
+    private static LogLevel EasyNetQLogLevelAdapted(Microsoft.Extensions.Logging.LogLevel logLevel)
     {
         switch (logLevel)
         {
-            case EasyNetQ.Logging.LogLevel.Trace:
+            case Microsoft.Extensions.Logging.LogLevel.Trace:
                 return LogLevel.Trace;
-            case EasyNetQ.Logging.LogLevel.Debug:
+            case Microsoft.Extensions.Logging.LogLevel.Debug:
                 return LogLevel.Debug;
-            case EasyNetQ.Logging.LogLevel.Info:
-                return LogLevel.Info;
-            case EasyNetQ.Logging.LogLevel.Warn:
-                return LogLevel.Warn;
-            case EasyNetQ.Logging.LogLevel.Error:
+            case Microsoft.Extensions.Logging.LogLevel.Information:
+                return LogLevel.Information;
+            case Microsoft.Extensions.Logging.LogLevel.Warning:
+                return LogLevel.Warning;
+            case Microsoft.Extensions.Logging.LogLevel.Error:
                 return LogLevel.Error;
-            case EasyNetQ.Logging.LogLevel.Fatal:
+            case Microsoft.Extensions.Logging.LogLevel.Critical:
                 return LogLevel.Fatal;
             default:
                 return LogLevel.Trace;
@@ -61,10 +59,10 @@ internal class LoggerAdapter<T> : EasyNetQ.Logging.ILogger<T>, EasyNetQ.Logging.
             case LogLevel.Debug:
                 log.Debug(exception, message, args);
                 break;
-            case LogLevel.Info:
+            case LogLevel.Information:
                 log.Info(exception, message, args);
                 break;
-            case LogLevel.Warn:
+            case LogLevel.Warning:
                 log.Warn(exception, message, args);
                 break;
             case LogLevel.Error:

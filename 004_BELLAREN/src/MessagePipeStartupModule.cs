@@ -91,11 +91,11 @@ internal class MessagePipeStartupModule : StartupModuleBase
     private void CreatePipeByType(IStartupContext context, MessagePipeConfiguration pipeType, int replicaNumber)
     {
         Type pipeTypeOb = null;
-        if (!string.IsNullOrWhiteSpace(pipeType.FactoryType))
+        if (!string.IsNullOrWhiteSpace(pipeType.Factory))
         {
             // Type.GetType returns null for a name it cannot resolve, and then the default factory
             // below is used instead.
-            pipeTypeOb = Type.GetType(pipeType.FactoryType);
+            pipeTypeOb = Type.GetType(pipeType.Factory);
         }
         //Пробуем взять родительский тип
         if(pipeTypeOb == null)

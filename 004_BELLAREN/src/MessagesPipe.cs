@@ -69,7 +69,7 @@ internal class MessagesPipe : IMessagesPipe, IDisposable
         {
             // Keys are compared without regard to case; when several entries match, the first one
             // wins.
-            var queueConfiguration = configuration.Where(x => x.ConnectionConfigurationKey?.ToUpper() == _config?.ConnectionKey?.ToUpper()).FirstOrDefault();
+            var queueConfiguration = configuration.Where(x => x.Key?.ToUpper() == _config?.ConnectionKey?.ToUpper()).FirstOrDefault();
             if (queueConfiguration != null) 
             {
                 var connectionSection = configSection.GetSection("RabbitmqQueueConnectionConfigurations");
@@ -86,17 +86,17 @@ internal class MessagesPipe : IMessagesPipe, IDisposable
 
                 // Throws if a connection entry has no Key or the queue entry has no
                 // ConnectionName.
-                queueConfiguration.Connection = connectionConfiguration?.Where(x => x.Key.ToUpper() == queueConfiguration.ConnectionName.ToUpper()).FirstOrDefault();
+                queueConfiguration.Connection = connectionConfiguration?.Where(x => x.Key.ToUpper() == queueConfiguration.ConnectionKey.ToUpper()).FirstOrDefault();
 
                 if (queueConfiguration?.Connection != null)
                 {
-                    log.Trace("Initializing Rabbitmq messages pipe {pipeKey}/Connection[{connection}]/{instanceId}/{index}.", _config.Key, queueConfiguration.ConnectionName, InstanceId, _index);
+                    log.Trace("Initializing Rabbitmq messages pipe {pipeKey}/Connection[{connection}]/{instanceId}/{index}.", _config.Key, queueConfiguration.ConnectionKey, InstanceId, _index);
                     // Blocks until the subscriber is ready, because Initialize is synchronous.
                     _subscriberClient.Initialize(queueConfiguration).Wait();
                 }
                 else 
                 {
-                    log.Warn("Cannot initialize Rabbitmq messages pipe {pipeKey}/Connection[{connection}]/{instanceId}/{index}.", _config.Key, queueConfiguration.ConnectionName, InstanceId, _index);
+                    log.Warn("Cannot initialize Rabbitmq messages pipe {pipeKey}/Connection[{connection}]/{instanceId}/{index}.", _config.Key, queueConfiguration.ConnectionKey, InstanceId, _index);
                 }
             }
             else 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.Configuration;
@@ -53,7 +54,8 @@ internal class MigrationUpgradeModule : IUpgradeModuleDescriptor, IUpgradeModule
                 if (assemblies?.Count > 0)
                 {
                     _logger.Trace(States.Resources.UPG_SCANNING_FOUND_S_SCHEMA_MIGRATIONS_ASSEMBLIES_IN_CONTAINER_S, assemblies?.Count, containerId);
-                    var cloudDatasources = await _serviceConfiguration.GetDataSources(containerId);
+                    // A container with no configured source (and no default) gives a null entry.
+                    var cloudDatasources = (await _serviceConfiguration.GetDataSources(containerId))?.Where(x => x != null).ToList();
                     if (cloudDatasources?.Count > 0)
                     {
                         _logger.Trace("Upgrading {0} cloud data sources with {1} assemblies and tables for tenant container: '{2}'",

@@ -115,7 +115,7 @@ class RabbitmqConfigurator : IRabbitmqConfigurator
 
             // This call is not awaited, so bindings are made synchronously after all declarations
             // finish.
-            bus.Bind(source, destination, binding.RoutingKey);
+            bus.BindAsync(source, destination, binding.RoutingKey).GetAwaiter().GetResult();
         }
     }
 

@@ -48,19 +48,24 @@ internal class RabbitmqQueuePublisher : IQueuePublisherClient
     {
         // Persistent delivery asks the broker to keep the message on disk when it lands in a
         // durable queue.
-        var props = new MessageProperties
-        {
-            DeliveryMode = (byte) MessageDeliveryMode.Persistent
-        };
+        string contentType = null;
+        Dictionary<string, object> contextHeaders = null;
 
         if (headers != null)
         {
             // Only Content-Type and headers prefixed "x-context-" are forwarded; the prefix match
             // is case-sensitive and other headers are dropped.
-            if (headers.TryGetValue("Content-Type", out var correlationId)) props.ContentType = correlationId;
-            foreach (var header in headers.Where(_ => _.Key.StartsWith("x-context-")))
-                props.Headers[header.Key] = header.Value;
+            if (headers.TryGetValue("Content-Type", out var correlationId)) contentType = correlationId;
+            contextHeaders = headers.Where(_ => _.Key.StartsWith("x-context-")).ToDictionary(_ => _.Key, _ => (object)_.Value);
         }
+
+        // EasyNetQ 8: MessageProperties has init-only members, so it is built in one initializer.
+        var props = new MessageProperties
+        {
+            DeliveryMode = (byte) MessageDeliveryMode.Persistent,
+            ContentType = contentType,
+            Headers = contextHeaders
+        };
 
         // With mandatory set to false, a message that matches no binding is dropped by the broker
         // without an error.

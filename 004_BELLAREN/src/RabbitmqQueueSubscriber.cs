@@ -19,6 +19,7 @@ internal class RabbitmqQueueSubscriber : IQueueSubscriberClient, IDisposable
 
     private IAdvancedBus _bus;
     private Queue _queue;
+    private IAsyncDisposable _consumer;
     private readonly IBusConnector _connectionFactory;
 
     public RabbitmqQueueSubscriber(
@@ -39,16 +40,16 @@ internal class RabbitmqQueueSubscriber : IQueueSubscriberClient, IDisposable
         Log.Trace("Connected to {queue} queue", configuration.Configuration);
 
         // Declares the queue by name, so the queue exists before Subscribe consumes from it.
-        _queue = bus.QueueDeclare(configuration.Configuration);
+        _queue = await bus.QueueDeclareAsync(configuration.Configuration);
     }
 
-    public Task Subscribe(Func<IQueueMessageContext, Task> onMessage)
+    public async Task Subscribe(Func<IQueueMessageContext, Task> onMessage)
     {
         Log.Trace("Subscribed to {queue}", _queue.Name);
 
         // Returns as soon as the consumer is registered, and deliveries keep arriving after that.
         // Exceptions from onMessage propagate to the bus in both branches.
-        _bus.Consume(_queue, async (body, props, info) =>
+        _consumer = await _bus.ConsumeAsync(_queue, async (body, props, info) =>
         {
             if (Tracer.Enabled)
             {
@@ -77,7 +78,6 @@ internal class RabbitmqQueueSubscriber : IQueueSubscriberClient, IDisposable
                 await onMessage(new RabbitmqMessageContext(body, props, info));
             }
         });
-        return Task.CompletedTask;
     }
 
     private ISpan StartSpan(
@@ -141,8 +141,10 @@ internal class RabbitmqQueueSubscriber : IQueueSubscriberClient, IDisposable
 
     public void Dispose()
     {
-        _bus?.Dispose();
+        // EasyNetQ 8: the bus belongs to the BusRegistry; the consumer is what this subscriber owns.
+        _consumer?.DisposeAsync().AsTask().GetAwaiter().GetResult();
         // Cleared so a second Dispose does nothing.
+        _consumer = null;
         _bus = null;
     }
 }

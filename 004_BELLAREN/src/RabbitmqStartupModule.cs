@@ -14,6 +14,12 @@ using Microsoft.Extensions.Configuration;
 internal class RabbitmqStartupModule : BELLAREN.Infrastructure.StartupModuleBase
 {
     public override string Name => "BELLAREN.Rabbitmq";
+
+    /// <summary>
+    /// Configuration file and section of the RabbitMQ connections (the same ones MessagesPipe reads).
+    /// </summary>
+    private const string ConnectionsConfigKey = "rabbitmq";
+    private const string RabbitmqConectionsSectionKey = "RabbitmqQueueConnectionConfigurations";
     /// <summary>
     /// Runs this module at order 1 among startup modules.
     /// </summary>
@@ -77,9 +83,9 @@ internal class RabbitmqStartupModule : BELLAREN.Infrastructure.StartupModuleBase
 
             foreach (var connection in connections)
             {
-                // Each configured connection gets its own bus, created here rather than taken from
-                // the registry.
-                var bus = RabbitHutch.CreateBus(connection.Connection).Advanced;
+                // Each configured connection gets its bus from the registry (EasyNetQ 8 builds buses
+                // only through a service provider, which the registry keeps).
+                var bus = await context.Container.Resolve<IBusConnector>().CreateConnection(connection.Connection);
                 await configurator.ConfigureBus(bus, connection.Configuration);
             }
         }

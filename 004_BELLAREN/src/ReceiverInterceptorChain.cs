@@ -34,7 +34,7 @@ internal class ReceiverInterceptorChain : ICommandReceiverInterceptors
 
     public async Task PreReceive(IContainerScope containerScope, ICommandDto commandDto)
     {
-        using ISpan span = _tracer.StartSpan($"{nameof(CommandReceiverInterceptors)}::PreReceive()", SpanKind.Internal);
+        using ISpan span = _tracer.StartSpan($"CommandReceiverInterceptors::PreReceive()", SpanKind.Internal);
         
         // Sequential awaits: an interceptor starts only after the previous one finishes, and a
         // throw stops the rest.
@@ -44,7 +44,7 @@ internal class ReceiverInterceptorChain : ICommandReceiverInterceptors
 
     public async Task<object?> Receive(IContainerScope containerScope, ICommandDto commandDto, Func<Task<object?>> processCommand)
     {
-        using ISpan span = _tracer.StartSpan($"{nameof(CommandReceiverInterceptors)}::Receive()", SpanKind.Internal);
+        using ISpan span = _tracer.StartSpan($"CommandReceiverInterceptors::Receive()", SpanKind.Internal);
         
         // With no chain the command runs directly, so processCommand is always called exactly once
         // or by the chain.
@@ -55,7 +55,7 @@ internal class ReceiverInterceptorChain : ICommandReceiverInterceptors
 
     public async Task PostReceive(IContainerScope containerScope, ICommandDto commandDto)
     {
-        using ISpan span = _tracer.StartSpan($"{nameof(CommandReceiverInterceptors)}::PostReceive()", SpanKind.Internal);
+        using ISpan span = _tracer.StartSpan($"CommandReceiverInterceptors::PostReceive()", SpanKind.Internal);
         
         foreach (ICommandReceiverInterceptor interceptor in _orderedInterceptors)
             await interceptor.PostReceive(containerScope, commandDto);

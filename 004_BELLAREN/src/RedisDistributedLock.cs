@@ -50,8 +50,8 @@ internal class RedisDistributedLock : IDistributedLock, IAsyncDisposable, IConfi
             return _lock;
         }
         // SetConfiguration must run before the first acquire, or this dereferences null.
-        var multiplexer = await _multiplexerFactory.GetMultiplexer(_configuration!.ConnectionKey!);
-        _lock = _createLock.CreateLock(_configuration!.LockKey!, multiplexer.GetDatabase());
+        var multiplexer = await _multiplexerFactory.GetMultiplexer(_configuration!.Configuration!);
+        _lock = _createLock.CreateLock(_configuration!.LockName!, multiplexer.GetDatabase());
         return _lock;
     }
 

@@ -43,9 +43,9 @@ internal class RedisDistributedSemaphore : IDistributedSemaphore, IAsyncDisposab
 
     private async Task<Medallion.Threading.IDistributedSemaphore> GetOrCreateDistributedLock(int maxCount)
     {
-        var multiplexer = await _multiplexerFactory.GetMultiplexer(_configuration!.ConnectionKey!);
+        var multiplexer = await _multiplexerFactory.GetMultiplexer(_configuration!.Configuration!);
         return _semaphore.CreateSemaphore(
-            _configuration.LockKey!,
+            _configuration.LockName!,
             GetMaxConnectionsCount(maxCount),
             multiplexer.GetDatabase());
     }

@@ -82,6 +82,13 @@ internal class RuntimeServicesModule : StartupModuleBase, IRuntimeServicesApp
         return null;
     }
 
+    public string ResolveRoutePath(string routePath)
+    {
+        var serviceName = routePath?.Trim('/');
+        var prefix = string.IsNullOrEmpty(serviceName) ? null : GetHttpCommandPrefixServiceLoaded(serviceName)?.Trim('/');
+        return string.IsNullOrEmpty(prefix) ? "/" : "/" + prefix + "/";
+    }
+
     public override Task InitializeAsync(ISetupRoot setupRoot)
     {
         return SetupRuntimeServicesAsync(setupRoot, RuntimeServicesAppConstants.RUNTIMESERVICES_ROOT_CONFIGURATIONKEY);

@@ -16,6 +16,7 @@ using BELLAREN.Infrastructure.Locking;
 using BELLAREN.Common.Queries;
 using BELLAREN.Infrastructure.Migrations.Interceptors;
 using BELLAREN.AppCommon.Messaging;
+using BELLAREN.AppCommon.Events;
 using BELLAREN.AppCommon.Exceptions;
 using BELLAREN.Infrastructure.Http;
 using BELLAREN.AppCommon.Configuration;
@@ -172,7 +173,7 @@ class ServiceStartupModule : StartupModuleBase
         builder.Register<SystemClock>().As<IClock>().Singleton();
         builder.Register<RuntimeVersionProvider>().As<IRuntimeVersion>().Singleton();
         builder.Register<PagedDataQueryHelper>().As<PagedDataQueryHelper>().Singleton();
-        builder.Register<StartupService>().As<IStartupService>().Singleton();
+        builder.Register<StartupService>().As<IStartupService>().As<Microsoft.Extensions.Hosting.IHostedService>().Singleton();
         builder.Register<ObjectComparer>().As<IObjectComparer>().Singleton();
         // Both message handlers are registered under IMessageReceiverBase, so consumers resolving
         // the collection receive both; resolving a single instance yields only one of them.
@@ -221,6 +222,7 @@ class ServiceStartupModule : StartupModuleBase
         RegisterWorkerServices(builder);
 
         builder.Register<AssemblyProvider>().As<IAssemblyProvider>().Singleton();
+        builder.Register<JsonDataSerializer>().As<IJsonDataSerializer>().Singleton();
     }
 
     static void RegisterServiceDiscoveryServices(IRegistrationBuilder builder)
@@ -250,7 +252,7 @@ class ServiceStartupModule : StartupModuleBase
         setup.AddStartupModule<RuntimeServicesModule>();
         setup.AddStartupModule<HandlerRegistrationStartup>();
         setup.AddStartupModule<CommandsStartupModule>();
-        setup.AddStartupModule<MessagePipesStartupModule>();
+        setup.AddStartupModule<MessagePipeStartupModule>();
         setup.AddStartupModule<ServiceDiscoveryModule>();
         setup.AddStartupModule<CommandGatewayStartupModule>();
         setup.AddStartupModule<CryptoStartupModule>();

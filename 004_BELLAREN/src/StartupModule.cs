@@ -35,22 +35,22 @@ class StartupModule : StartupModuleBase
         {
             foreach (ServiceConfiguration service in services)
             {
-                string key = service.GetKey();
+                string key = service.Name;
 
                 // The first registration of a key wins. A later duplicate from this file or an
                 // included file is skipped without error.
                 if (!ServiceRegistry.Instance.ServiceAddress.ContainsKey(key))
                 {
-                    string @namespace = service.webmethod;
+                    string @namespace = service.HttpService;
                     // The service is paired with its HttpServices entry by webmethod, ignoring
                     // case.
-                    HttpServiceConfiguration httpService = HttpServices.Find(x => @namespace.Equals(x.webmethod, StringComparison.OrdinalIgnoreCase));
+                    HttpServiceConfiguration httpService = HttpServices.Find(x => @namespace.Equals(x.Name, StringComparison.OrdinalIgnoreCase));
                     if (httpService != null)
                     {
-                        if (!string.IsNullOrEmpty(httpService.URL))
+                        if (!string.IsNullOrEmpty(httpService.HttpUrl))
                         {
                             // 解析值中的嵌套引用
-                            var resolvedValue = ConfigFileHelper.ResolveBellarenSettingValue(httpService.URL);
+                            var resolvedValue = ConfigFileHelper.ResolveBellarenSettingValue(httpService.HttpUrl);
 
                             ServiceRegistry.Instance.ServiceAddress.Add(key, resolvedValue);
                         }

@@ -31,7 +31,7 @@ class StartupService : IStartupService
         };
 
         // Every module receives the same context, and modules are awaited before timing is read.
-        await ioc_startupModules.EachAsync<IStartupModule>(x => x.RunAsync(startupContext), "服务启动");
+        await ioc_startupModules.EachAsync(x => x.RunAsync(startupContext), "服务启动");
 
         long ls_elapsed = 0;
         // With no stopwatch held, the timing table and the completion log are both skipped.
@@ -68,7 +68,7 @@ class StartupService : IStartupService
     /// Stop the service.
     /// </summary>
     /// <returns>A <see cref="Task" /> representing the work performed.</returns>
-    public async Task StopAsync(CancellationToken stoppingToken) => await this.ioc_startupModules.EachAsync<IStartupModule>(x => x.StopAsync(), "服务停止");
+    public async Task StopAsync(CancellationToken stoppingToken) => await this.ioc_startupModules.EachAsync(x => x.StopAsync(), "服务停止");
     static ILogger _logger = LogManager.Get("Host");
 
     private class StartupContext : IStartupContext

@@ -1,5 +1,4 @@
 using System;
-using BELLAREN.AppCommon.Common.Security;
 using BELLAREN.AppCommon.Transactions.Coordinator;
 using BELLAREN.Infrastructure;
 using JetBrains.Annotations;
@@ -24,7 +23,7 @@ class TransactionContextValues: IContextValuesProvider
         _queueId = queueId;
     }
 
-    public ActionSource ActionSource => ActionSource.Messaging;
+    public ActionSource ActionSource => ActionSource.Message;
 
     /// <summary>
     /// Answers only the user-name and queue-id keys; every other name yields null.

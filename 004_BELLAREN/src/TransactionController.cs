@@ -47,7 +47,7 @@ internal class TransactionController : ITransactionController
             return new NullTransaction();
         var transactionId = Guid.NewGuid();
         var transactionIdString = transactionId.ToString(dataFormats.Guid);
-        var transactionGroup = _groupResolver.Resolve(transactionIdString);
+        var transactionGroup = _groupResolver.Normalize(transactionIdString);
 
         var transactionDate = _clock.UtcNow;
         var transactionDateText = transactionDate.ToString(dataFormats.DateTime);
@@ -64,7 +64,7 @@ internal class TransactionController : ITransactionController
             outputAccess?.SetValue(context.TransactionGroup, transactionGroup);
             outputAccess?.SetValue(context.TransactionTimeoutSeconds, timeoutSeconds?.ToString());
 
-            outputAccess?.SetValue(context.HostName, _serviceIdentity.GetHostName());
+            outputAccess?.SetValue(context.HostName, _serviceIdentity.UniqueServiceId);
             outputAccess?.SetValue(context.TransactionDate, transactionDateText);
         }
 
@@ -84,7 +84,7 @@ internal class TransactionController : ITransactionController
     {
         // If a transaction is already active, the inner Begin returns a NullTransaction, yet the
         // dto is still registered in the existing transaction's log.
-        var transaction = await Begin(null, timeoutSeconds);
+        var transaction = await Begin((string)null, timeoutSeconds);
 
         await _transactionLog.RegisterCommand(dto);
 

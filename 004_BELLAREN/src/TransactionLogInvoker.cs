@@ -56,7 +56,7 @@ internal class TransactionLogInvoker : ITransactionLogInvoker
         var logsExecuted = new List<LogExecutionDto>();
         // Logs are sent in the order TransactionLogComparer gives their types, not the order they
         // were recorded.
-        var orderedLogs = transaction.Log.OrderBy(a => a.GetType(), TransactionLogComparer.Comparer).ToList();
+        var orderedLogs = transaction.Logs.OrderBy(a => a.GetType(), TransactionLogComparer.Comparer).ToList();
         foreach (var log in orderedLogs)
         {
             try

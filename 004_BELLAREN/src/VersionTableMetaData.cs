@@ -88,6 +88,17 @@ internal class VersionTableMetaData : IVersionTableMetaData
         }
     }
 
+    /// <summary>
+    /// The version table gets a unique index on Version (UniqueIndexName), not a primary key.
+    /// </summary>
+    public bool CreateWithPrimaryKey
+    {
+        get
+        {
+            return false;
+        }
+    }
+
     public string AppliedOnColumnName
     {
         get

@@ -4,7 +4,6 @@ using BELLAREN.AppCommon.Transactions;
 using BELLAREN.Data.Core;
 using BELLAREN.Data.Transaction;
 using BELLAREN.Infrastructure.Configuration;
-using BELLAREN.Infrastructure.Audit;
 
 internal class DbTransactionFactory : IDbTransactionFactory
 {

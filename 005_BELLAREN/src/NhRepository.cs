@@ -22,7 +22,7 @@ internal class NhRepository : IGeneralRepository
     /// </summary>
     public IStatelessSession Session
     {
-        get => SessionProvider.__n5af0acca57065538ce20fc86(containerKey);
+        get => SessionProvider.OpenStatelessSession(containerKey);
     }
     internal ISessionProvider SessionProvider { get; set; }
 

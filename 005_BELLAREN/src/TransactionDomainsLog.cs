@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using BELLAREN.AppCommon.Transactions;
 using BELLAREN.Data.Transaction;
-using BELLAREN.Data.Util;
 
 /// <summary>
 /// Collects the distinct domain types, since the HashSet drops duplicates, and hands them to the

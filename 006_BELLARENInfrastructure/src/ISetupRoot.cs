@@ -11,6 +11,11 @@ namespace BELLAREN.Infrastructure
         string Name { get; }
 
         /// <summary>
+        /// Plik konfiguracji aplikacji
+        /// </summary>
+        string ConfigPath { get; }
+
+        /// <summary>
         /// Dodaj moduł aplikacji
         /// </summary>
         /// <param name="module">Moduł aplikacji</param>

@@ -44,7 +44,7 @@ namespace BellarenTestRole
                 await transaction.Commit();
             }
 
-            return Task.FromResult((object)new object());
+            return new object();
         }
     }
 }

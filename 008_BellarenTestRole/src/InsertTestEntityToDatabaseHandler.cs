@@ -30,8 +30,8 @@ namespace BellarenTestRole
         }
 
         /// <summary>
-        /// The stored entity gets its own fresh Guid as Id, not input.Id, and a fresh Guid as
-        /// IdPodmiotWlascicielBiznesowy.
+        /// The stored entity gets input.Id as Id (a fresh Guid when none is given) and a fresh Guid
+        /// as IdPodmiotWlascicielBiznesowy.
         /// </summary>
         public override async Task<object> InvokeAsync(InsertTestEntityToDatabaseCommand input, Dictionary<string, string>? properties)
         {
@@ -41,7 +41,6 @@ namespace BellarenTestRole
             {
             }
 
-            try
             {
                 var testEntityCommandRepository = await _testEntityCommandRepositoryProvider.Get();
                 // The Add runs in the BeforeCommit callback, so the row is written as part of that
@@ -50,7 +49,7 @@ namespace BellarenTestRole
                 {
                     var ent = new TestEntity()
                     {
-                        Id = Guid.NewGuid().ToString(),
+                        Id = input.Id ?? Guid.NewGuid().ToString(),
                         DataUtworzenia = _clock.Now,
                         IdPodmiotWlascicielBiznesowy = Guid.NewGuid().ToString(),
                         Atr1 = input.Atr1
@@ -61,9 +60,6 @@ namespace BellarenTestRole
 
                     Thread.Sleep(10000);
                 }).Commit();
-            }
-            catch (Exception)
-            {
             }
 
 

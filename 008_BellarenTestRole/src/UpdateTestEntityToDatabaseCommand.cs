@@ -45,8 +45,7 @@ namespace BellarenTestRole
         public override async Task<object> InvokeAsync(UpdateTestEntityToDatabaseCommand input, Dictionary<string, string>? properties)
         {
             var testEntityCommandRepository = await _testEntityCommandRepositoryProvider.Get();
-            // The lookup key is input.Id; the insert handler stores its own new Guid as Id, not
-            // input.Id.
+            // The lookup key is input.Id, the Id the insert handler stores.
             var ent = await testEntityCommandRepository.GetById(input.Id);
             await _dbTransactionFactory.Create().BeforeCommit(async () =>
             {

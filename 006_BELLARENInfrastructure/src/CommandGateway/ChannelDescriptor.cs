@@ -24,5 +24,9 @@ namespace BELLAREN.Infrastructure.CommandGateway
             Type = type;
             Value = value;
         }
+
+        public ChannelDescriptor(ChannelDescriptorType type) : this(type, null)
+        {
+        }
     }
 }

@@ -18,6 +18,13 @@ namespace BELLAREN.Infrastructure.CommandGateway
         /// <summary>
         /// Kanał bezpośredni - in-process.
         /// </summary>
-        INPROC
+        INPROC,
+
+        /// <summary>
+        /// Nazwy używane w kodzie bramki (te same wartości co wyżej).
+        /// </summary>
+        Queue = QUEUE,
+        Http = HTTP,
+        LocalService = INPROC
     }
 }

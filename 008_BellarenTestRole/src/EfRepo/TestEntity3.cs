@@ -1,6 +1,5 @@
 using System;
 using BELLAREN.Data.Core;
-using BELLAREN.Types;
 using BELLAREN.Data.Core;
 
 namespace BellarenTestRole.EfRepo
@@ -28,9 +27,7 @@ namespace BellarenTestRole.EfRepo
             if (obj == null)
                 return false;
 
-            // Equality is checked against NhRepo.TestEntity, not TestEntity3, so comparing two
-            // TestEntity3 instances returns false.
-            var other = obj as NhRepo.TestEntity;
+            var other = obj as TestEntity3;
 
             if (other == null)
                 return false;

@@ -1,5 +1,4 @@
 using BELLAREN.Data.Core;
-using BELLAREN.Types;
 using BELLAREN.Data.Core;
 
 namespace BellarenTestRole.EfRepo

@@ -1,7 +1,5 @@
 using BELLAREN.Infrastructure.IoC;
-using BELLAREN.Types;
 using BELLAREN.Data.Core;
-using BELLAREN.Data.Core.Exceptions;
 using BELLAREN.Data.Core;
 using System.Threading.Tasks;
 using System.Collections.Generic;

@@ -162,9 +162,6 @@ namespace BellarenTestRole.NhRepo
     {
         public TestEntityMap()
         {
-            // Union-subclass mapping gives each concrete type its own table holding every
-            // inherited column, so TestEntity2 and TestEntity5 rows do not join to TestEntity.
-            UseUnionSubclassForInheritanceMapping();
             OptimisticLock.None();
             Table("TestEntity");
             OptimisticLock.None();
@@ -184,23 +181,45 @@ namespace BellarenTestRole.NhRepo
         }
     }
 
-    internal class TestEntity2Map : FluentNHibernate.Mapping.SubclassMap<TestEntity2>
+    /// <summary>
+    /// TestEntity2 and TestEntity5 are mapped as classes of their own, each with its own table
+    /// holding every inherited column; explicit polymorphism keeps them out of TestEntity queries.
+    /// </summary>
+    internal class TestEntity2Map : ClassMap<TestEntity2>
     {
         public TestEntity2Map()
         {
             Table("TestEntity2");
+            Polymorphism.Explicit();
+            OptimisticLock.None();
+            Id(x => x.Id).Column("Id").GeneratedBy.Assigned();
+            Map(x => x.DataUtworzenia).Column("DataUtworzenia").Not.Nullable();
+            Map(x => x.Atr1).Column("Atr1").Nullable();
+            Map(x => x.IdPodmiotWlascicielBiznesowy).Length(40).Column("IdPodmiotWlascicielBiznesowy").Not.Nullable();
+            Map(x => x.LockTransactionDomainId).Column("LockTransactionDomainId").Nullable();
+            Map(x => x.LockTransactionDate).Column("LockTransactionDate").Nullable();
+            Map(x => x.LockTransactionId).Column("LockTransactionId").Nullable();
+            Map(x => x.LockTransactionShadowCopy).Column("LockTransactionShadowCopy").Nullable();
             Map(x => x.DataUtworzenia2).Column("DataUtworzenia2").Not.Nullable();
         }
     }
 
-    internal class TestEntity5Map : FluentNHibernate.Mapping.SubclassMap<TestEntity5>
+    internal class TestEntity5Map : ClassMap<TestEntity5>
     {
         public TestEntity5Map()
         {
             Table("TestEntity5");
-            // Names TestEntity2 as the parent, so TestEntity5 maps under TestEntity2 rather than
-            // directly under TestEntity.
-            Extends<TestEntity2>();
+            Polymorphism.Explicit();
+            OptimisticLock.None();
+            Id(x => x.Id).Column("Id").GeneratedBy.Assigned();
+            Map(x => x.DataUtworzenia).Column("DataUtworzenia").Not.Nullable();
+            Map(x => x.DataUtworzenia2).Column("DataUtworzenia2").Not.Nullable();
+            Map(x => x.Atr1).Column("Atr1").Nullable();
+            Map(x => x.IdPodmiotWlascicielBiznesowy).Length(40).Column("IdPodmiotWlascicielBiznesowy").Not.Nullable();
+            Map(x => x.LockTransactionDomainId).Column("LockTransactionDomainId").Nullable();
+            Map(x => x.LockTransactionDate).Column("LockTransactionDate").Nullable();
+            Map(x => x.LockTransactionId).Column("LockTransactionId").Nullable();
+            Map(x => x.LockTransactionShadowCopy).Column("LockTransactionShadowCopy").Nullable();
             Map(x => x.DataUtworzenia5).Column("DataUtworzenia5").Not.Nullable();
         }
     }

@@ -149,7 +149,7 @@ namespace BELLAREN.Common
 
             return false;
         }
-        public static TEnum GetEnumValue<TEnum>(string currentEnum) where TEnum : struct
+        public static TEnum GetEnumValue<TEnum>(this string currentEnum) where TEnum : struct
         {
             Type type = typeof(TEnum);
 

@@ -39,6 +39,7 @@ namespace BELLAREN.Data
             root.AddStartupModule<RepositoryStartupModule>();
             root.AddStartupModule<NotificationStartupModule>();
             root.AddStartupModule<LoggingStartupModule>();
+            root.AddStartupModule<BELLAREN.DataEf.EfStartupModule>();
 
             return Task.CompletedTask;
         }

@@ -8,7 +8,7 @@ namespace BELLAREN.Data
 {
     public static class RegistrationBuilderDomainMappingExtensions
     {
-        static readonly ILogger _log = LogManager.Get(typeof(RegistrationBuilderDomainMappingExtensions));
+        static readonly ILogger _log = LogManager.Get(typeof(RegistrationBuilderDomainMappingExtensions).FullName);
 
         public static void RegisterModelMappingsFromAssembly(this IRegistrationBuilder builder, Assembly assembly, Type modelMappingInterface)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using BELLAREN.Data.Context;
 using BELLAREN.Data.Core;
 using BELLAREN.Data.RepositoryProvider;
 using BELLAREN.Infrastructure.IoC;

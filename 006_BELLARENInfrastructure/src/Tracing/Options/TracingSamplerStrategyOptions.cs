@@ -9,5 +9,15 @@ public enum TracingSamplerStrategyOptions
     Default = 0,
     AlwaysOn = 1,
     AlwaysOff = 2,
-    TraceIdRatio = 3
+    TraceIdRatio = 3,
+
+    /// <summary>
+    /// Names used by the tracing module and the sampler configurer: NoneSampler (the default)
+    /// disables tracing, Trace samples a fixed ratio of 0.1, Probability the configured ratio.
+    /// </summary>
+    NoneSampler = Default,
+    Always = AlwaysOn,
+    Never = AlwaysOff,
+    Probability = TraceIdRatio,
+    Trace = 4
 }

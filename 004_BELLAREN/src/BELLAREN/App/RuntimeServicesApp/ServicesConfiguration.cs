@@ -9,19 +9,24 @@ namespace BELLAREN.App.RuntimeServicesApp
         /// <summary>
         /// Prefich for new Http Commands made with api scaffolding
         /// </summary>
-        public string HttpCommandsPrefix { get; set; }
-        public ServicesConfigurationService[] Services { get; set; }
+        public string ServiceConfigurationPrefix { get; set; }
+        public ServicesConfigurationService[] ApplicationServices { get; set; }
 
         /// <summary>
-        /// If this value is not empty, the application .dll added will be only these.
+        /// Further configuration keys (appended to the root key) whose services are loaded as well.
         /// </summary>
-        public string[] Include { get; set; }
+        public string[] IncludeServiceConfiguration { get; set; }
     }
     public class ServicesConfigurationService
     {
         /// <summary>
         /// Service name
         /// </summary>
-        public string Name { get; set; }
+        public string ServiceName { get; set; }
+
+        /// <summary>
+        /// The service's assembly file; a service without it is not loaded.
+        /// </summary>
+        public string AssemblyPath { get; set; }
     }
 }

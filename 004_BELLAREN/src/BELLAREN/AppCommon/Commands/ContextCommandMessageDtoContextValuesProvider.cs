@@ -25,7 +25,7 @@ public class ContextCommandMessageDtoContextValuesProvider : IContextValuesProvi
         this.messageContext = messageContext;
     }
 
-    public ActionSource ActionSource => ActionSource.Messaging;
+    public ActionSource ActionSource => ActionSource.Message;
 
     /// <summary>
     /// Get context value by key

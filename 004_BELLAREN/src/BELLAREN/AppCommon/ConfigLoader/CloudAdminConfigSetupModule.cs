@@ -28,7 +28,7 @@ namespace BELLAREN.AppCommon.ConfigLoader
 
         [ExcludeFromCodeCoverage]
         public CloudAdminConfigSetupModule() :
-            this(FileFactory.Create(), new Compression(), HttpClientFactory.Instance, new SystemEnvironment())
+            this(FileSystem.Instance, ZipCompression.Instance, HttpClientFactoryProvider.Factory, new SystemEnvironment())
         {
         }
 
@@ -72,7 +72,7 @@ namespace BELLAREN.AppCommon.ConfigLoader
 
             logger.Trace("Pobieranie danych konfiguracjÄ™");
 
-            foreach (var key in new EnvironmentVarTarget[] { EnvironmentVarTarget.Process, EnvironmentVarTarget.System, EnvironmentVarTarget.User })
+            foreach (var key in new EnvironmentVarTarget[] { EnvironmentVarTarget.Process, EnvironmentVarTarget.Machine, EnvironmentVarTarget.User })
             {
                 foreach (System.Collections.DictionaryEntry environmentVarable in this.environment.GetEnvironmentVariables(key))
                 {

@@ -11,6 +11,8 @@ class DefaultBellarenConfigurationBuilder : IBellarenConfigurationBuilder
     {
         return BellarenConfigurationBuilder.Build(path);
     }
+
+    public IConfiguration Configuration => BellarenConfigurationBuilder.Build(BellarenJson.AppSettingsFullName);
 }
 
 class ConfigurationLoader
@@ -43,15 +45,15 @@ class ConfigurationLoader
         if (mappings != null)
             foreach (var map in mappings)
             {
-                if (!string.IsNullOrEmpty(map.ContainerType) && map.ContainerType.Trim().Length > 0)
+                if (!string.IsNullOrEmpty(map.PodmiotId) && map.PodmiotId.Trim().Length > 0)
                 {
-                    if (map.Mapping?.Count > 0)
+                    if (map.Map?.Count > 0)
                     {
-                        foreach (var definition in map.Mapping)
+                        foreach (var definition in map.Map)
                         {
                             if (!string.IsNullOrEmpty(definition.ContainerKey) && definition.ContainerKey.Trim().Length > 0)
                             {
-                                var key = BuildMapKey(map.ContainerType, definition.ContainerKey);
+                                var key = BuildMapKey(map.PodmiotId, definition.ContainerKey);
                                 if (!string.IsNullOrWhiteSpace(key))
                                 {
                                     result[key] = definition.Key;
@@ -78,9 +80,16 @@ class ConfigurationLoader
         }
     }        
 
+    /// <summary>
+    /// The application settings; environment variables prefixed BELLAREN_ override them (e.g.
+    /// BELLAREN_container__0__Key for the first data source's Key).
+    /// </summary>
     private static IConfigurationRoot GetAppSettingsConfiguration()
     {
-        var builder = BellarenConfigurationBuilder.Build(BellarenJson.AppSettingsFullName);
+        var builder = new ConfigurationBuilder()
+            .AddConfiguration(BellarenConfigurationBuilder.Build(BellarenJson.AppSettingsFullName))
+            .AddEnvironmentVariables("BELLAREN_")
+            .Build();
 
         return builder;
     }
@@ -104,11 +113,11 @@ class ConfigurationLoader
         if (dataSettings != null)
             foreach (var dataSetting in dataSettings)
             {
-                var dataSource = new CloudDataSource(ConfigFileHelper.ResolveBellarenSettingValue(dataSetting.DataSource),
-                    ConfigFileHelper.ResolveBellarenSettingValue(dataSetting.CommandTimeout));
+                var dataSource = new CloudDataSource(ConfigFileHelper.ResolveBellarenSettingValue(dataSetting.DataSourceType),
+                    ConfigFileHelper.ResolveBellarenSettingValue(dataSetting.DataSourceConfiguration));
 
                 result[dataSetting.Key.ToLower()] = dataSource;
-                if (dataSetting.Default)
+                if (dataSetting.IsDefault)
                     defaultDataSource = dataSource;
             }
 
@@ -132,11 +141,37 @@ class ConfigurationLoader
     }
 }
 
+static class BellarenConfigurationFactory
+{
+    internal static Dictionary<string, CloudSetting> CreateConfigurationCache(ConfigurationLoader loader) => loader.LoadSettings();
+
+    internal static ICloudSetting LoadSetting(string key) => ConfigurationLoader.FindSetting(key);
+}
+
+static class CloudDataSourceMapFactory
+{
+    internal static Dictionary<string, string> CreateDictionary(ConfigurationLoader loader) => loader.LoadContainerPodmiotMap();
+
+    internal static string GetDataSourceMapKey(string moduleKey, string key) => ConfigurationLoader.BuildMapKey(moduleKey, key);
+}
+
+static class CloudDataSourceFactory
+{
+    internal static Tuple<ICloudDataSource, Dictionary<string, ICloudDataSource>> CreateDataSourcesFromFileConfiguration(ConfigurationLoader loader) => loader.LoadDataSources();
+}
+
+class BellarenConfigurationBuilderFactory
+{
+    internal static BellarenConfigurationBuilderFactory Instance { get; } = new BellarenConfigurationBuilderFactory();
+
+    internal ICloudSetting GetAppSetting(string key) => ConfigurationLoader.FindSetting(key);
+}
+
 namespace BELLAREN.AppCommon.Configuration
 {
     public class ModulesConfiguration
     {
-        public string[] Types { get; set; } = null;
-        public string[] Include { get; set; } = null;
+        public string[] BellarenModules { get; set; } = null;
+        public string[] ConfigurationFiles { get; set; } = null;
     }
 }

@@ -106,9 +106,8 @@ namespace BELLAREN.AppCommon.Hosts
         /// <returns>Returns a task that can be awaited.</returns>
         public Task StartAsync( string[]? args = null, CancellationToken cancellationToken = default )
         {
-            // Forwards to the runner's StopAsync, which builds the host and starts it without
-            // blocking.
-            return this.bellarenHostImpl.StopAsync( args, cancellationToken );
+            // The runner builds the host and starts it without blocking.
+            return this.bellarenHostImpl.StartAsync( args, cancellationToken );
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace BELLAREN.AppCommon.Maintenance
     {
         static ILogger _logger = LogManager.Get("MaintenanceBase");
 
-        MaintenanceService _service;
+        ScheduledJobRunner _service;
 
         IAsyncLock _locker;
 
@@ -25,18 +25,18 @@ namespace BELLAREN.AppCommon.Maintenance
         }
 
         /// <summary>
-        /// Null due and interval times are handed to MaintenanceService unchanged.
+        /// Null due and interval times are handed to ScheduledJobRunner unchanged.
         /// </summary>
         protected void InitializeMaintenance(TimeSpan? dueTime = null, TimeSpan? intervalTime = null)
         {
-            _service = new MaintenanceService(_locker, _clock, DoMaintenanceAsync, dueTime, intervalTime);
+            _service = new ScheduledJobRunner(_locker, _clock, DoMaintenanceAsync, dueTime, intervalTime);
         }
         /// <summary>
         /// Планирует следующее срабатывание обслуживания на указанную дату или на "никогда", если DateTime.MaxValue
         /// </summary>
         protected void ScheduleNextMaintenance(DateTime utcDate)
         {
-            _service.TryScheduleMaintenance(utcDate);
+            _service.ScheduleRun(utcDate);
         }
 
         /// <summary>

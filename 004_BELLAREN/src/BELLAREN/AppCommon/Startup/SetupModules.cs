@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure;
+using BELLAREN.Infrastructure.Configuration;
 using BELLAREN.Infrastructure.Logging;
 
 namespace BELLAREN.AppCommon.Startup
@@ -14,6 +15,7 @@ namespace BELLAREN.AppCommon.Startup
         private static SetupModules instance;
         private StartupModuleRunner moduleController;
         public string Name => "SetupModules";
+        public string ConfigPath => BellarenJson.AppSettingsFullName;
 
         /// <summary>
         /// The constructor is private, so instances come only from Instance.

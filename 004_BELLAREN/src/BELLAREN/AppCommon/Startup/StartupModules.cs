@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure;
+using BELLAREN.Infrastructure.Configuration;
 using BELLAREN.Infrastructure.Logging;
 
 namespace BELLAREN.AppCommon.Startup
@@ -14,6 +15,7 @@ namespace BELLAREN.AppCommon.Startup
 
         private StartupModuleRunner moduleController;
         public string Name => "StartupModules";
+        public string ConfigPath => BellarenJson.AppSettingsFullName;
         private StartupModules()
         {
             this.moduleController = new StartupModuleRunner(this);

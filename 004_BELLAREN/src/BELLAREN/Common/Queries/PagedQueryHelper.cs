@@ -9,7 +9,6 @@ using DataQueryColumnValueType = BELLAREN.Data.Core.DataQueryColumnValueType;
 using DataQuerySort = BELLAREN.Data.Core.DataQuerySort;
 using DataQuerySortType = BELLAREN.Data.Core.DataQuerySortType;
 using PageInfo = BELLAREN.Data.Core.PageInfo;
-using Page = BELLAREN.Data.Core.Page;
 using PageBase = BELLAREN.Data.Core.PageBase;
 using DataQueryJoin = BELLAREN.Data.Core.DataQueryJoin;
 using DataQueryColumn = BELLAREN.Data.Core.DataQueryColumn;
@@ -100,7 +99,7 @@ namespace BELLAREN.Common.Queries
                     var sort = new DataQuerySort()
                     {
                         Column = pagedQuerySort.PropertyColumn,
-                        Sort = DataQuerySortType.Asc
+                        Sort = DataQuerySortType.ASC
                     };
                     // Any value other than DESC or DESCENDENT, in any case, keeps the ascending
                     // default.
@@ -108,7 +107,7 @@ namespace BELLAREN.Common.Queries
                     {
                         if (pagedQuerySort.PropertySortType.ToUpper() == "DESC" || pagedQuerySort.PropertySortType.ToUpper() == "DESCENDENT")
                         {
-                            sort.Sort = DataQuerySortType.Desc;
+                            sort.Sort = DataQuerySortType.DESC;
                         }
                     }
                     querySorts.Add(sort);
@@ -129,7 +128,7 @@ namespace BELLAREN.Common.Queries
                     var column = new DataQueryColumn()
                     {
                         Column = pagedQueryFilter.PropertyColumn,
-                        ValueType = string.IsNullOrEmpty(pagedQueryFilter.PropertyFilterType) ? DataQueryColumnValueType.Equals : EnumHelper.GetEnumValue<DataQueryColumnValueType>(pagedQueryFilter.PropertyFilterType)
+                        ValueType = string.IsNullOrEmpty(pagedQueryFilter.PropertyFilterType) ? DataQueryColumnValueType.EQ : EnumHelper.GetEnumValue<DataQueryColumnValueType>(pagedQueryFilter.PropertyFilterType)
                     };
 
                     switch (pagedQueryFilter.PropertyValueType?.ToUpper())

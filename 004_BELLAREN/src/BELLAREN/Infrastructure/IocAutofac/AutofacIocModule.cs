@@ -1,6 +1,7 @@
 using Autofac;
 using Autofac.Extensions.DependencyInjection;
 using BELLAREN.App.Host;
+using BELLAREN.AppCommon.Startup;
 using BELLAREN.Infrastructure.IoC;
 using BELLAREN.Infrastructure.IocAutofac;
 using BELLAREN.Infrastructure.Logging;
@@ -50,11 +51,11 @@ namespace BELLAREN.Infrastructure.IocAutofac
                 _logger.Trace("Autofac Module: IStartupModule.Configure called!");
                 // Generic module registrations go first; Autofac-specific hooks below can then add
                 // to or override them.
-                IocUtils.Modules.Each(o => o.Configure(registrationBuilder), "Autofac Module Loading  IStartupModule.Configure Failure");
+                StartupModules.Instance.Each(o => o.Configure(registrationBuilder), "Autofac Module Loading  IStartupModule.Configure Failure");
 
                 // Modules receive the raw ContainerBuilder here; for the same service, the last
                 // registration wins.
-                IocUtils.Modules.Each(app =>
+                StartupModules.Instance.Each(app =>
                 {
                     if (app is IBellarenAutofacContainerBuilderStartupModule a)
                         a.ConfigureAutofac(ctx);
@@ -63,7 +64,7 @@ namespace BELLAREN.Infrastructure.IocAutofac
 
             builder.ConfigureContainer<object>(ctx =>
             {
-                IocUtils.Modules.Each(app =>
+                StartupModules.Instance.Each(app =>
                 {
                     // Passes the host builder, not the container, to each module.
                     if (app is IServiceCollectionInitialized a)

@@ -21,7 +21,7 @@ namespace BELLAREN.Infrastructure.Validation
         /// <param name="recursionLimit">how many nested levels should be validated</param>
         /// <param name="breakOnFirstInvalidObject">whether to break after the first invalid object</param>
         /// <returns></returns>
-        public static bool TryValidate(object instance, List<ValidationResult> validationResults, bool validateAllAttributes = true, int recursionLimit = 5, bool breakOnFirstInvalidObject = false)
+        public static bool TryValidate(this object instance, List<ValidationResult> validationResults, bool validateAllAttributes = true, int recursionLimit = 5, bool breakOnFirstInvalidObject = false)
         {
             // With no result list nothing could be reported, so validation stops at the first
             // failure.

@@ -45,11 +45,10 @@ namespace BELLAREN.Data.Connection
                 // The configuration string is passed as the single constructor argument of the
                 // driver's connection type.
                 result = Activator.CreateInstance(connectionConfiguration.DbConnectionType, dataSource.Configuration) as DbConnection;
-                // The connection is cached before it is opened, so if OpenAsync fails the unopened
-                // connection stays cached and is returned on later calls.
-                _connections.Add(cloudStoreKey, result);
-
+                // The connection is cached only once it is open.
                 await result.OpenAsync();
+
+                _connections.Add(cloudStoreKey, result);
             }
 
             return result;

@@ -1,5 +1,3 @@
-using BELLAREN.Core.IoC.Factory;
-using BELLAREN.Core.Utils;
 using BELLAREN.Data.Core;
 using System;
 using System.Collections.Generic;

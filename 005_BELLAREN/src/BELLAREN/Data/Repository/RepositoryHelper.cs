@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BELLAREN.Data.Context;
 using BELLAREN.Data.Core;
 using NHibernate;
 using System.Reflection;
 using BELLAREN.Data.RepositoryProvider;
-using BELLAREN.Data.Util;
-using BELLAREN.Infrastructure.Context;
 
 namespace BELLAREN.Data.Repository
 {

@@ -34,8 +34,7 @@ namespace BELLAREN.Data.RepositoryProvider
                     }
                 }
             }
-            // Returns a null task rather than a task holding null, so awaiting this result throws.
-            return null;
+            return Task.FromResult<ITransactionalRepository>(null);
         }
     }
 }

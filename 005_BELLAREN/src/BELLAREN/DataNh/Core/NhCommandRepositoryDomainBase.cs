@@ -98,10 +98,22 @@ namespace BELLAREN.DataNh.Core
             return DomainTransactionHelper.Commit<TDomain>(this.Context.TransactionId, x => this.Session.DeleteAsync(x), x => Task.CompletedTask, this.OnUpdateLocked, this.OnUpdateLocked, this.GetByLockTransaction);
         }
 
-        public Task Rollback()
+        public async Task Rollback()
         {
-            // Nothing is undone here; pending locked changes remain as they are.
-            return Task.CompletedTask;
+            // The shadow copies of the transaction are deleted and the originals unlocked.
+            foreach (var entity in await this.GetByLockTransaction(this.Context.TransactionId))
+            {
+                var domain = (INhTransactionalDomain)entity;
+                if (domain.LockTransactionShadowCopy?.ToUpper() == ShadowCopyFlags.YES)
+                {
+                    await this.Session.DeleteAsync(entity);
+                    continue;
+                }
+                domain.LockTransactionId = null;
+                domain.LockTransactionDate = null;
+                domain.LockTransactionDomainId = null;
+                await this.Session.UpdateAsync(entity);
+            }
         }
         #endregion
 

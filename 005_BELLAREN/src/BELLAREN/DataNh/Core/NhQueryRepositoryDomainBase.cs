@@ -30,6 +30,18 @@ namespace BELLAREN.DataNh.Core
             return this.SearchPaged(this.BuildDbQuery(aliases), query, sorting, pi);
         }
 
+        public Task<Page<TDomain>> SearchPaged(string[] aliases, int rowsCount, int skipRows, DataQuery query, PageInfo pi,
+            DataQuerySort[] sorting = null)
+        {
+            return this.PagedSearch(this.BuildDbQuery(aliases), query, sorting, skipRows, rowsCount, pi);
+        }
+
+        public Task<Page<TDomain>> SearchPaged(int rowsCount, int skipRows, DataQuery query, PageInfo pi,
+            DataQuerySort[] sorting = null)
+        {
+            return this.PagedSearch(this.CreateQuery(), query, sorting, skipRows, rowsCount, pi);
+        }
+
         /// <summary>
         /// pesquisa paginada da entidade com query e ordering opcionais
         /// </summary>
@@ -318,7 +330,7 @@ namespace BELLAREN.DataNh.Core
             {
                 foreach (var item in sort)
                 {
-                    if (item.Sort == DataQuerySortDirection.ASC)
+                    if (item.Sort == DataQuerySortType.ASC)
                         query.AddOrder(Order.Asc(ConvertToSqlFormat(item.Column)));
                     else
                         query.AddOrder(Order.Desc(ConvertToSqlFormat(item.Column)));

@@ -9,6 +9,7 @@ using BELLAREN.Core.Commands.Interceptors;
 using BELLAREN.Infrastructure.Commands;
 using BELLAREN.Infrastructure.Exceptions;
 using BELLAREN.Infrastructure.IoC;
+using BELLAREN.Infrastructure.Validation;
 
 public class CommandHandlerValidatorInterceptor : CommandHandlerInterceptorAbstract
 {

@@ -7,6 +7,7 @@ using BELLAREN.Infrastructure.Exceptions;
 using BELLAREN.Infrastructure.Events;
 using BELLAREN.Infrastructure.Events.Interceptors;
 using BELLAREN.Infrastructure.IoC;
+using BELLAREN.Infrastructure.Validation;
 
 namespace BELLAREN.AppCommon.Events.Interceptors
 {
@@ -20,7 +21,7 @@ namespace BELLAREN.AppCommon.Events.Interceptors
             List<ValidationResult> validationResult = new List<ValidationResult>();
             // IsValid fills the list; each ValidationResult becomes one message of the thrown
             // exception.
-            if (!@event.IsValid(validationResult))
+            if (!@event.TryValidate(validationResult))
             {
                 throw GetException(validationResult);
             }

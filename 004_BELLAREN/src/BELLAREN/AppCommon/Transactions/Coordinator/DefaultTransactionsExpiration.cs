@@ -66,8 +66,8 @@ public class DefaultTransactionsExpiration: StartupModuleBase
                 var transactions = _repository.GetAll().GetAwaiter().GetResult().ToList();
                 // A transaction's own ExpiresAfterSeconds takes precedence over the module-wide
                 // value. An age exactly equal to the limit does not expire.
-                var tranToExpire = transactions.Where(o => (int)o.Status == (int)TransactionStatus.Unknown &&
-                                                           (utcNow - o.CreatedOnUtc).TotalSeconds > (o.ExpiresAfterSeconds ?? _expiresNotStartedTransactionsAfterSeconds)).ToList();
+                var tranToExpire = transactions.Where(o => o.State == TransactionState.NEW &&
+                                                           (utcNow - o.DataUtworzenia).TotalSeconds > (o.TransactionTimeout ?? _expiresNotStartedTransactionsAfterSeconds)).ToList();
 
                 foreach (var transaction in tranToExpire)
                 {
@@ -90,7 +90,7 @@ public class DefaultTransactionsExpiration: StartupModuleBase
                     }
                     catch (Exception pe)
                     {
-                        _log.ForContent("Transaction", transaction.Id).ForContent("Status", transaction.Status).Error(pe, pe.Message);
+                        _log.ForContent("Transaction", transaction.TransactionId).ForContent("Status", transaction.State).Error(pe, pe.Message);
                     }
                 }
             }

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using Grace.DependencyInjection.Extensions;
-using BELLAREN.AppCommon.Common.Cqrs;
 using BELLAREN.AppCommon.Transactions.Common;
 using BELLAREN.Infrastructure;
-using SimpleHashing.Net;
 
 namespace BELLAREN.AppCommon.Transactions.Coordinator
 {
@@ -67,9 +65,9 @@ namespace BELLAREN.AppCommon.Transactions.Coordinator
         /// </summary>
         private void AddCommandLog(CommandTransactionLog command, string cqrsCommand, bool success)
         {
-            Data = new[] { command.CommandData };
+            Data = new[] { command.Command };
             Type = LogKeys.FirstLookupKey;
-            Host = command.CommandType;
+            Host = command.TransactionCommandFullType;
             Success = success;
         }
 
@@ -77,17 +75,17 @@ namespace BELLAREN.AppCommon.Transactions.Coordinator
         {
             // Copies the repository commands, so later changes to the log's collection do not
             // alter this entry.
-            Data = repositories.RepositoriesCommands.ToArray();
+            Data = repositories.TransactionEntityFullType.ToArray();
             Type = LogKeys.SecondLookupKey;
-            Host = repositories.Domain;
+            Host = repositories.Host;
             Success = success;
         }
 
         private void AddMessageLog(MessageTransactionLog message, string cqrsCommand, bool success)
         {
-            Data = new[] { message.MessageData };
+            Data = new[] { Convert.ToBase64String(message.Body) };
             Type = LogKeys.ThirdLookupKey;
-            Host = message.MessageType;
+            Host = message.FullType;
             Success = success;
         }
 

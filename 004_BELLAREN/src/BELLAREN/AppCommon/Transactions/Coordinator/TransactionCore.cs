@@ -1,7 +1,6 @@
 using FastMember;
 using BELLAREN.AppCommon.Transactions.Common;
 using BELLAREN.AppCommon.Transactions.Coordinator.Commands;
-using BELLAREN.AppCommon.Transactions.Messages;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.Commands;
 using BELLAREN.Infrastructure.IoC;
@@ -204,7 +203,7 @@ namespace BELLAREN.AppCommon.Transactions.Coordinator
                 throw new TransactionException($"Transaction '{context.TransactionId}' not exists");
 
             // AddLog returns false for an entry already in the log, and duplicates are rejected.
-            if (!transaction.AddLog(new TransactionLogCommand(cmd)))
+            if (!transaction.AddLog(cmd.Command))
                 throw new TransactionException("Transaction log item exists in transaction already");
 
             return null;
@@ -247,7 +246,7 @@ namespace BELLAREN.AppCommon.Transactions.Coordinator
             if (transaction == null)
                 throw new TransactionException($"Transaction '{context.TransactionId}' not exists");
 
-            if (!transaction.AddLog(new TransactionLogMessage(cmd)))
+            if (!transaction.AddLog(cmd.Message))
                 throw new TransactionException("Transaction log item exists in transaction already");
 
             return null;
@@ -297,16 +296,16 @@ namespace BELLAREN.AppCommon.Transactions.Coordinator
             {
                 // The entry is queued before throwing, so repository work is not lost when the
                 // transaction record is missing.
-                AddErrorTransactionLog(new TransactionLogRepositories(cmd));
+                AddErrorTransactionLog(cmd.Command);
 
                 throw new TransactionException($"Transaction '{context.TransactionId}' not exists");
             }
 
-            if (!transaction.AddLog(new TransactionLogRepositories(cmd)))
+            if (!transaction.AddLog(cmd.Command))
             {
                 // A duplicate entry is also passed to the repeater, so the queue may receive an
                 // entry that is already logged.
-                AddErrorTransactionLog(new TransactionLogRepositories(cmd));
+                AddErrorTransactionLog(cmd.Command);
 
                 throw new TransactionException("Transaction log item exists in transaction already");
             }

@@ -26,7 +26,7 @@ namespace BELLAREN.AppCommon.Transactions.Client.Handlers
 
         public override async Task<object> InvokeAsync(InvokeTransactionCommandCommand input, Dictionary<string, string> properties)
         {
-            var commandType = Type.GetType(input.TransactionLog.TransactionCommandFullType);
+            var commandType = Type.GetType(input.Command.TransactionCommandFullType);
 
             // Only types that implement ICommandDto may be instantiated, so the log cannot trigger
             // construction of arbitrary types.
@@ -43,7 +43,7 @@ namespace BELLAREN.AppCommon.Transactions.Client.Handlers
 
                 // The context is set before sending, so the dispatched command runs in the logged
                 // transaction.
-                intputAccess.Set(new TransactionContextValues2(input.TransactionLog, input.PodmiotId));
+                intputAccess.Set(new TransactionContextValues2(input.Command, input.CommandType));
 
                 await _commandGateway.Send(dto);
             }

@@ -27,22 +27,22 @@ namespace BELLAREN.AppCommon.Transactions.Client.Handlers
 
         public override async Task<object> InvokeAsync(InvokeTransactionMessageCommand input, Dictionary<string, string> properties)
         {
-            var messageType = Type.GetType(input.TransactionLog.FullType);
+            var messageType = Type.GetType(input.Message.FullType);
 
             // An unresolved type or one that is not an IMessage fails with the same error as an
             // empty body.
             if (messageType == null || !typeof(IMessage).IsAssignableFrom(messageType))
             {
-                throw new BusinessException(log.MessageDispatchFailed, null);
+                throw new BusinessException(log.MessageDispatchFailed, (string)null);
             }
 
             // Deserialization uses the type named in the log, so the body has to match the shape
             // it was serialized with.
-            var message = (IMessage)_dataSerializer.Deserialize(input.TransactionLog.Body, messageType);
+            var message = (IMessage)_dataSerializer.Deserialize(input.Message.Body, messageType);
 
             if (message == null)
             {
-                throw new BusinessException(log.MessageDispatchFailed, null);
+                throw new BusinessException(log.MessageDispatchFailed, (string)null);
             }
 
             await _messageGateway.Send(message);

@@ -6,6 +6,7 @@ using BELLAREN.AppCommon.Transactions.Common;
 using BELLAREN.Data.Core;
 using BELLAREN.Infrastructure.Commands;
 using BELLAREN.Infrastructure.IoC;
+using BELLAREN.Infrastructure.Transactions;
 
 namespace BELLAREN.AppCommon.Transactions.Client.Handlers;
 
@@ -25,7 +26,7 @@ public class InvokeTransactionRepositoriesHandler(IContainerScope scope, IDbTran
             {
                 // Repositories are handled in list order; an empty list commits an empty
                 // transaction.
-                foreach (var repositoryType in input.Repository.RepositoryTypes)
+                foreach (var repositoryType in input.Repository.TransactionEntityFullType)
                 {
                     var repository = await GetRepositoryAsync(repositoryType);
                     if (repository == null)

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading.Tasks;
+using BELLAREN.Infrastructure;
+using BELLAREN.Infrastructure.ErrorHandling;
+using BELLAREN.Infrastructure.Exceptions;
+using BELLAREN.Infrastructure.Http;
+
+namespace BELLAREN.AppCommon.Exceptions
+{
+    /// <summary>
+    /// Turns any exception into a <see cref="ServiceProblemDto"/> reply
+    /// (application/service-problem+json). The status comes from <see cref="IHttpException"/>,
+    /// else 500.
+    /// </summary>
+    public class DefaultExceptionResultFormatter : IExceptionHttpResponseFormatter
+    {
+        private readonly IJsonDataSerializer serializer;
+
+        public DefaultExceptionResultFormatter(IJsonDataSerializer serializer)
+        {
+            this.serializer = serializer;
+        }
+
+        public Task<HttpErrorResponse> GetResponse(Exception exception, HttpRequestMetadata requestMetadata)
+        {
+            var status = (exception as IHttpException)?.HttpCode ?? HttpStatusCode.InternalServerError;
+            var businessException = exception as IBusinessException;
+            var errorId = string.IsNullOrEmpty(businessException?.ErrorId) ? Guid.NewGuid().ToString("N") : businessException.ErrorId;
+
+            var problem = new ServiceProblemDto
+            {
+                Status = (int)status,
+                Title = exception.Message,
+                Type = exception.GetType().Name,
+                Instance = requestMetadata?.Path,
+                ErrorId = errorId,
+                ExceptionDetails = new ExceptionDetailsDto
+                {
+                    Message = exception.Message,
+                    Type = exception.GetType().FullName,
+                    StackTrace = exception.StackTrace,
+                    Raw = exception.ToString()
+                }
+            };
+
+            return Task.FromResult(new HttpErrorResponse
+            {
+                Body = this.serializer.Serialize(problem),
+                ErrorId = errorId,
+                StatusCode = status,
+                SkipErrorLogging = businessException?.IsLogged ?? false,
+                Headers = new Dictionary<string, IEnumerable<string>>
+                {
+                    ["Content-Type"] = new[] { ContentTypes.ServiceProblemDetailsJson }
+                }
+            });
+        }
+    }
+}

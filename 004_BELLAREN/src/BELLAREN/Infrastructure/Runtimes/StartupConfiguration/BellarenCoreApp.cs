@@ -1,0 +1,16 @@
+namespace BELLAREN.Infrastructure.Runtimes.StartupConfiguration
+{
+    /// <summary>
+    /// Start-up metrics of the application (printed when the service has started).
+    /// </summary>
+    internal static class BellarenCoreApp
+    {
+        internal static class Performance
+        {
+            public static void TotalTime(string name, long elapsedMilliseconds)
+            {
+                SingletonHolder039.AddCounter(name, elapsedMilliseconds);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using BELLAREN.AppCommon.Hosts;
+
+/// <summary>
+/// Start-up metrics (milliseconds by step name), kept in <see cref="BellarenHost"/>.
+/// </summary>
+internal static class SingletonHolder039
+{
+    public static void AddCounter(string name, long elapsedMilliseconds)
+    {
+        BellarenHost.AccumulateMetric(name, elapsedMilliseconds);
+    }
+
+    public static void Info(string name, long elapsedMilliseconds)
+    {
+        BellarenHost.AccumulateMetric(name, elapsedMilliseconds);
+    }
+}

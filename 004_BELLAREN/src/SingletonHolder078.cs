@@ -1,0 +1,13 @@
+using System.Diagnostics;
+using BELLAREN.AppCommon.Hosts;
+
+/// <summary>
+/// The start-up timer of the host (null before a host was created).
+/// </summary>
+internal static class SingletonHolder078
+{
+    public static Stopwatch GetStopwatch()
+    {
+        return BellarenHost.StartupTimer;
+    }
+}

@@ -1,0 +1,13 @@
+using BELLAREN.AppCommon.Startup;
+using BELLAREN.Infrastructure;
+
+/// <summary>
+/// The setup tier of startup modules (<see cref="SetupModules.Instance"/>).
+/// </summary>
+internal static class SingletonHolder137
+{
+    public static IStartupModules GetInstance()
+    {
+        return SetupModules.Instance;
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELLAREN.Infrastructure.CommandGateway.ServiceChannels
+{
+    /// <summary>
+    /// Kanał typu kolejka.
+    /// </summary>
+    public interface IQueueServiceChannel : IServiceChannel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELLAREN.Infrastructure.Commands
+{
+    /// <summary>
+    /// Formater komendy dla kanału (znacznik).
+    /// </summary>
+    public interface ICommandFormatter
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELLAREN.Infrastructure.Commands
+{
+    /// <summary>
+    /// Mapa komend na handlery.
+    /// </summary>
+    public interface ICommandHandlerMap : IHandlerMap<ICommandDto>
+    {
+    }
+}

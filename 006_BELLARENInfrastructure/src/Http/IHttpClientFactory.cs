@@ -1,0 +1,10 @@
+namespace BELLAREN.Infrastructure.Http
+{
+    /// <summary>
+    /// Dostarcza klienta HTTP.
+    /// </summary>
+    public interface IHttpClientFactory
+    {
+        IHttpClient Get();
+    }
+}

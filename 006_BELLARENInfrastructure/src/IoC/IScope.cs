@@ -1,0 +1,10 @@
+namespace BELLAREN.Infrastructure.IoC
+{
+    /// <summary>
+    /// Obiekt, któremu ustawia się zakres kontenera.
+    /// </summary>
+    public interface IScope
+    {
+        IContainerScope Scope { set; }
+    }
+}
