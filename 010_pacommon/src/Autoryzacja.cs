@@ -54,7 +54,7 @@ namespace pa.common
             for (var i = 0; i < len; i++)
             {
 
-                var c = (char)(RandomNumberGenerator.GetInt32(1, 26) + 64);
+                var c = (char)(RandomNumberGenerator.GetInt32(1, 27) + 64);
 
                 builder += c;
             }

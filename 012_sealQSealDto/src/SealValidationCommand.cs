@@ -6,7 +6,6 @@ namespace seal.QSealDto;
 /// <summary>
 /// Takes no parameters. The request itself starts a validation cycle.
 /// </summary>
-[OpenApiResponse(typeof(SealValidationCommand))]
 [OpenApiCommand("Validation", "Uruchomienie cyklicznej walidacji", "Seals")]
 [HttpCommand("/seal/validation")]
 public class SealValidationCommand : CommandDtoBase

@@ -22,7 +22,7 @@ namespace wpe.access
         /// </summary>
         private const string CERTIFICATE_ANSW = "certificate/answer";
         /// <summary>
-        /// Read by Answer as both the number of extra polls and the seconds slept between them.
+        /// Read by Answer as the number of extra polls, made one second apart.
         /// </summary>
         private int _timeout = 5;
         /// <summary>
@@ -76,9 +76,8 @@ namespace wpe.access
         /// <param name="guid">Identyfikator zwrócony przez metodę <see cref="Reception(params object[])"/></param>
         /// <returns>Raport weryfikacji certyfikatu</returns>
         public async Task<CertificateReport> Answer(GUID guid) {
-            // The poll repeats while the service reports WAITING, with _timeout used as both the
-            // retry count and the pause in seconds, so the default of 5 can block for about 25
-            // seconds.
+            // The poll repeats once a second while the service reports WAITING, with _timeout used
+            // as the retry count, so the default of 5 can block for about 5 seconds.
             CertificateReport report = await Response<CertificateReport>(CERTIFICATE_ANSW, guid, _timeout);
             return report;
         }

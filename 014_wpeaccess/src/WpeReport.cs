@@ -29,7 +29,7 @@ namespace wpe.access
             set { _timeout = value; }
         }
         /// <summary>
-        /// Used as both the poll count and the pause length in seconds.
+        /// Used as the poll count; polls are one second apart.
         /// </summary>
         private int _timeout = 5;
         /// <summary>
@@ -54,10 +54,9 @@ namespace wpe.access
             // throws IndexOutOfRangeException and a wrong enum type throws InvalidCastException.
             ReportType mime = (ReportType)args[1];
             ReportFormat type = (ReportFormat)args[2];
-            // The "as" cast leaves Guid null when args[0] is a string instead of a GUID object,
-            // although the parameter docs allow a string. ReportType becomes MimeType and
-            // ReportFormat becomes KindReport.
-            DataToReport data = new DataToReport{ Guid = args[0] as GUID,MimeType = ReportHelper.text(mime), KindReport = ReportHelper.text(type)};
+            // args[0] may be a GUID object or the session id as a string, as the parameter docs
+            // allow. ReportType becomes MimeType and ReportFormat becomes KindReport.
+            DataToReport data = new DataToReport{ Guid = args[0] as GUID ?? new GUID { Id = args[0] as string },MimeType = ReportHelper.text(mime), KindReport = ReportHelper.text(type)};
             GUID guid = await Request(REPORT_RECEP, data);
             return guid;
         }
@@ -67,7 +66,7 @@ namespace wpe.access
         /// <param name="guid">Identyfikator zwrócony przez metodę <see cref="Reception(params object[])"/></param>
         /// <returns>Obiekt RemoteStatusDocument gdzie odpowiedź została umieszczona w treści dokumentu</returns>
         public async Task<RemoteStatusDocument> Answer(GUID guid) {
-            // With _timeout = 5 there are at most 6 calls and 5 pauses of 5 seconds each. A result
+            // With _timeout = 5 there are at most 6 calls and 5 pauses of 1 second each. A result
             // still WAITING after that has its Status rewritten to TIMEOUT.
             RemoteStatusDocument report = await Response<RemoteStatusDocument>(REPORT_ANSW, guid, _timeout);
             return report;

@@ -63,8 +63,8 @@ namespace wpe.access
         /// <param name="guid">Identyfikator zwrócony przez metodę <see cref="Reception(params object[])"/></param>
         /// <returns></returns>
         public async Task<SeriesSimpleReports> Answer(GUID guid) {
-            // The default of 15 allows up to 16 calls with 15-second pauses, which is close to 4
-            // minutes of blocking in the worst case.
+            // The default of 15 allows up to 16 calls with 1-second pauses, which is about 15
+            // seconds of blocking in the worst case.
             SeriesSimpleReports reports = await Response<SeriesSimpleReports>(SERIES_ANSW, guid, _timeout);
             return reports;
         }

@@ -34,7 +34,7 @@ namespace wpe.access
             set { _timeout = value; }
         }
         /// <summary>
-        /// Shared by Answer and Original as both the poll count and the pause in seconds.
+        /// Shared by Answer and Original as the poll count; polls are one second apart.
         /// </summary>
         private int _timeout = 5;
         /// <summary>
@@ -69,8 +69,7 @@ namespace wpe.access
         /// <param name="guid">Identyfikator zwrócony przez metodę <see cref="Reception(params object[])"/></param>
         /// <returns></returns>
         public async Task<RemoteStatusDocument> Answer(GUID guid) {
-            // Each poll sleeps for _timeout seconds, not the one-second interval the endpoint
-            // description mentions.
+            // Polls one second apart, the interval the endpoint description mentions.
             RemoteStatusDocument report = await Response<RemoteStatusDocument>(STAMP_ANSW, guid, _timeout);
             return report;
         }

@@ -36,7 +36,7 @@ namespace wpe.access
             set { _timeout = value; }
         }
         /// <summary>
-        /// Used as both the poll count and the pause in seconds.
+        /// Used as the poll count; polls are one second apart.
         /// </summary>
         private int _timeout = 5;
 
@@ -53,7 +53,7 @@ namespace wpe.access
         /// <param name="guid">Identyfikator zwrócony codzięki wywołaniu <see cref="Reception(params object[])"/></param>
         /// <returns>Raport walidacji</returns>
         public async Task<SimpleReport> Answer(GUID guid) {
-            // Blocks up to about _timeout squared seconds, which is 25 seconds with the default.
+            // Blocks up to about _timeout seconds, which is 5 seconds with the default.
             SimpleReport report = await Response<SimpleReport>(VERIFY_ANSW, guid, _timeout);
             return report;
         }

@@ -7,7 +7,7 @@ namespace seal.QSealDto.Websocket;
 /// <summary>
 /// Handled at /seal/socket. It reports the hub endpoint and its connection status.
 /// </summary>
-[OpenApiResponse(typeof(WebsocketConnectionStatusCommand))]
+[OpenApiResponse(typeof(WebsocketConnectionStatusCommit))]
 [OpenApiCommand("Info", "Żądanie przesłania informacja o stanie połączenia Websocket", "Seals")]
 [HttpCommand("/seal/socket")]
 public class WebsocketConnectionStatusCommand : CommandDtoBase

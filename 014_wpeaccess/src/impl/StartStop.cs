@@ -40,7 +40,7 @@ namespace wpe.access.impl
                 {
                     // Thread.Sleep blocks the calling thread inside an async method. Replacing it
                     // changes how the thread is used but not how long the wait is.
-                    Thread.Sleep(timeout * OneSec);
+                    Thread.Sleep(OneSec);
                 }
                 else { 
                     break; 
@@ -59,7 +59,7 @@ namespace wpe.access.impl
         /// <param name="timeout">jak w <see cref="Request(string, object, int)"/></param>
         /// <returns>Odpowiedź przy użyciu obiektu klasy RemoteStatus</returns>
 		protected async Task<T> Response<T>(string function, object guid, int timeout = 5) where T : RemoteStatus {
-            // With timeout 5 there are up to 6 calls and a total wait of 5 times 5 seconds.
+            // With timeout 5 there are up to 6 calls, one second apart, so a total wait of 5 seconds.
             int count = timeout;
 			T remoteStatus;
             do {
@@ -67,7 +67,7 @@ namespace wpe.access.impl
                 // A null response throws NullReferenceException. Only WAITING leads to another
                 // poll, and every other status ends the loop.
                 if (remoteStatus.IsWaiting() && count > 0) {
-                    Thread.Sleep(timeout * OneSec);
+                    Thread.Sleep(OneSec);
                 } else {
                     break;
                 }

@@ -57,12 +57,12 @@ namespace wpe.access.report
         /// Pobierz/Ustaw Certyfikat
         /// </summary>
         /// <value></value>
-        public Signature Certiciate { get; set; }
+        public Certificate Certificate { get; set; }
         /// <summary>
         /// Pobierz/Ustaw Ścieżka certyfikacji, certyfikat od końcowego do pierwszego
         /// </summary>
         /// <value></value>
-        public IList<Signature> Chain { get; set; } = new List<Signature>();
+        public IList<Certificate> Chain { get; set; } = new List<Certificate>();
     }
 
 }

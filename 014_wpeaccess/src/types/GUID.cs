@@ -23,9 +23,8 @@ namespace wpe.access.types
         /// </summary>
         /// <returns></returns>
         public GUID() {
-            // Uses local time and the current culture, so the format is not the
-            // yyyy-MM-ddTHH:mm:ss shown in the property summary.
-            Timestamp = DateTime.Now.ToString();
+            // Local time, in the yyyy-MM-ddTHH:mm:ss format shown in the property summary.
+            Timestamp = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
         public override string ToString()
         {

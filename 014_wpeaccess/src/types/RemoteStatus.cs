@@ -23,14 +23,10 @@ namespace wpe.access.types
         /// <value></value>
         public int Timeout { get; set; }
 
-        /// <summary>
-        /// This delegates to isEmpty, the same check IsEmpty uses, so both methods always return
-        /// the same value.
-        /// </summary>
         public bool IsSuccess() {
 			// Each call builds a new StatusHelper from the current Status, so the result follows
 			// later changes to Status.
-			return new StatusHelper(Status).isEmpty();
+			return new StatusHelper(Status).isSuccess();
 		}
 		public bool IsWaiting() {
 			return new StatusHelper(Status).isWaiting();
