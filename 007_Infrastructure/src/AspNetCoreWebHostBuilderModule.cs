@@ -1,6 +1,5 @@
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.AspNetCore;
-using BELLAREN.Infrastructure.Modules;
 using Microsoft.AspNetCore.Hosting;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using BELLAREN.App.Host;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.AspNetCore;
-using BELLAREN.Infrastructure.Modules;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;

@@ -17,7 +17,7 @@ internal class DispatchingResultWriter : IObjectResultWriter, IResultWriter
 	/// <inheritdoc />
 	public Task WriteResultAsync(object result, HttpContext context)
 	{
-		var writer = this.formatResolver.Resolve(context.Request.Headers.Accept);
+		var writer = this.formatResolver.ResolveWriter(context.Request.Headers.Accept);
 
 		// Thrown when no writer matches any accepted media type.
 		if (writer == null)

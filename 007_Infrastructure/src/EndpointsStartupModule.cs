@@ -17,7 +17,7 @@ using BELLAREN.Infrastructure.Commands.Dto;
 internal class EndpointsStartupModule : StartupModuleBase, IApplicationBuilderModule
 {
 	private static readonly ITracer tracer    = TraceManager.Get<EndpointsStartupModule>();
-	private static          ILogger logger    = LoggerFactory.CreateLogger("EndpointsStartupModule");
+	private static          ILogger logger    = LogManager.Get("EndpointsStartupModule");
 
 	/// <inheritdoc />
 	public override string Name => "EndpointsStartupModule";
@@ -109,8 +109,8 @@ internal class EndpointsStartupModule : StartupModuleBase, IApplicationBuilderMo
 					{
 						// Records the error on the active span when one exists, then rethrows so
 						// the normal error handling still sees it.
-						var span = tracer.ActiveSpan;
-						span?.SetException(ex, errorLog: true);
+						var span = tracer.CurrentSpan;
+						span?.RecordException(ex, true);
 						throw;
 					}
 				});

@@ -11,7 +11,7 @@ internal static class FileResultHelper
 		var response = context.Response;
 
 		// Without a mime type the body is sent as generic binary.
-		var contentType = x.FileMimeType ?? "application/octet-stream";
+		var contentType = x.ContentType ?? "application/octet-stream";
 		response.ContentType = contentType;
 
 		// This sets headers only, so it has to run before any body bytes are written, while
@@ -24,7 +24,7 @@ internal static class FileResultHelper
 	private static void WriteHeadersAsync(CommandFileBaseResult x, HttpContext context)
 	{
 		// With no download name no Content-Disposition header is sent.
-		if (string.IsNullOrWhiteSpace(x.FileDownloadName))
+		if (string.IsNullOrWhiteSpace(x.FileName))
 		{
 			return;
 		}
@@ -32,7 +32,7 @@ internal static class FileResultHelper
 		// "attachment" asks the client to save the body as a file named by the download name.
 		var header = new ContentDispositionHeaderValue(new StringSegment("attachment"));
 
-		header.FileName = new StringSegment(x.FileDownloadName);
+		header.FileName = new StringSegment(x.FileName);
 
 		context.Response.Headers.ContentDisposition = header.ToString();
 	}

@@ -19,20 +19,20 @@ internal class FileStreamResultWriter : IResultWriter
 	private static void Verify(CommandFileStreamResult x)
 	{
 		// A stream already at position 0 is used as it is, even when it cannot seek.
-		if (x.FileStream.Position == 0)
+		if (x.FileContents.Position == 0)
 		{
 			return;
 		}
 
 		// A stream that has moved on and cannot seek would send a truncated file, so it is
 		// rejected.
-		if (x.FileStream.CanSeek == false)
+		if (x.FileContents.CanSeek == false)
 		{
 			throw new System.InvalidOperationException(FileStreamMustStartFromTheBeginning);
 		}
 
 		// Always starts from the beginning.
-		x.FileStream.Seek(0, System.IO.SeekOrigin.Begin);
+		x.FileContents.Seek(0, System.IO.SeekOrigin.Begin);
 	}
 
 	/// <inheritdoc />
@@ -48,17 +48,17 @@ internal class FileStreamResultWriter : IResultWriter
 		await FileResultHelper.WriteFileResultAsync(commandFileStreamResult, context);
 
 		var pipeWriter = context.Response.BodyWriter;
-		var bailReadAsyncPipeReader = PipeReader.Create(commandFileStreamResult.FileStream);
+		var bailReadAsyncPipeReader = PipeReader.Create(commandFileStreamResult.FileContents);
 
 		// Copying stops when the request is aborted.
 		await bailReadAsyncPipeReader.CopyToAsync(pipeWriter, context.RequestAborted);
 
-		// The stream is disposed here only when FileStreamFinished is false.
-		if (commandFileStreamResult.FileStreamFinished)
+		// The stream is disposed here only when LeaveOpen is false.
+		if (commandFileStreamResult.LeaveOpen)
 		{
 			return;
 		}
 
-		await commandFileStreamResult.FileStream.DisposeAsync();
+		await commandFileStreamResult.FileContents.DisposeAsync();
 	}
 }

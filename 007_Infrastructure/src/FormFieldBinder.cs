@@ -2,6 +2,7 @@ using BELLAREN.Infrastructure.Commands.Dto;
 using BELLAREN.Infrastructure.Exceptions;
 using BELLAREN.Infrastructure.Extensions;
 using BELLAREN.Infrastructure.Reflection;
+using FormFile = BELLAREN.Infrastructure.AspNetCore.Extensions.Http.FormFile;
 using Microsoft.AspNetCore.Http;
 using System;
 using System.Collections.Generic;
@@ -30,7 +31,7 @@ internal class FormFieldBinder : IBodyReader
         Object? model = typeAccessor.CreateNew() ?? throw Ex.Argument(nameof(type), $"No public constructor defined for type {type}");
         // Models with no byte-array, file or file-list member get no form binding at all and are
         // returned freshly constructed, string fields included.
-        if (typeAccessor.HasAny(allBinaryTypes))
+        if (typeAccessor.HasAnyMembersOfType(allBinaryTypes))
         {
             // Starts file binding before string fields; the task is awaited only after the fields
             // are bound and the form-binding flag is set, so both run against the same
@@ -76,7 +77,7 @@ internal class FormFieldBinder : IBodyReader
 
     static void AssignMultipartBinaryFiles(HttpContext context, Object model, TypeAccessor typeAccessor)
     {
-        List<AccessorMember> members = typeAccessor.GetAllByType(binaryCollectionTypes).ToList();
+        List<AccessorMember> members = typeAccessor.GetMembersOfType(binaryCollectionTypes).ToList();
         if (members.Count == 0)
         {
             return;
@@ -88,19 +89,19 @@ internal class FormFieldBinder : IBodyReader
 
         foreach (var member in members)
         {
-            if (!member.IsBinding)
+            if (!member.CanWrite)
             {
                 continue;
             }
 
-            typeAccessor.Assign(model, member.Name, commandFiles);
+            typeAccessor[model, member.Name] = commandFiles;
         }
     }
 
     static async ValueTask BindBinaryMemberFromFormFileAsync(Object model, IFormFile file, TypeAccessor typeAccessor, CancellationToken cancellationToken)
     {
-        AccessorMember? boundMember = typeAccessor.FindByName(file.Name);
-        if (boundMember.HasValue && boundMember.Value.IsBinding)
+        AccessorMember? boundMember = typeAccessor.GetMember(file.Name);
+        if (boundMember.HasValue && boundMember.Value.CanWrite)
         {
             // Only byte-array and file members bind by name; a file whose name matches a file-list
             // or any other member is skipped.
@@ -110,7 +111,7 @@ internal class FormFieldBinder : IBodyReader
             }
 
             Object? value = await CreateBinaryMemberValueAsync(boundMember.Value.Type, file, cancellationToken);
-            typeAccessor.Assign(model, file.Name, value);
+            typeAccessor[model, file.Name] = value;
         }
     }
 
@@ -139,7 +140,7 @@ internal class FormFieldBinder : IBodyReader
 
     static void BindFields(HttpContext context, Object model, TypeAccessor typeAccessor)
     {
-        List<AccessorMember> members = typeAccessor.GetAllByType(typeof(String)).ToList();
+        List<AccessorMember> members = typeAccessor.GetMembersOfType(typeof(String)).ToList();
         if (members.Count == 0)
         {
             return;
@@ -149,9 +150,9 @@ internal class FormFieldBinder : IBodyReader
         {
             // Members absent from the form keep their constructed value; repeated values for one
             // name are joined by StringValues.ToString.
-            if (member.IsBinding && context.Request.Form.TryGetValue(member.Name, out var result))
+            if (member.CanWrite && context.Request.Form.TryGetValue(member.Name, out var result))
             {
-                typeAccessor.Assign(model, member.Name, result.ToString());
+                typeAccessor[model, member.Name] = result.ToString();
             }
         }
     }

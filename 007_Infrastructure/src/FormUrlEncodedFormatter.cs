@@ -19,7 +19,7 @@ internal class FormUrlEncodedFormatter : IBodyReader {
             var content = context.Request.Form["__content"].ToString();
 
             if (content.NotEmpty()) {
-                return Task.FromResult(_serializer.FromJson(commandType, content));
+                return Task.FromResult(_serializer.Deserialize(commandType, content));
             }
 
             var emptyCommand = Activator.CreateInstance(commandType);

@@ -16,7 +16,7 @@ using BELLAREN.Infrastructure.Tracing;
 /// </summary>
 internal class HttpCommandBuilder : ICommandReader {
     public async Task<CommandResult<ICommandDto>> ReadCommandAsync(Type commandType, HttpContext httpContext) {
-        using var span = Tracer.StartActiveSpan("HttpCommandBuilder.Build", SpanKind.Internal);
+        using var span = Tracer.StartSpan("HttpCommandBuilder.Build", SpanKind.Internal);
 
         var handler = this.GetBodyReader(httpContext.Request.ContentType);
         // The body read is started before the properties are collected and is awaited only
@@ -33,7 +33,7 @@ internal class HttpCommandBuilder : ICommandReader {
     }
 
     static async Task<ICommandDto> GetCommandAsync(Type commandType, HttpContext httpContext, IBodyReader? handler) {
-        using var span = Tracer.StartActiveSpan("HttpCommandBuilder.GetCommand", SpanKind.Internal);
+        using var span = Tracer.StartSpan("HttpCommandBuilder.GetCommand", SpanKind.Internal);
 
         var commandAny = handler == null
             ? CreateInstance(commandType)

@@ -17,7 +17,7 @@ using BELLAREN.Infrastructure.Extensions;
 /// </summary>
 internal class HttpCommandRouteMap : IRouteSource
 {
-    private static readonly ILogger _logger = BELLAREN.Infrastructure.Logging.LogFactory.Get(
+    private static readonly ILogger _logger = BELLAREN.Infrastructure.Logging.LogManager.Get(
         nameof(HttpCommandRouteMap)
     );
     private readonly ICommandHandlerMap _commandHandlerMap;
@@ -44,7 +44,7 @@ internal class HttpCommandRouteMap : IRouteSource
         if (_httpCommandRoutes == null)
         {
             _httpCommandRoutes = Map();
-            _logger.LogInformation(
+            _logger.Info(
                 "Registering commands maps length {HandlersMapRoutesLength}",
                 _httpCommandRoutes.Count
             );
@@ -55,7 +55,7 @@ internal class HttpCommandRouteMap : IRouteSource
     private List<HttpCommandDescriptor> Map()
     {
         var httpCommandRoutes = new Dictionary<string, HttpCommandDescriptor>();
-        foreach (var map in _commandHandlerMap.Map())
+        foreach (var map in _commandHandlerMap.Index)
         {
             var attributes = map.Key.GetCustomAttributes<HttpCommandAttribute>(inherit: true)
                 .ToList();
@@ -65,7 +65,7 @@ internal class HttpCommandRouteMap : IRouteSource
                 // kept.
                 if (httpCommandRoutes.TryGetValue(commandRoute.Route, out var existingRoute))
                 {
-                    _logger.LogWarning(
+                    _logger.Warn(
                         $"Route for route {commandRoute.Route} already exists. " +
                         $"Current CommandType: {existingRoute.CommandType} for HandlerType: {existingRoute.HandlerType}; " +
                         $"new CommandType: {commandRoute.CommandType} for HandlerType: {commandRoute.HandlerType}"
@@ -91,16 +91,17 @@ internal class HttpCommandRouteMap : IRouteSource
         }
     }
 
-    private static bool HasCommandLimitAttribute(HttpCommandAttribute e) => !string.IsNullOrWhiteSpace(e.CommandRoute);
+    private static bool HasCommandLimitAttribute(HttpCommandAttribute e) => !string.IsNullOrWhiteSpace(e.Route);
 
     private HttpCommandDescriptor GetCommandRouteV1(KeyValuePair<Type, Type> map, HttpCommandAttribute attribute)
     {
-        // Slashes are forced on both ends so the attribute's CommandRoute is appended directly,
-        // e.g. "orders" becomes "/orders/" and then "/orders/create".
+        // Slashes are forced on both ends so the attribute's Route is appended directly,
+        // e.g. "orders" becomes "/orders/" and then "/orders/create"; a leading slash of the Route
+        // is dropped, since "//" stops the host at start.
         var routePath = map.Key.GetRoutePath()
                         .EnsurePathStartsWithSlash()
                         .EnsurePathEndsWithSlash();
-        var route = _runtimeServices.ResolveRoutePath(routePath) + attribute.CommandRoute;
+        var route = _runtimeServices.ResolveRoutePath(routePath) + attribute.Route.TrimStart('/');
         return new HttpCommandDescriptor(route, map.Key, map.Value, GetFileUploadLimit(map.Key));
     }
 
@@ -112,7 +113,7 @@ internal class HttpCommandRouteMap : IRouteSource
     {
         var commandAttribute = commandType.GetCustomAttribute<CommandSizeLimitAttribute>(inherit: true);
         if (commandAttribute != null)
-            return commandAttribute.SizeInBytes();
+            return commandAttribute.Limit.ToSizeInBytes();
         var isFileCommand = IsFileCommand(commandType);
         if (!isFileCommand)
             return null;
@@ -121,7 +122,7 @@ internal class HttpCommandRouteMap : IRouteSource
         // no default limit.
         if (commandsOptions is null)
             return null;
-        return commandsOptions.DefaultUploadSizeLimitInMb()
+        return commandsOptions.File?.SizeLimit?
             .ToSizeInBytes();
     }
 

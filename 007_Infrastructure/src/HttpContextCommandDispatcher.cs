@@ -16,7 +16,7 @@ using BELLAREN.Infrastructure.Tracing;
 /// </summary>
 internal class HttpContextCommandDispatcher : IHttpContextCommandDispatcher
 {
-    private static readonly ILogger _logger = LogFactory.Get(nameof(HttpContextCommandDispatcher));
+    private static readonly ILogger _logger = LogManager.Get(nameof(HttpContextCommandDispatcher));
     private readonly ICommandReader _commandMapper;
     private readonly IRequestInvoker _responseWriter;
     private static readonly ITracer _tracer = TraceManager.Get<HttpContextCommandDispatcher>();
@@ -31,7 +31,7 @@ internal class HttpContextCommandDispatcher : IHttpContextCommandDispatcher
 
     public async Task Handle(HttpContext httpContext, Type commandType)
     {
-        using var _ = _tracer.Span("HttpContextCommandDispatcher.Handle", SpanKind.Internal);
+        using var _ = _tracer.StartSpan("HttpContextCommandDispatcher.Handle", SpanKind.Internal);
         // Build Command
         var commandResult = await _commandMapper.ReadCommandAsync(commandType, httpContext);
         var command = commandResult.Command;
@@ -40,24 +40,24 @@ internal class HttpContextCommandDispatcher : IHttpContextCommandDispatcher
             .Set(new HttpContextValuesProvider(httpContext));
         // Optional service; if it is not registered, the history step is skipped.
         httpContext.RequestServices.GetService<IActionsScopeHistory>()
-            ?.SetHttpCommand(command);
+            ?.Register(command);
         var commandDispatcher = httpContext.RequestServices.GetRequiredService<ICommandDispatcher>();
         var httpContextData = httpContext.RequestServices.GetRequiredService<IHttpContext>();
         var containerScope = httpContext.RequestServices.GetRequiredService<IContainerScope>();
         var commandReceiverInterceptors =
             httpContext.RequestServices.GetRequiredService<ICommandReceiverInterceptors>();
         // Run before receive command
-        await commandReceiverInterceptors.BeforeReceive(containerScope, command);
+        await commandReceiverInterceptors.PreReceive(containerScope, command);
         // Dispatch command
-        var result = await commandReceiverInterceptors.ReceiveCommand(
+        var result = await commandReceiverInterceptors.Receive(
             containerScope,
             command,
-            () => commandDispatcher.DispatchCommand(command, properties)
+            () => commandDispatcher.Handle(command, properties)
         );
-        await commandReceiverInterceptors.AfterReceive(containerScope, command);
+        await commandReceiverInterceptors.PostReceive(containerScope, command);
         // A command that wrote its own response sets IsHandled, and the result is then not written
         // a second time.
         if (!httpContextData.IsHandled)
-            await _responseWriter.Write(result, httpContext);
+            await _responseWriter.InvokeAsync(result, httpContext);
     }
 }

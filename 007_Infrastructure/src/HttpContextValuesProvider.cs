@@ -11,7 +11,7 @@ class HttpContextValuesProvider : IContextValuesProvider, IDisposable, IContextV
 {
     private readonly HttpContext httpContext;
     
-    public ActionSource ActionSource => ActionSource.REST;
+    public ActionSource ActionSource => ActionSource.Http;
 
     public HttpContextValuesProvider(HttpContext httpContext)
     {

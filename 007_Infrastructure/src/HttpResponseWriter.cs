@@ -16,10 +16,10 @@ internal class HttpResponseWriter : IRequestInvoker
     /// The result factory chooses the response format from the payload, and that wrapper writes the
     /// same payload to the response.
     /// </summary>
-    public async Task Write(object payload, HttpContext httpContext)
+    public async Task InvokeAsync(object payload, HttpContext httpContext)
     {
-        using var _ = _tracer.Span("HttpResponseWriter.Write", SpanKind.Internal);
+        using var _ = _tracer.StartSpan("HttpResponseWriter.Write", SpanKind.Internal);
         await _resultFactory.CreateResultWrapper(payload)
-            .Write(payload, httpContext);
+            .WriteResultAsync(payload, httpContext);
     }
 }

@@ -21,7 +21,7 @@ internal class JsonBodyFormatter : IBodyReader {
             return emptyCommand;
         }
 
-        return _serializer.FromJson(commandType, body);
+        return _serializer.Deserialize(commandType, body);
     }
 
     private readonly IJsonDataSerializer _serializer;

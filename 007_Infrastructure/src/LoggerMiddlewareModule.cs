@@ -70,22 +70,20 @@ internal class LoggerMiddlewareModule : StartupModuleBase, IApplicationBuilderMo
         // in order to promote API understandability and interoperability.
         var httpRequestMetadata = new HttpRequestMetadata
         {
-            QueryParameters = httpContext.Request.Query.ToDictionary(
-                kv => kv.Key, 
-                kv => kv.Value.Select(v => v)),
-            HeaderParameters = httpContext.Request.Headers.ToDictionary(
+            Path = httpContext.Request.Path,
+            Headers = httpContext.Request.Headers.ToDictionary(
                 kv => kv.Key,
                 kv => kv.Value.AsEnumerable())
         };
 
         HttpErrorResponse exceptionResponse =
-            await exceptionResponseFormatter.FormatExceptionResponseAsync(ex, httpRequestMetadata);
+            await exceptionResponseFormatter.GetResponse(ex, httpRequestMetadata);
 
         // An exception already tagged with "ErrorId" is treated as logged elsewhere, so it is not
         // logged twice.
         if (!ex.Data.Contains("ErrorId"))
         {
-            logger.Error(exceptionResponse.ErrorId, "ErrorResponseBody", exceptionResponse.ErrorResponseBody, ex);
+            logger.Error(exceptionResponse.ErrorId, "ErrorResponseBody", exceptionResponse.Body, ex);
         }
 
         // If part of the response was already sent, nothing more is written; the error is only
@@ -96,7 +94,7 @@ internal class LoggerMiddlewareModule : StartupModuleBase, IApplicationBuilderMo
             // body starts the response.
             AppendResponseHeaders(httpContext, exceptionResponse);
             httpContext.Response.StatusCode = (int)exceptionResponse.StatusCode;
-            await httpContext.Response.WriteAsync(exceptionResponse.ErrorResponseBody);
+            await httpContext.Response.WriteAsync(exceptionResponse.Body);
         }
     }
 
@@ -108,5 +106,5 @@ internal class LoggerMiddlewareModule : StartupModuleBase, IApplicationBuilderMo
         }
     }
 
-    private static readonly ILogger logger = LoggerFactory.For("LoggerMiddleware");
+    private static readonly ILogger logger = LogManager.Get("LoggerMiddleware");
 }

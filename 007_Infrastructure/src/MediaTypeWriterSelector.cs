@@ -27,7 +27,7 @@ internal class MediaTypeWriterSelector : IFormatResolver, IConfigurationStartupV
 	}
 
 	/// <inheritdoc />
-	public IMimeWriter Resolve(StringValues headerValue)
+	public IMimeWriter ResolveWriter(StringValues headerValue)
 	{
 		if (headerValue.Count == 0)
 		{
@@ -81,8 +81,8 @@ internal class MediaTypeWriterSelector : IFormatResolver, IConfigurationStartupV
 		{
 			null => int.MaxValue,
 			{ MatchesAllTypes: true } => int.MinValue,
-			{ MatchesAllSubTypes: true, HasWildcard: false } => 1,
-			{ HasWildcard: true } => 0,
+			{ MatchesAllSubTypes: true } => 1,
+			{ MatchesAllSubTypesWithoutSuffix: true } => 0,
 			_ => int.MaxValue,
 		};
 	}
@@ -108,6 +108,6 @@ internal class MediaTypeWriterSelector : IFormatResolver, IConfigurationStartupV
 			errorMessage += $"MimeType: {duplicate.Key}, Writers: {string.Join(", ", duplicate.Select(x => x.Writer))}" + Environment.NewLine;
 		}
 
-		throw new ConfigurationValidationException(errorMessage);
+		throw new InvalidConfigurationException(errorMessage);
 	}
 }

@@ -22,10 +22,10 @@ internal class MimeFormatterRegistry : INegotiatorFinder, IConfigurationStartupV
     }
 
     public IBodyReader? FindNegotiator(string contentType) {
-        // The MediaTypeHeaderValue constructor parses the header, so parameters are dropped:
+        // MediaTypeHeaderValue.Parse parses the header, so parameters are dropped:
         // "application/json; charset=utf-8" looks up "application/json". A malformed header makes
-        // this constructor throw.
-        var mediaType = new MediaTypeHeaderValue(contentType);
+        // Parse throw.
+        var mediaType = MediaTypeHeaderValue.Parse(contentType);
         var mimeType = mediaType.MediaType;
 
         if (mimeType.Value.IsEmpty()) {

@@ -71,6 +71,6 @@ internal class ResultTypeWriterSelector : IResultFactory, IConfigurationStartupV
 							"Writers: " + string.Join(", ", grouping) + Environment.NewLine;
 		}
 
-		throw new ConfigurationValidationException(errorMessage);
+		throw new InvalidConfigurationException(errorMessage);
 	}
 }

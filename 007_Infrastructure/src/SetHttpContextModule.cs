@@ -24,5 +24,5 @@ internal class SetHttpContextModule : StartupModuleBase, IApplicationBuilderModu
         });
     }
 
-    private static ILogger logger = LoggerFactory.For("SetHttpContextMiddleware");
+    private static ILogger logger = LogManager.Get("SetHttpContextMiddleware");
 }

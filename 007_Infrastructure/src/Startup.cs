@@ -2,13 +2,12 @@ using System;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.AspNetCore;
 using BELLAREN.Infrastructure.Logging;
-using BELLAREN.Infrastructure.Modules;
+using BELLAREN.AppCommon.Startup;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using static BELLAREN.Infrastructure.Modules.ModulesRunner;
 
 /// <summary>
 /// Startup class for the web host. Services and the pipeline come from startup modules rather than
@@ -34,27 +33,27 @@ internal class Startup : IDisposable
     protected void RegisterServiceContext(IServiceCollection services)
     {
         var context = new ServiceCollectionContext(services);
-        GetStartupModules()
-            .ForEach(x =>
+        StartupModules.Instance
+            .Each(x =>
                 {
                     var initialized = x as IServiceCollectionInitialized;
                     if (initialized != null)
                     {
-                        initialized.InitializeServiceCollection(context);
+                        initialized.AfterInitializeServiceCollection(context);
                     }
                 },
                 "AfterInitializeServiceCollection");
     }
 
     /// <summary>
-    /// Modules add middleware in the order GetStartupModules returns them, so module order decides
+    /// Modules add middleware in the order StartupModules returns them, so module order decides
     /// pipeline order.
     /// </summary>
     public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
     {
         Log.Trace("Configure ApplicationBuilder");
-        GetStartupModules()
-            .ForEach(x =>
+        StartupModules.Instance
+            .Each(x =>
                 {
                     var module = x as IApplicationBuilderModule;
                     if (module == null)

@@ -4,9 +4,8 @@ using BELLAREN.Infrastructure.AspNetCore.Modules;
 using BELLAREN.Infrastructure.IoC;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
-using BELLAREN.Infrastructure.Modules;
+using BELLAREN.AppCommon.Startup;
 using System.Threading.Tasks;
-using static BELLAREN.Infrastructure.Modules.ModulesRunner;
 
 namespace BELLAREN.Infrastructure.AspNetCore
 {
@@ -51,8 +50,8 @@ namespace BELLAREN.Infrastructure.AspNetCore
 
         protected void SetupWebHostBuilder(IWebHostBuilder webHostBuilder)
         {
-            GetStartupModules().ForEach(x =>
-                    AsModule<IWebHostBuilderInitializer>(x)?.InitializeWebHostBuilder(webHostBuilder),
+            StartupModules.Instance.Each(x =>
+                    (x as IWebHostBuilderInitializer)?.InitializeWebHostBuilder(webHostBuilder),
                 "InitializeWebHostBuilder");
         }
 

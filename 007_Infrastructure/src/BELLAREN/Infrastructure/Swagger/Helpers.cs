@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using BELLAREN.Infrastructure.Logging;
 using BELLAREN.Infrastructure.Extensions;
-using BELLAREN.Infrastructure.Helpers;
 
 namespace BELLAREN.Infrastructure.Swagger
 {

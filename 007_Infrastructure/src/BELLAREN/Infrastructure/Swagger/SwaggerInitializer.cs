@@ -202,7 +202,7 @@ namespace BELLAREN.Infrastructure.Swagger
                             var description = x2?.Description ?? string.Empty;
 
                             var method =
-                                cht.Key.GetAttribute(new OpenApiHttpMethodAttribute(HttpMethod.Post));
+                                cht.Key.GetAttribute(new OpenApiHttpMethodAttribute(HttpMethod.POST));
 
 
                             var commandName = cht.Key.GetCustomAttributes(typeof(HttpCommandAttribute), true);
@@ -291,28 +291,28 @@ namespace BELLAREN.Infrastructure.Swagger
                                             // four add no path.
                                             switch (method.Method)
                                             {
-                                                case HttpMethod.Get:
+                                                case HttpMethod.GET:
                                                     pathsObject.Add(lastRoute, new
                                                     {
                                                         get = getMethodObject(nameTags, description, summary, name,
                                                             paramsDict, responseType)
                                                     });
                                                     break;
-                                                case HttpMethod.Post:
+                                                case HttpMethod.POST:
                                                     pathsObject.Add(lastRoute, new
                                                     {
                                                         post = getMethodObject(nameTags, description, summary, name,
                                                             paramsDict, responseType)
                                                     });
                                                     break;
-                                                case HttpMethod.Put:
+                                                case HttpMethod.PUT:
                                                     pathsObject.Add(lastRoute, new
                                                     {
                                                         put = getMethodObject(nameTags, description, summary, name,
                                                             paramsDict, responseType)
                                                     });
                                                     break;
-                                                case HttpMethod.Delete:
+                                                case HttpMethod.DELETE:
                                                     pathsObject.Add(lastRoute, new
                                                     {
                                                         delete = getMethodObject(nameTags, description, summary, name,

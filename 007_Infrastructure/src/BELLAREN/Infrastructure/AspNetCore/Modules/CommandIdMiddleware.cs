@@ -37,6 +37,6 @@ namespace BELLAREN.Infrastructure.AspNetCore.Modules
 			});
         }
 
-        private static ILogger log = LoggerFactory.CreateLogger("CommandIdMiddleware");
+        private static ILogger log = LogManager.Get("CommandIdMiddleware");
 	}
 }

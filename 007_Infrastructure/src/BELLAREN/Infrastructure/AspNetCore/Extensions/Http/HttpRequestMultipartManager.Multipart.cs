@@ -1,8 +1,11 @@
 using BELLAREN.Infrastructure.Commands.Dto;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Net.Http.Headers;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace BELLAREN.Infrastructure.AspNetCore.Extensions.Http;
 

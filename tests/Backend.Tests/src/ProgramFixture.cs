@@ -1,0 +1,74 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using BELLAREN.App.Host;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Starts the program once for the test run, through the builder that Program.Main uses, on a
+    /// free port of 127.0.0.1, and waits until GET / answers.
+    /// </summary>
+    public sealed class ProgramFixture : IDisposable
+    {
+        private readonly IBellarenApp app;
+        private readonly Thread thread;
+        private Exception failure;
+
+        public ProgramFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Url = $"http://127.0.0.1:{port}";
+            Client = new HttpClient { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromSeconds(60) };
+
+            app = IBellarenAppBuilder.CreateDefaultBuilder().SetArgs(new[] { "--urls", Url }).Build();
+            thread = new Thread(() =>
+            {
+                try { app.Run(); }
+                catch (Exception e) { failure = e; }
+            }) { IsBackground = true };
+            thread.Start();
+
+            var deadline = DateTime.UtcNow.AddSeconds(90);
+            while (true)
+            {
+                if (failure != null)
+                    throw new InvalidOperationException("The program did not start", failure);
+                try
+                {
+                    if (Client.GetAsync("/").GetAwaiter().GetResult().IsSuccessStatusCode)
+                        break;
+                }
+                catch (HttpRequestException) when (DateTime.UtcNow < deadline)
+                {
+                }
+                if (DateTime.UtcNow > deadline)
+                    throw new TimeoutException("GET / did not answer");
+                Thread.Sleep(200);
+            }
+        }
+
+        public string Url { get; }
+
+        public HttpClient Client { get; }
+
+        public void Dispose()
+        {
+            Client.Dispose();
+            (app as IDisposable)?.Dispose();
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class ProgramCollection : ICollectionFixture<ProgramFixture>
+    {
+        public const string Name = "Program";
+    }
+}
