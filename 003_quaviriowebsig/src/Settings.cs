@@ -1,5 +1,6 @@
-using System.Drawing;
 using System.IO;
+using System.Linq;
+using MetadataExtractor.Formats.Jpeg;
 
 namespace quavirio.websig
 {
@@ -25,9 +26,9 @@ namespace quavirio.websig
     static Settings()
     {
       _logo = File.ReadAllBytes(Path.Combine("pict", "pieczec_wizualizacja.jpeg"));
-      var bmp = new Bitmap(new MemoryStream(_logo));
-      _y = bmp.Height;
-      _x = bmp.Width;
+      var jpeg = JpegMetadataReader.ReadMetadata(new MemoryStream(_logo)).OfType<JpegDirectory>().First();
+      _y = jpeg.GetImageHeight();
+      _x = jpeg.GetImageWidth();
     }
   }
 }

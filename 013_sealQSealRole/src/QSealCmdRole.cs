@@ -9,6 +9,8 @@ using seal.QSealRole.Config;
 using seal.QSealRole.Schedule;
 using seal.QSealRole.Websocket;
 using wpe.access;
+using WebSocket.Client;
+using WebSocket.Client.Client;
 
 namespace seal.QSealRole
 {
@@ -35,6 +37,9 @@ namespace seal.QSealRole
             // One shared cache instance, so reports written by the validation job are visible to
             // the seal handlers.
             builder.Register<MemCache>().As<IMemCache>().Singleton();
+            // The hub client is the one WSocket.InitWebSocket makes in Run; handlers that take
+            // IWebSocketClient in their constructor get that same client.
+            builder.Register<IWebSocketClient>(scope => ClientWebSocketFactory.GetSocket());
         }
     }
 }

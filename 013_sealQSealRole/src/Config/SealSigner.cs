@@ -3,7 +3,6 @@ using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.Logging;
 using quavirio.common;
 using quavirio.vhsm;
-using quavirio.vhsm.Exceptions;
 using quavirio.vhsm.Util;
 using quavirio.websig.SB;
 using quavirio.websig.SB.Pades;
@@ -114,14 +113,14 @@ namespace seal.QSealRole.Config
         {
             switch (profile)
             {
-                case SignatureProfile.Pades:
+                case SignatureProfile.PAdES:
                     return new PadesSignatureParameters();
 
-                case SignatureProfile.Xades_Detached:
+                case SignatureProfile.XAdES_Detached:
                     return new XadesDetachedParameters();
-                case SignatureProfile.Xades_Enveloped:
+                case SignatureProfile.XAdES_Enveloped:
                     return new XadesEnvelopedParameters();
-                case SignatureProfile.Xades_Enveloping:
+                case SignatureProfile.XAdES_Enveloping:
                     return new XadesEnvelopingParameters();
                 default:
                     return null; //Zostanie wykonana domyślna wersja Pades

@@ -3,7 +3,6 @@ using System.IO;
 using BELLAREN.Infrastructure.Exceptions;
 using BELLAREN.Infrastructure.Logging;
 using quavirio.vhsm;
-using quavirio.vhsm.Exceptions;
 using quavirio.vhsm.Util;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.X509;

@@ -53,9 +53,9 @@ namespace seal.QSealRole.Websocket
 
             try
             {
-                // A payload that is not a SealInfoCommand leaves input null, which makes
-                // input.Info throw, and the error lands in the FAILURE reply.
-                var input = message.Message.Message.MessageR as SealInfoCommand;
+                // The payload comes as an untyped object, so it is turned back into text and
+                // deserialized into the command.
+                var input = Json.Deserialize<SealInfoCommand>(message.Message.Message.MessageR.ToString());
 
                 Log.Info("Żądanie udostępnienia informacji o przyłączonych pieczęciach - websocket");
 
