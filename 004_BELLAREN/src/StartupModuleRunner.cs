@@ -49,21 +49,21 @@ class StartupModuleRunner : IDisposable
         SingletonHolder138.SetupComplete(SingletonHolder137.GetInstance());
         // The stage name is set before iterating, so modules added during this stage are brought
         // up to the same point by CallModule.
-        this.currentActionName = "Register";
+        this.currentActionName = StringTable.GetString(18707);
         logger.Trace("Calling module Register");
         EachModule(m =>
         {
             m.RegisterAsync(this.setupRoot).Wait();
         }, "Register");
 
-        this.currentActionName = "Setup";
+        this.currentActionName = StringTable.GetString(18692);
         logger.Trace("Calling module Setup");
         EachModule(m =>
         {
             m.SetupAsync(this.setupRoot).Wait();
         }, "Setup");
 
-        this.currentActionName = "Initialize";
+        this.currentActionName = StringTable.GetString(18750);
         logger.Trace("Calling module Initialize");
         EachModule(m =>
         {

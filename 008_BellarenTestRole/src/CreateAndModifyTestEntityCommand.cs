@@ -12,7 +12,7 @@ namespace BellarenTestRole
     [OpenApiTags("test")]
     public class CreateAndModifyTestEntityCommand : CommandDtoBase
     {
-        public string? Id { get; set; }
+        [DataMember] public string? Id { get; set; }
     }
 
     public class CreateAndModifyTestEntityHandler : CommandHandler<CreateAndModifyTestEntityCommand>

@@ -12,7 +12,7 @@ namespace BellarenTestRole
     [OpenApiTags("test")]
     public class InsertTestEntityToDatabaseCommand : CommandDtoBase
     {
-        public string? Id { get; set; }
-        public string? Atr1 { get; set; }
+        [DataMember] public string? Id { get; set; }
+        [DataMember] public string? Atr1 { get; set; }
     }
 }
