@@ -217,10 +217,10 @@ internal sealed class Inflater
             // Walks the tree bit by bit: 1 goes right and 0 goes left. A missing child means the
             // code is not in the tree.
             while (node != null && !node.IsLeaf)
-                node = bitReader.ReadBits(1) > 0 ? node.Right : node.Left;
+                node = bitReader.ReadBits(1) > 0 ? node.One : node.Zero;
             if (node == null)
                 throw new InvalidDataException("Invalid Huffman code in compressed data.");
-            return node.Symbol;
+            return node.Value;
         }
 
         private static int DecodeLength(BitReader bitReader, int symbol)
