@@ -8,16 +8,16 @@ internal sealed class HuffmanTables
 }
 
 /// <summary>
-/// Deflate tables for Inflater, over HuffmanCode entries; the constants and the canonical code
-/// building are those of DeflateTables.
+/// Deflate tables for Inflater, over HuffmanCode entries, taken from DeflateTables (which refuses:
+/// the hidden-string decoder is not written).
 /// </summary>
 internal static class InflateTables
 {
-    public static readonly int[] CodeLengthOrder = DeflateTables.CodeLengthOrder;
-    public static readonly int[] DistanceBase = DeflateTables.DistanceBases;
-    public static readonly int[] DistanceExtraBits = DeflateTables.DistanceExtraBits;
+    public static int[] CodeLengthOrder => DeflateTables.CodeLengthOrder;
+    public static int[] DistanceBase => DeflateTables.DistanceBases;
+    public static int[] DistanceExtraBits => DeflateTables.DistanceExtraBits;
 
-    public static readonly HuffmanTables FixedTables = new HuffmanTables
+    public static HuffmanTables FixedTables => new HuffmanTables
     {
         LiteralTree = DeflateTables.FixedCodes.LiteralTree,
         DistanceTree = DeflateTables.FixedCodes.DistanceTree
