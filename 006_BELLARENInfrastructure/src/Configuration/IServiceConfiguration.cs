@@ -50,18 +50,7 @@ namespace BELLAREN.Infrastructure.Configuration
     /// <summary>
     /// The configuration as seen from the current context.
     /// </summary>
-    public interface IContextConfiguration
+    public interface IContextConfiguration : ICloudConfiguration
     {
-        Task<ICloudDataSource> GetDataSource(string containerKey = null);
-
-        ICloudDataSource GetDataSourceSync(string containerKey = null);
-
-        Task GetQueue(string containerKey = null);
-
-        Task<ICloudService> GetService(string key);
-
-        Task<ICloudSetting> GetSetting(string key);
-
-        Task GetStorage(string containerKey = null);
     }
 }
