@@ -10,16 +10,25 @@ namespace Backend.Tests
 {
     /// <summary>
     /// Starts the program once for the test run, through the builder that Program.Main uses, on a
-    /// free port of 127.0.0.1, and waits until GET / answers.
+    /// free port of 127.0.0.1, and waits until GET / answers. A derived fixture (in a test project of
+    /// its own, so the process is its own) may set environment variables (BELLAREN_*, …) first.
     /// </summary>
-    public sealed class ProgramFixture : IDisposable
+    public class ProgramFixture : IDisposable
     {
         private readonly IBellarenApp app;
         private readonly Thread thread;
         private Exception failure;
 
-        public ProgramFixture()
+        public ProgramFixture() : this(null)
         {
+        }
+
+        protected ProgramFixture(System.Collections.Generic.IDictionary<string, string> environment)
+        {
+            if (environment != null)
+                foreach (var pair in environment)
+                    Environment.SetEnvironmentVariable(pair.Key, pair.Value);
+
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -59,7 +68,7 @@ namespace Backend.Tests
 
         public HttpClient Client { get; }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Client.Dispose();
             (app as IDisposable)?.Dispose();
