@@ -184,7 +184,7 @@ public class SealInfoHandler : BaseSealHandler<SealInfoCommand>
         QcStatementUtil qc = new QcStatementUtil(qcs);
         CertificateReport report = new CertificateReport() 
         { 
-            CertType = qc.GetQcTypeAsString(),
+            CertType = qc.GetQcType().ToString(),
             Qualified = qc.IsQualified(),
             Validation = _verifier.GeneralResult,
             Indication = _verifier.GeneralResultDescription,

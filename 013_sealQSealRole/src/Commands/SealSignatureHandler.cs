@@ -89,8 +89,8 @@ public class SealSignatureHandler : BaseSealHandler<SealSignatureCommand>
     //----------------------------------------------------------------------
     {
         DateTime notAfter = cert.NotAfter;
-        // Local time is used here, not the injected Clock.
-        DateTime today = DateTime.Now;
+        // UTC, as the certificate's NotAfter; not the injected Clock.
+        DateTime today = DateTime.UtcNow;
 
         if (notAfter > today)
             return Convert.ToInt64((notAfter-today).TotalMilliseconds);

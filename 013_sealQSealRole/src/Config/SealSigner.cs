@@ -94,7 +94,7 @@ namespace seal.QSealRole.Config
             X509Name issuer = selector.Issuer != null ? new X509Name(selector.Issuer) : null;
 
             var certs = _token.GetCertificates(subject, serial, issuer);
-            var now = DateTime.Now;
+            var now = DateTime.UtcNow;
 
             foreach (var correctCert in certs)
             {

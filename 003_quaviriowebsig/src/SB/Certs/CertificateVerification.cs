@@ -100,9 +100,9 @@ namespace quavirio.websig.SB.Certs
         public int GetDetailedResult()
         {
             DetailedResult = _cv.ChainValidationDetails;
-            // ChainValidationDetails is a bit set. A value combining several flags, such as
-            // 2|8=10, has no entry here, and the lookup then throws.
-            DetailedResultDescription = CVResult.DetailedResult[DetailedResult];
+            // ChainValidationDetails is a bit set: a value combining several flags, such as 2|8=10,
+            // is described by the entries of its set bits.
+            DetailedResultDescription = string.Join("; ", CVResult.DetailedResult.Where(r => r.Key == DetailedResult || (r.Key & DetailedResult) != 0).Select(r => r.Value));
             return DetailedResult;
         }
 
