@@ -72,6 +72,7 @@ namespace quavirio.websig.SB
           adesParms = new XadesDetachedParameters();
         }
       }
+      adesParms.HashAlgorithm = hashAlg;
 
       return Sign(document, signingCertPem, adesParms);
     }

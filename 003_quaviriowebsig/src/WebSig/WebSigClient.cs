@@ -27,7 +27,7 @@ namespace quavirio.websig.WebSig
       : this(url)
     {
       _token = token;
-      _sigCert = null;
+      _sigCert = token.GetCertificate();
     }
 
     private WebSigClient(string url)
