@@ -4,7 +4,11 @@ using nsoftware.SecureBlackbox;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.X509;
+using pa.common;
+using quavirio.common;
+using quavirio.vhsm.Util;
 using quavirio.websig.SB;
+using quavirio.websig.SB.Xades;
 using quavirio.websig.Utils;
 using Xunit;
 
@@ -27,6 +31,31 @@ namespace Library.Tests
 
             Assert.Throws<LicenseException>(() => diger.Request("żądanie"));
             Assert.Null(diger.Hash);
+        }
+
+        // PASigner.Sign(document, pem, hash) builds the parameters of the document's kind with the hash asked for.
+        [Fact]
+        public void SignatureParametersCarryTheHashAlgorithm()
+        {
+            var signer = new ParametersOnly();
+
+            signer.Sign(new RemoteDocument { Name = "a.xml", Mime = "text/xml", BytesBase64 = "PGEvPg==" }, Pem.ToPem(_chain[0]), "SHA384");
+
+            Assert.IsType<XadesDetachedParameters>(signer.Parameters);
+            Assert.Equal("SHA384", signer.Parameters.HashAlgorithm);
+        }
+
+        private class ParametersOnly : PASigner
+        {
+            public AdesSignatureParameters Parameters;
+
+            public ParametersOnly() : base((data, alg) => data) { }
+
+            public override RemoteDocument Sign(RemoteDocument document, byte[] signingCertPem, AdesSignatureParameters parameters, UserDescription personalData = null)
+            {
+                Parameters = parameters;
+                return document;
+            }
         }
 
         // StoreHelper: a PKCS#12 with the chain and a fresh RSA key of the certificate's size.
