@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure.Commands;
+using BELLAREN.Infrastructure.Extensions;
 using BELLAREN.Infrastructure.Logging;
 using BELLAREN.Infrastructure.OpenApi;
 using BELLAREN.Infrastructure.Swagger.Extensions;
@@ -29,10 +30,11 @@ namespace BELLAREN.Infrastructure.Swagger
         private readonly IRuntimeVersion runtimeVersion;
         private bool debug;
         private readonly IJsonDataSerializer jsonDataSerializer;
+        private readonly IRuntimeServicesApp runtimeServices;
 
-        public SwaggerInitializer(ICommandHandlerMap commandHandlerMap, IServiceDiscovery serviceDiscovery, IRuntimeVersion runtimeVersion, IJsonDataSerializer jsonDataSerializer)
+        public SwaggerInitializer(ICommandHandlerMap commandHandlerMap, IServiceDiscovery serviceDiscovery, IRuntimeVersion runtimeVersion, IJsonDataSerializer jsonDataSerializer, IRuntimeServicesApp runtimeServices)
         {
-      
+            this.runtimeServices = runtimeServices;
             this.jsonDataSerializer = jsonDataSerializer;
             this.runtimeVersion = runtimeVersion;
             _commandHandlerMap = commandHandlerMap ?? throw new ArgumentNullException(nameof(commandHandlerMap));
@@ -258,10 +260,11 @@ namespace BELLAREN.Infrastructure.Swagger
                                     {"schema", CreateExpando("$ref", "#/definitions/" + name)}
                                 };
 
-                                // Paths always start with "/". A missing route gives "/".
-                                var lastRoute = (httpCommandAttribute?.Route?.StartsWith("/") == true
-                                    ? httpCommandAttribute?.Route
-                                    : "/" + (httpCommandAttribute?.Route ?? string.Empty));
+                                // The path is the mapped route: the service's configured prefix, then the
+                                // route (as HttpCommandRouteMap builds it). A missing route gives the prefix.
+                                var lastRoute = runtimeServices.ResolveRoutePath(cht.Key.GetRoutePath()
+                                        .EnsurePathStartsWithSlash().EnsurePathEndsWithSlash())
+                                    + (httpCommandAttribute?.Route ?? string.Empty).TrimStart('/');
                                 if (pathsObject != null)
                                     if (!pathsObject.ContainsKey(lastRoute ?? string.Empty))
                                     {

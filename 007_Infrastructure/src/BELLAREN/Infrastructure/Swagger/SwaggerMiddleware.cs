@@ -66,6 +66,7 @@ namespace BELLAREN.Infrastructure.Swagger
             if (string.IsNullOrEmpty(WebPath))
             {
                 await _next.Invoke(context);
+                return;
             }
             // Slashes are removed before combining, so "/swagger/app.js" looks for
             // "web/swaggerapp.js".
@@ -107,6 +108,10 @@ namespace BELLAREN.Infrastructure.Swagger
                 {
                     Log.Info("Invoke WriteAsync Path " + ChangelogPath);
                     await context.Response.WriteAsync(File.ReadAllText(ChangelogPath));
+                }
+                else
+                {
+                    await _next.Invoke(context);
                 }
             }
             else

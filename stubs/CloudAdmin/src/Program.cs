@@ -1,0 +1,28 @@
+// Stands in for the cloud admin service (see ConfigurationServer.cs): serves one configuration
+// archive on 127.0.0.1 until stopped, so that the program can be pointed at it with CloudAdminUrl or -c.
+using System;
+using System.Threading;
+
+namespace CloudAdmin
+{
+    public static class Program
+    {
+        // CloudAdmin <archive.zip> [port]
+        public static void Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: CloudAdmin <archive.zip> [port]");
+                Environment.Exit(2);
+            }
+            using (var server = new ConfigurationServer(args[0], args.Length > 1 ? int.Parse(args[1]) : 0))
+            {
+                Console.WriteLine(server.BaseAddress);
+                var stop = new ManualResetEventSlim();
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
+                stop.Wait();
+            }
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Backend.Tests;
+using CloudAdmin;
+using Xunit;
+
+namespace Host.Tests
+{
+    /// <summary>
+    /// Starts the program with the setup tier turned on: the setup module list (S18019.json) names
+    /// CloudAdminConfigSetupModule, and CloudAdminUrl points at the cloud admin stand-in, which
+    /// serves an archive holding the tracing options (S26175.json: console exporter, ASP.NET Core
+    /// spans). A CORS policy comes from the environment. The console is captured for the spans.
+    /// </summary>
+    public class HostFixture : ProgramFixture
+    {
+        public const string TracingOptionsFile = "S26175.json";
+        private static readonly string Folder = AppContext.BaseDirectory;
+        private static readonly StringBuilder console = new StringBuilder();
+        private static ConfigurationServer server;
+
+        public HostFixture() : base(Prepare())
+        {
+            Server = server;
+        }
+
+        public ConfigurationServer Server { get; }
+
+        public string Console
+        {
+            get { lock (console) return console.ToString(); }
+        }
+
+        private static IDictionary<string, string> Prepare()
+        {
+            File.Delete(Path.Combine(Folder, TracingOptionsFile));
+            File.WriteAllText(Path.Combine(Folder, "S18019.json"),
+                "{ \"CloudModules\": { \"BellarenModules\": [ \"BELLAREN.AppCommon.ConfigLoader.CloudAdminConfigSetupModule, BELLAREN\" ] } }");
+
+            var archive = Path.Combine(Path.GetTempPath(), "cloudadmin-" + Guid.NewGuid().ToString("N") + ".zip");
+            using (var zip = ZipFile.Open(archive, ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry(TracingOptionsFile).Open()))
+                writer.Write("{ \"Exporters\": { \"Enabled\": [ \"Console\" ] }, \"Sampler\": { \"Strategy\": \"Always\" }, " +
+                             "\"Sources\": { \"Enabled\": [ \"AspNetCore\" ] } }");
+            server = new ConfigurationServer(archive);
+
+            System.Console.SetOut(new CapturingWriter(System.Console.Out));
+            return new Dictionary<string, string>
+            {
+                ["CloudAdminUrl"] = server.BaseAddress.ToString(),
+                ["Cors__Origins__0"] = "http://client.test",
+                ["Cors__Methods__0"] = "POST",
+                ["Cors__Headers__0"] = "Content-Type",
+            };
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Dispose();
+            File.Delete(Path.Combine(Folder, "S18019.json"));
+        }
+
+        /// <summary>
+        /// Keeps what is written to the console and passes it on.
+        /// </summary>
+        private class CapturingWriter : TextWriter
+        {
+            private readonly TextWriter inner;
+
+            public CapturingWriter(TextWriter inner) => this.inner = inner;
+
+            public override Encoding Encoding => inner.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (console) console.Append(value);
+                inner.Write(value);
+            }
+
+            public override void Write(string value)
+            {
+                lock (console) console.Append(value);
+                inner.Write(value);
+            }
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class HostCollection : ICollectionFixture<HostFixture>
+    {
+        public const string Name = "Host";
+    }
+}
