@@ -70,10 +70,11 @@ internal class BusRegistry : IBusConnector, IDisposable
             return;
         }
 
-        // Buses are disposed before the cache is cleared, so a later GetBus creates new ones.
+        // Buses are disposed before the cache is cleared, so a later CreateConnection creates new ones.
+        // EasyNetQ 8 services are only asynchronously disposable.
         foreach (var (_, value) in busProviders)
         {
-            value?.Dispose();
+            value?.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
         busProviders.Clear();
 

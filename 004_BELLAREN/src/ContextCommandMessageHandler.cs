@@ -51,9 +51,9 @@ internal class ContextCommandMessageHandler : TypedMessageReceiver<ContextComman
                                                 $"Type reçu: '{messageType}' - Type attendu: 'BELLAREN.Infrastructure.Commands.ICommandDto'");
         }
 
-        // The formatter is chosen by the "MessageFormat" context value, so the sender's format
-        // must be registered.
-        var messageFormat = context.GetValue("MessageFormat");
+        // The formatter is chosen by the message's content type, so the sender's format must be
+        // registered.
+        var messageFormat = context.GetValue(BELLAREN.Infrastructure.Add.Messaging.MessagingHeader.Formatter);
         var command = this._messageFormatterFactory.GetFormatter(messageFormat)
             .DeserializeContextEventMessage(dto.Body, messageType);
 

@@ -116,8 +116,8 @@ internal class MessagesPipe : IMessagesPipe, IDisposable
 
         return _subscriberClient.Subscribe(x => {
 
-            // Each message names its own formatter in the "Formatter" header, so one queue can
-            // carry mixed encodings.
+            // Each message names its own formatter by its content type, so one queue can carry
+            // mixed encodings.
             var inputMessage = GetFormatter(x).DeserializeTransportMessage(x.Body);
             // The limit applies to each message separately, for example 25 minutes when no Timeout
             // is set.
@@ -127,7 +127,7 @@ internal class MessagesPipe : IMessagesPipe, IDisposable
 
     private IMessageFormatter GetFormatter(IQueueMessageContext messageContext)
     {
-        var formatterType = messageContext.GetValue("Formatter");
+        var formatterType = messageContext.GetValue(QueueAttributes.MessageContentType);
         return _formatterFactory.GetFormatter(formatterType);
     }
 

@@ -5,6 +5,8 @@ using EasyNetQ;
 using EasyNetQ.Topology;
 using BELLAREN.Infrastructure.Logging;
 using BELLAREN.Infrastructure.Queues;
+using BELLAREN.Infrastructure.Messaging;
+using BELLAREN.Infrastructure.Tracing;
 
 /// <summary>
 /// Publishes to a topic exchange. Initialize must complete before Send, because Send uses the bus
@@ -53,10 +55,10 @@ internal class RabbitmqQueuePublisher : IQueuePublisherClient
 
         if (headers != null)
         {
-            // Only Content-Type and headers prefixed "x-context-" are forwarded; the prefix match
-            // is case-sensitive and other headers are dropped.
-            if (headers.TryGetValue("Content-Type", out var correlationId)) contentType = correlationId;
-            contextHeaders = headers.Where(_ => _.Key.StartsWith("x-context-")).ToDictionary(_ => _.Key, _ => (object)_.Value);
+            // Only the content type and headers prefixed "x-context-" or with the trace context prefix
+            // are forwarded; the prefix match is case-sensitive and other headers are dropped.
+            if (headers.TryGetValue(MessageContextProperties.ContentType, out var correlationId)) contentType = correlationId;
+            contextHeaders = headers.Where(_ => _.Key.StartsWith("x-context-") || _.Key.StartsWith(TracingDefaults.ContextPropertyPrefix)).ToDictionary(_ => _.Key, _ => (object)_.Value);
         }
 
         // EasyNetQ 8: MessageProperties has init-only members, so it is built in one initializer.

@@ -6,7 +6,8 @@ namespace BELLAREN.Infrastructure.Configuration
 {
     /// <summary>
     /// Reads a configuration file of the application folder. A name without an extension gets
-    /// ".json"; a missing file gives an empty configuration.
+    /// ".json"; a missing file gives an empty configuration. Environment variables prefixed BELLAREN_
+    /// override its entries (e.g. BELLAREN_pipeSettings__0__Key), as they do for appsettings.json.
     /// </summary>
     public static class BellarenConfigurationBuilder
     {
@@ -23,6 +24,7 @@ namespace BELLAREN.Infrastructure.Configuration
             return new ConfigurationBuilder()
                 .SetBasePath(AppContext.BaseDirectory)
                 .AddJsonFile(file, optional: true, reloadOnChange: false)
+                .AddEnvironmentVariables("BELLAREN_")
                 .Build();
         }
     }
