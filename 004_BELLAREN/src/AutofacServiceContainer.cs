@@ -11,7 +11,7 @@ using IContainer = BELLAREN.Infrastructure.IoC.IContainer;
 /// Only works on a provider built by the Autofac factory; any other provider fails in the
 /// constructor.
 /// </summary>
-internal class AutofacServiceContainer : IContainer, IBellarenAutofacContainer
+internal class AutofacServiceContainer : IContainer, IContainerAccess, IBellarenAutofacContainer
 {
     private readonly ILifetimeScope _scope;
 

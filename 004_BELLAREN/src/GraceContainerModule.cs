@@ -42,10 +42,13 @@ internal class GraceContainerModule : StartupModuleBase, IHostBuilderInitializer
         }
         #endregion
 
+        // Another container module (AutofacIocModule) builds the container: Grace stands aside.
+        if (!(input is DependencyInjectionContainer injectionScope))
+        {
+            return;
+        }
+
         _logger.Trace(setti.startLog);
-        // A non-null input that is not a DependencyInjectionContainer becomes null here, and the
-        // adapter gets a null container.
-        var injectionScope = input as DependencyInjectionContainer;
         _ioc = new GraceContainerAdapter(injectionScope);
         _ioc.container.Configure(new_ioc_registration);
     }
@@ -55,6 +58,13 @@ internal class GraceContainerModule : StartupModuleBase, IHostBuilderInitializer
     public void InitializeHostBuilder(IHostBuilder builder)
     {
         _logger.Trace("GraceIoC.InitializeHostBuilder");
+        // A container module named in the module list (AutofacIocModule) takes Grace's place.
+        bool replaced = false;
+        StartupModules.Instance.Each(startup => replaced |= startup is IIocModule && startup != this, "IIocModule");
+        if (replaced)
+        {
+            return;
+        }
         //Регистрируем провайдер приложения
         builder.UseServiceProviderFactory(new GraceServiceProviderFactory(null));
         //Регистрируем провайдер функций BELLAREN

@@ -1,43 +1,51 @@
 using Autofac;
+using Autofac.Builder;
 using BELLAREN.Infrastructure.IoC;
-using System;
 
 /// <summary>
 /// IS is the implementation and IT the service it is exposed as.
 /// </summary>
 internal class ServiceRegistrationBlockBuilder<IS, IT> : IRegistrationBlockBuilder
 {
-    private readonly ContainerBuilder _builder;
+    /// <summary>
+    /// The registration that As&lt;IT&gt; started; further As calls and the lifetime change it.
+    /// Without a lifetime call it stays registered with a new instance per resolve.
+    /// </summary>
+    private readonly IRegistrationBuilder<IS, ConcreteReflectionActivatorData, SingleRegistrationStyle> _registration;
 
-    public ServiceRegistrationBlockBuilder(ContainerBuilder builder)
+    public ServiceRegistrationBlockBuilder(IRegistrationBuilder<IS, ConcreteReflectionActivatorData, SingleRegistrationStyle> registration)
     {
-        _builder = builder;
+        _registration = registration;
     }
 
     public IRegistrationBlockBuilder As<TAs>(string name = null)
     {
-        // Only one service can be chosen; a second As call throws.
-        throw new NotSupportedException();
+        // Each As call adds one more service to the same registration.
+        if (string.IsNullOrWhiteSpace(name))
+            _registration.As<TAs>();
+        else
+            _registration.Keyed<TAs>(name);
+        return this;
     }
 
     public void Singleton()
     {
-        _builder.RegisterType<IS>().As<IT>().SingleInstance();
+        _registration.SingleInstance();
     }
 
     public void Scoped()
     {
-        _builder.RegisterType<IS>().As<IT>().InstancePerLifetimeScope();
+        _registration.InstancePerLifetimeScope();
     }
 
     public void ExternallyOwned()
     {
-        _builder.RegisterType<IS>().As<IT>().ExternallyOwned();
+        _registration.ExternallyOwned();
     }
 
     public void AsImplementedInterfaces()
     {
         // Exposes IS as IT and also as every interface it implements.
-        _builder.RegisterType<IS>().As<IT>().AsImplementedInterfaces();
+        _registration.AsImplementedInterfaces();
     }
 }

@@ -164,6 +164,8 @@ class ServiceStartupModule : StartupModuleBase
         builder.Register<CloudConfiguration>().As<IFileConfiguration>().Singleton();
         builder.Register<ContextConfiguration>().As<IContextConfiguration>().Scoped();
         builder.Register<CloudConfiguration>().As<IServiceConfiguration>().Singleton();
+        // CloudConfiguration's loader; Grace builds it unregistered, Autofac needs it registered.
+        builder.Register<ConfigurationLoader>().As<ConfigurationLoader>().Singleton();
         builder.Register<DefaultBellarenConfigurationBuilder>().As<IBellarenConfigurationBuilder>().Singleton();
         builder.Register<BellarenEnvironment>().As<IEnvironment>().Singleton();
         builder.Register<FileSystem>().As<IFile>().Singleton();

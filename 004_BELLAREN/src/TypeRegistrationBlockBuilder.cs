@@ -13,8 +13,12 @@ internal class TypeRegistrationBlockBuilder<IS> : IRegistrationBlockBuilder
 
     public IRegistrationBlockBuilder As<TAs>(string name = null)
     {
-        // The name argument is ignored; the registration is unnamed.
-        return new ServiceRegistrationBlockBuilder<IS, TAs>(_builder);
+        // A name makes a keyed registration, resolved by that name; a whitespace name counts as
+        // none, as in the container's lookups.
+        var registration = _builder.RegisterType<IS>();
+        return new ServiceRegistrationBlockBuilder<IS, TAs>(string.IsNullOrWhiteSpace(name)
+            ? registration.As<TAs>()
+            : registration.Keyed<TAs>(name));
     }
 
     public void Singleton()

@@ -9,7 +9,7 @@ using Microsoft.Extensions.Hosting;
 
 namespace BELLAREN.Infrastructure.IocAutofac
 {
-    public class AutofacIocModule : StartupModuleBase, IHostBuilderInitializer, IServiceCollectionInitialized
+    public class AutofacIocModule : StartupModuleBase, IHostBuilderInitializer, IServiceCollectionInitialized, IIocModule
     {
         private static ILogger _logger = LogManager.Get(nameof(AutofacIocModule));
 
