@@ -28,6 +28,7 @@ internal class QueueModule : StartupModuleBase
     public override void Configure(IRegistrationBuilder builder)
     {
         builder.Register<AsyncFactory>().As<IAsyncFactory>().Singleton();
+        builder.Register<QueueMessageGateway>().As<QueueMessageGateway>().ExternallyOwned();
     }
 
     /// <summary>
