@@ -42,66 +42,80 @@ namespace seal.QSealRole.Websocket
                 },
 
             };
-            // The payload comes as an untyped object, so it is turned back into text and
-            // deserialized again into the command.
-            SealSignatureCommand input = Json.Deserialize<SealSignatureCommand>(message.Message.Message.MessageR.ToString());
-            
-
-            Log.Debug($"Wpłynęło żądanie wykonania pieczęci {input.Selector}");
-
-            ISealsConfig tokensConfig = await GetSealsCfg();
-            // With no seal configuration this returns a failure without sending anything to the
-            // hub.
-            if (tokensConfig == null)
-            {
-                return new SealSignatureCommit()
-                           { 
-                               Result = "FAILURE",
-                               Comment = "Nie podłączono pieczęci"
-                           };
-            }
-            
-            SealSigner signer;
-
+            SealSignatureCommit commit;
             try
             {
-                signer = new SealSigner(tokensConfig, input.Selector);
+                // The payload comes as an untyped object, so it is turned back into text and
+                // deserialized again into the command.
+                SealSignatureCommand input = Json.Deserialize<SealSignatureCommand>(message.Message.Message.MessageR.ToString());
+            
+
+                Log.Debug($"Wpłynęło żądanie wykonania pieczęci {input.Selector}");
+
+                ISealsConfig tokensConfig = await GetSealsCfg();
+                if (tokensConfig == null)
+                {
+                    return await Reply(socketResponse, new SealSignatureCommit()
+                               { 
+                                   Result = "FAILURE",
+                                   Comment = "Nie podłączono pieczęci"
+                               });
+                }
+            
+                SealSigner signer;
+
+                try
+                {
+                    signer = new SealSigner(tokensConfig, input.Selector);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e.ToString());
+
+                    return await Reply(socketResponse, new SealSignatureCommit()
+                               {
+                                   Result = "FAILURE",
+                                   Comment = e.Message
+                               });
+                }
+            
+                // The format number from the request is cast straight to the profile enum; values with
+                // no matching profile get default PAdES parameters.
+                var signedDocument = signer.Signature(input.Document, (Config.SignatureProfile)input.SignatureFormat, input.User);
+                // Only reads the cache here, with no fresh validation, so a certificate that has not
+                // been checked yet is reported as invalid.
+                CertificateReport status = MemCache.GetItem(CacheConsts.IdCertyfikatu(signer.Certificate)) as CertificateReport;
+            
+                commit = new SealSignatureCommit()
+                                 { 
+                                     Result = "SUCCESS",
+                                     SignedDocument = signedDocument, 
+                                     SignerCertStatus = new CertificateStatus() 
+                                                            {
+                                                                Selector = input.Selector,
+                                                                IsValid = StatusOfCertificate(status)
+                                                            }
+                                 };
+                // The time to expiry is filled in only for valid certificates; the reason for
+                // invalidity is filled in only when a cached report exists.
+                if (commit.SignerCertStatus.IsValid) {
+                    commit.SignerCertStatus.TimeToExpireMs = TimeLeft (signer.Certificate);
+                } else if (status != null)
+                {
+                    commit.SignerCertStatus.ReasonInvalidity = status.Indication + " (" + status.SubIndication + ")";
+                }
+
             }
             catch (Exception e)
             {
+                // Any failure while sealing (e.g. the signing library's licence refusal) is
+                // replied to the hub, as the SealSigner failure above.
                 Log.Error(e.ToString());
-
-                return new SealSignatureCommit()
+                return await Reply(socketResponse, new SealSignatureCommit()
                            {
                                Result = "FAILURE",
                                Comment = e.Message
-                           };
-            }
-            
-            // The format number from the request is cast straight to the profile enum; values with
-            // no matching profile get default PAdES parameters.
-            var signedDocument = signer.Signature(input.Document, (Config.SignatureProfile)input.SignatureFormat, input.User);
-            // Only reads the cache here, with no fresh validation, so a certificate that has not
-            // been checked yet is reported as invalid.
-            CertificateReport status = MemCache.GetItem(CacheConsts.IdCertyfikatu(signer.Certificate)) as CertificateReport;
-            
-            var commit = new SealSignatureCommit()
-                             { 
-                                 Result = "SUCCESS",
-                                 SignedDocument = signedDocument, 
-                                 SignerCertStatus = new CertificateStatus() 
-                                                        {
-                                                            Selector = input.Selector,
-                                                            IsValid = StatusOfCertificate(status)
-                                                        }
-                             };
-            // The time to expiry is filled in only for valid certificates; the reason for
-            // invalidity is filled in only when a cached report exists.
-            if (commit.SignerCertStatus.IsValid) {
-                commit.SignerCertStatus.TimeToExpireMs = TimeLeft (signer.Certificate);
-            } else if (status != null)
-            {
-                commit.SignerCertStatus.ReasonInvalidity = status.Indication + " (" + status.SubIndication + ")";
+                           });
             }
 
             Log.Debug("Wykonano poprawną pieczęć dla dokumentu id: " + message.Message.Message.Id + ".");
@@ -114,6 +128,16 @@ namespace seal.QSealRole.Websocket
 
             return commit;
 
+        }
+
+        /// <summary>
+        /// Sends the commit to the hub as the JSON text of the reply's MessageR.
+        /// </summary>
+        private static async Task<SealSignatureCommit> Reply(s.WebSocketMessage socketResponse, SealSignatureCommit commit)
+        {
+            socketResponse.Message.MessageR = Json.Serialize(commit, false);
+            await WSocket.ToHub(socketResponse);
+            return commit;
         }
 
         /// <summary>

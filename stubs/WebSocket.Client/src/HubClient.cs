@@ -1,12 +1,16 @@
 // Stands in for the connection inside the house library WebSocket.Client (not to be had): a client over
 // System.Net.WebSockets.ClientWebSocket that connects to the hub, reads one JSON WebSocketMessage per
 // text message and hands it to the callback, sends WebSocketMessage as JSON text, and connects again
-// after the hub closes or cannot be reached.
+// after the hub closes or cannot be reached. A System.Numerics.BigInteger (013 CertWrap.Serial) goes as a
+// JSON number.
 using System;
+using System.Globalization;
 using System.IO;
+using System.Numerics;
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using WebSocket.Client.Common;
@@ -16,7 +20,7 @@ namespace WebSocket.Client.Client
     internal class HubClient : IWebSocketClient
     {
         private static readonly TimeSpan ReconnectDelay = TimeSpan.FromSeconds(5);
-        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, Converters = { new BigIntegerConverter() } };
 
         private readonly Func<WebSocketMessage, Task> _onMessage;
         private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
@@ -116,6 +120,19 @@ namespace WebSocket.Client.Client
                 {
                     Console.Error.WriteLine($"WebSocket {HubAddress}: wiadomość {Encoding.UTF8.GetString(data)}: {e.Message}");
                 }
+            }
+        }
+
+        private sealed class BigIntegerConverter : JsonConverter<BigInteger>
+        {
+            public override BigInteger Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+            {
+                return BigInteger.Parse(Encoding.UTF8.GetString(reader.ValueSpan), CultureInfo.InvariantCulture);
+            }
+
+            public override void Write(Utf8JsonWriter writer, BigInteger value, JsonSerializerOptions options)
+            {
+                writer.WriteRawValue(value.ToString(CultureInfo.InvariantCulture));
             }
         }
     }
