@@ -1,10 +1,8 @@
-using BELLAREN.Infrastructure;
-
 /// <summary>
-/// Startup module added by <see cref="ServiceStartupModule"/>. Nothing in the code says what it
-/// adds beyond being a module, so it has no stages of its own.
+/// Startup module added by <see cref="ServiceStartupModule"/>: the address registration of
+/// <see cref="StartupModule"/> (webservices / HttpServices into <see cref="ServiceRegistry"/>),
+/// under the name its caller uses.
 /// </summary>
-internal class ServiceDiscoveryModule : StartupModuleBase
+internal class ServiceDiscoveryModule : StartupModule
 {
-    public override string Name => "ServiceDiscoveryModule";
 }
