@@ -45,8 +45,8 @@ namespace Hub.Tests
             var commit = reply["Message"]["MessageR"];
             Assert.Equal("SUCCESS", (string)commit["Result"]);
             var seal = Assert.Single(commit["CertInfos"].AsArray());
-            Assert.Equal("Hub Test Seal", (string)seal["Cn"]);
-            Assert.Equal(1, (int)seal["Serial"]);
+            Assert.Equal("Test Seal", (string)seal["Cn"]);
+            Assert.Equal(2, (int)seal["Serial"]);
             Assert.Contains("SEAL-1", (string)commit["InfoType"]);
             Assert.DoesNotContain("1234", (string)commit["InfoType"]);
         }
@@ -56,7 +56,7 @@ namespace Hub.Tests
         {
             var reply = await fixture.Ask("SealStamp", "stamp-1", new
             {
-                Selector = new { Subject = "CN=Hub Test Seal,O=Test,C=PL" },
+                Selector = new { Subject = "CN=Test Seal,O=Back end,C=PL" },
                 Document = new { Name = "doc.xml", Mime = "text/xml", BytesBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("<doc/>")) }
             });
 
