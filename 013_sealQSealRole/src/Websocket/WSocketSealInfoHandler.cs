@@ -206,7 +206,7 @@ namespace seal.QSealRole.Websocket
 
             CertificateReport report = new CertificateReport()
             {
-                CertType = qc.GetQcTypeAsString(),
+                CertType = qc.GetQcType().ToString(),
                 Qualified = qc.IsQualified(),
                 Validation = _verifier.GeneralResult,
                 Indication = _verifier.GeneralResultDescription,

@@ -156,7 +156,7 @@ namespace seal.QSealRole.Websocket
         private long TimeLeft(X509Certificate cert)
         {
             var to = cert.NotAfter;
-            var now = DateTime.Now;
+            var now = DateTime.UtcNow; // UTC, as the certificate's NotAfter
 
             if (to > now)
             {
