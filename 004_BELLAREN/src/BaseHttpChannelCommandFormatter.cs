@@ -35,7 +35,9 @@ internal class BaseHttpChannelCommandFormatter : IHttpChannelCommandFormatter
 
     /// <summary>
     /// The command type header is always sent; each context header is added only when its value is
-    /// present, so receivers must treat them as optional.
+    /// present, so receivers must treat them as optional. Context headers travel under the keys
+    /// the receiver's CommandContext reads (HttpContextValuesProvider answers a key with the
+    /// request header of that name), dates in the context's own format.
     /// </summary>
     private ICollection<HttpClientHeader> buildHeaders(ICommandDto command)
     {
@@ -45,33 +47,32 @@ internal class BaseHttpChannelCommandFormatter : IHttpChannelCommandFormatter
         };
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext.UzytkownikId))
-            headers.Add(new HttpClientHeader("x-bellaren-appuser-on", this.CommandContext.UzytkownikId));
+            headers.Add(new HttpClientHeader(HeadersNames.UzytkownikId, this.CommandContext.UzytkownikId));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext.PodmiotId))
-            headers.Add(new HttpClientHeader("x-bellaren-appuserpodmiot-on", this.CommandContext.PodmiotId));
+            headers.Add(new HttpClientHeader(HeadersNames.PodmiotId, this.CommandContext.PodmiotId));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext?.CommandId))
-            headers.Add(new HttpClientHeader("x-bellaren-commandid-on", this.CommandContext?.CommandId));
+            headers.Add(new HttpClientHeader(HeadersNames.CommandId, this.CommandContext?.CommandId));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext?.TransactionId))
-            headers.Add(new HttpClientHeader("x-bellaren-transactionId-on", this.CommandContext?.TransactionId));
+            headers.Add(new HttpClientHeader(HeadersNames.TransactionId, this.CommandContext?.TransactionId));
 
-        // The "u" pattern gives a sortable string ending in Z; the value is formatted as stored,
-        // without conversion to UTC.
+        // The value is formatted as stored, without conversion to UTC.
         if (this.CommandContext?.TransactionDate != null)
-            headers.Add(new HttpClientHeader("x-bellaren-transactionDate-on", this.CommandContext?.TransactionDate.Value.ToString("u")));
+            headers.Add(new HttpClientHeader("TRD", this.CommandContext?.TransactionDate.Value.ToString(dataFormats.DateTime)));
 
         if (this.CommandContext?.TransactionTimeout != null)
-            headers.Add(new HttpClientHeader("x-bellaren-transactionTimeout-on", this.CommandContext?.TransactionTimeout.Value.ToString()));
+            headers.Add(new HttpClientHeader("TRT", this.CommandContext?.TransactionTimeout.Value.ToString()));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext?.TransactionCommand))
-            headers.Add(new HttpClientHeader("x-bellaren-TransactionCommand", this.CommandContext?.TransactionCommand));
+            headers.Add(new HttpClientHeader("TRC", this.CommandContext?.TransactionCommand));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext?.TransactionOwner))
-            headers.Add(new HttpClientHeader("x-bellaren-TransactionOwner", this.CommandContext?.TransactionOwner));
+            headers.Add(new HttpClientHeader("TRO", this.CommandContext?.TransactionOwner));
 
         if (!string.IsNullOrWhiteSpace(this.CommandContext?.TransactionQueue))
-            headers.Add(new HttpClientHeader("x-bellaren-TransactionQueue", this.CommandContext?.TransactionQueue));
+            headers.Add(new HttpClientHeader("TRQ", this.CommandContext?.TransactionQueue));
 
         return headers;
     }

@@ -11,12 +11,12 @@ internal class ContentTypeHttpChannelCommandFormatter : BaseHttpChannelCommandFo
     }
 
     /// <summary>
-    /// Only the content type differs from the base class; the body still comes from the JSON
-    /// serializer and the headers from the base.
+    /// The body comes from the JSON serializer and the headers from the base, so the content type
+    /// is JSON too (the receiver reads the body by its content type).
     /// </summary>
     public override Task SetHttpRequestContent(HttpClientRequest request, ICommandDto command)
     {
-        request.ContentType = "application/xml";
+        request.ContentType = "application/json";
         request.ContentValue = this.JsonSerializer.Serialize(command);
 
         return Task.CompletedTask;

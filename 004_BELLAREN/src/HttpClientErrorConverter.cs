@@ -25,7 +25,7 @@ internal class HttpClientErrorConverter : IHttpErrorMapper
         string contentType = ex.Headers.SingleOrDefault(x => x.Key.ToLower() == "content-type").Value?.FirstOrDefault();
         Exception clientError;
 
-        if (contentType == "application/problem+json")
+        if (contentType == ContentTypes.ServiceProblemDetailsJson)
         {
             clientError = createExceptionFromJson_ms(ex);
         }

@@ -10,11 +10,13 @@ class TransactionContextValues: IContextValuesProvider
 {
     private readonly string _userName;
     private readonly string _queueId;
+    private readonly string _transactionId;
 
-    public TransactionContextValues([NotNull]Transaction transaction)
+    public TransactionContextValues([NotNull]ITransactionBase transaction)
     {
         _userName = transaction.TransactionOwner;
         _queueId = transaction.TransactionQueue;
+        _transactionId = transaction.TransactionId;
     }
 
     public TransactionContextValues([NotNull]string userName, string queueId)
@@ -26,10 +28,14 @@ class TransactionContextValues: IContextValuesProvider
     public ActionSource ActionSource => ActionSource.Message;
 
     /// <summary>
-    /// Answers only the user-name and queue-id keys; every other name yields null.
+    /// Answers the user-name, queue-id and transaction-id keys; every other name yields null.
     /// </summary>
     public string GetValue(string name)
     {
+        if (name == context.TransactionId)
+        {
+            return _transactionId;
+        }
         if (name == ContextValuesNames.UserName)
         { 
             return _userName;

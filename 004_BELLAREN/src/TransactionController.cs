@@ -128,11 +128,11 @@ internal class TransactionController : ITransactionController
     {
         var providerAccess = _contextProvider.Get();
 
-        var commandId = providerAccess.GetValue(context.Lock);
+        var commandId = providerAccess.GetValue(context.TransactionId);
         var transactionCreated = providerAccess.GetValue(context.TransactionCreated);
 
-        // The command is sent only when the Lock value is set; with no lock, Commit and Rollback
-        // send nothing but still clear the context.
+        // The command is sent only inside a transaction (Begin stamps its id); without one, Commit
+        // and Rollback send nothing but still clear the context.
         if (!string.IsNullOrWhiteSpace(commandId))
             await _commandGateway.Send(command);
     }

@@ -46,7 +46,7 @@ internal class TransactionLogRepeater : ITransactionLogInvokeRepeater, IDisposab
                 TransactionDescription = transaction.TransactionDescription,
                 Log = log,
                 CommandType = commandType,
-                ContextValuesProvider = new TransactionContextValues(transaction.TransactionId, transaction.TransactionOwner)
+                ContextValuesProvider = new TransactionContextValues(transaction)
             });
         }
     }

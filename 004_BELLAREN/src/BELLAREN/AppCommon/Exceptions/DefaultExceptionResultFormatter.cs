@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
+using BELLAREN.Core.CommandGateway.ExceptionSerializers;
 using BELLAREN.Infrastructure;
 using BELLAREN.Infrastructure.ErrorHandling;
 using BELLAREN.Infrastructure.Exceptions;
@@ -12,15 +13,19 @@ namespace BELLAREN.AppCommon.Exceptions
     /// <summary>
     /// Turns any exception into a <see cref="ServiceProblemDto"/> reply
     /// (application/service-problem+json). The status comes from <see cref="IHttpException"/>,
-    /// else 500.
+    /// else 500. An exception that has a serializer travels serialized in
+    /// ExceptionDetails.Exception, which a calling service's HttpClientErrorConverter turns back
+    /// into the typed exception.
     /// </summary>
     public class DefaultExceptionResultFormatter : IExceptionHttpResponseFormatter
     {
         private readonly IJsonDataSerializer serializer;
+        private readonly IExceptionSerializerFactory exceptionSerializers;
 
-        public DefaultExceptionResultFormatter(IJsonDataSerializer serializer)
+        public DefaultExceptionResultFormatter(IJsonDataSerializer serializer, IExceptionSerializerFactory exceptionSerializers)
         {
             this.serializer = serializer;
+            this.exceptionSerializers = exceptionSerializers;
         }
 
         public Task<HttpErrorResponse> GetResponse(Exception exception, HttpRequestMetadata requestMetadata)
@@ -41,7 +46,8 @@ namespace BELLAREN.AppCommon.Exceptions
                     Message = exception.Message,
                     Type = exception.GetType().FullName,
                     StackTrace = exception.StackTrace,
-                    Raw = exception.ToString()
+                    Raw = exception.ToString(),
+                    Exception = this.exceptionSerializers.Get(exception.GetType())?.Serialize(exception)
                 }
             };
 

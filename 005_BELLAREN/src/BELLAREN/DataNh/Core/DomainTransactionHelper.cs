@@ -170,7 +170,7 @@ public static class DomainTransactionHelper
     // Rejects a transaction that started more than 10 seconds before the clock's current time,
     // even if the row is free. Example: started 12:00:00 and now 12:00:11 gives an exception; now
     // 12:00:09 goes ahead.
-    if (lockingDate.AddSeconds(10) < clock.Now)
+    if (lockingDate.AddSeconds(10) < clock.UtcNow)
       throw new Exception("Detected long locking (more than 10 seconds) on entity " + "Id: " + ContextTransactionId + " "
         + "LockDate: " + lockingDate.ToShortDateString() + ","
         + lockingDate.ToLongTimeString());
@@ -204,7 +204,7 @@ public static class DomainTransactionHelper
         DateTime lockDate = domain.LockTransactionDate.Value;
         // Second 10-second check, this time against the date stored on the row. It stops even the
         // owning transaction from going on under a stale lock.
-        if (lockDate.AddSeconds(10) < clock.Now)
+        if (lockDate.AddSeconds(10) < clock.UtcNow)
           throw new Exception("Detected long locking (more than 10 seconds) on entity (" + typeof(TDomain).Name + ": " + domain.LockTransactionId + ", " + domain.LockTransactionDomainId);
         }
 
