@@ -84,5 +84,19 @@ namespace Remote.Tests
             Assert.Contains("NotSupportedException", details.GetProperty("Raw").GetString());
             Assert.False(string.IsNullOrEmpty(details.GetProperty("Exception").GetString()));
         }
+
+        [Fact]
+        public async Task CommandMappedToHttpInCommandsChannelsGoesToItsServicesAddress()
+        {
+            // config/commands-channels.json maps TestQuery2, whose handler is local, to Http: the
+            // send in TestQueryHandler goes to BellarenTestRole's discovered address.
+            var response = await Post(program, "/test-query", new { });
+
+            var sent = await program.Peer.WaitFor(r => r.Path == "/test-query2");
+            Assert.Equal(HiddenMethod, sent.Method);
+            Assert.Equal("BellarenTestRole.TestQuery2", sent.Header("x-bellaren-cmd-on"));
+            var details = (await Problem(response)).GetProperty("ExceptionDetails");
+            Assert.Equal("BELLAREN.Infrastructure.CommandGateway.CommandGatewayException", details.GetProperty("Type").GetString());
+        }
     }
 }
