@@ -238,10 +238,11 @@ class ServiceStartupModule : StartupModuleBase
         builder.Register<ConfiguredLockFactory>().As<IDistributedLockFactory>().Scoped();
         builder.Register<LockGroupValidator>().As<ICloudDataSourceProvider>().Singleton();
         builder.Register<RedisDistributedSyncProvider>().As<IDistributedLockProvider>().Singleton();
-        // The lock and semaphore are keyed registrations under the same string key, so they must
-        // be resolved by that key rather than by interface alone.
-        builder.Register<RedisDistributedLock>().As<IDistributedLock>(StringTable.GetString(32260));
-        builder.Register<RedisDistributedSemaphore>().As<IDistributedSemaphore>(StringTable.GetString(32260));
+        // The lock and semaphore are keyed registrations under the provider names that
+        // ConfiguredLockFactory resolves them by, so they must be resolved by that key rather than
+        // by interface alone.
+        builder.Register<RedisDistributedLock>().As<IDistributedLock>(ProviderNameConstants.LockProviderNames.ProviderName);
+        builder.Register<RedisDistributedSemaphore>().As<IDistributedSemaphore>(ProviderNameConstants.SemaphoreProviderNames.ProviderName);
     }
 
     /// <summary>
