@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
 using BELLAREN.Infrastructure.Configuration;
 using BELLAREN.Infrastructure.Locking;
@@ -77,6 +79,45 @@ namespace Services.Tests
             var factory = scope.Resolve<IDistributedLockFactory>();
 
             await Assert.ThrowsAsync<InvalidConfigurationException>(() => factory.GetLock("lock", "no-such-group"));
+        }
+    }
+
+    public class LockGroupStartTests
+    {
+        /// <summary>
+        /// With the REDIS data source renamed and no default data source, lock group C names no
+        /// data source: the program's start stops at LockGroupValidator.
+        /// </summary>
+        [Fact]
+        public async Task StartStopsWhenALockGroupHasNoDataSource()
+        {
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "BELLAREN.ConsoleWebServiceApp.dll"));
+            start.ArgumentList.Add("--urls");
+            start.ArgumentList.Add("http://127.0.0.1:0");
+            start.Environment["BELLAREN_container__REDIS__Key"] = "OTHER";
+            using var process = Process.Start(start);
+            var output = process.StandardOutput.ReadToEndAsync();
+            var error = process.StandardError.ReadToEndAsync();
+
+            try
+            {
+                await process.WaitForExitAsync().WaitAsync(TimeSpan.FromSeconds(90));
+            }
+            finally
+            {
+                if (!process.HasExited)
+                    process.Kill(true);
+            }
+
+            Assert.NotEqual(0, process.ExitCode);
+            Assert.Contains(nameof(InvalidConfigurationException), await output + await error);
         }
     }
 }
