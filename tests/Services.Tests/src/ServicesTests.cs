@@ -31,10 +31,10 @@ namespace Services.Tests
             using var scope = program.Container.CreateScope();
             var cache = scope.Resolve<ICacheServiceFactory>().Create(null, CacheType.LOCAL);
 
-            await cache.Set("key", "value", TimeSpan.FromMilliseconds(300));
+            await cache.Set("key", "value", TimeSpan.FromSeconds(1));
             Assert.Equal("value", await cache.Get<string>("key"));
 
-            await Task.Delay(600);
+            await Task.Delay(1500);
             Assert.Null(await cache.Get<string>("key"));
         }
 
