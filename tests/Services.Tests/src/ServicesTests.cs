@@ -130,13 +130,19 @@ namespace Services.Tests
 
             public TaskCompletionSource Done { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
-            protected override Task<DateTime?> DoMaintenanceAsync()
+            /// <summary>
+            /// The job works 20 ms: the timer may fire up to a millisecond before the clock reaches
+            /// the time asked for, and a run that returns within that millisecond finds its own
+            /// time still pending and is not scheduled again.
+            /// </summary>
+            protected override async Task<DateTime?> DoMaintenanceAsync()
             {
                 Runs.Add(clock.UtcNow);
+                await Task.Delay(20);
                 if (Runs.Count < 3)
-                    return Task.FromResult<DateTime?>(clock.UtcNow.AddMilliseconds(Interval));
+                    return clock.UtcNow.AddMilliseconds(Interval);
                 Done.TrySetResult();
-                return Task.FromResult<DateTime?>(DateTime.MaxValue);
+                return DateTime.MaxValue;
             }
         }
     }
