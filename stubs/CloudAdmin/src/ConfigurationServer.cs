@@ -5,17 +5,14 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
+using Stubs;
 
 namespace CloudAdmin
 {
-    public sealed class ConfigurationServer : IDisposable
+    public sealed class ConfigurationServer : LoopbackServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _archive;
-
-        public Uri BaseAddress { get; }
 
         /// <summary>
         /// The body of the last POST /api/plik, or null before the first.
@@ -26,44 +23,17 @@ namespace CloudAdmin
         public ConfigurationServer(string archive, int port = 0)
         {
             _archive = Path.GetFullPath(archive);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-            _listener.Prefixes.Add(BaseAddress.ToString());
-            _listener.Start();
-            Task.Run(serve);
+            Listen(port);
         }
 
-        private async Task serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-                _ = Task.Run(() => answer(ctx));
-            }
-        }
-
-        private void answer(HttpListenerContext ctx)
+        protected override Task Answer(HttpListenerContext ctx)
         {
             using (var response = ctx.Response)
             {
                 if (ctx.Request.HttpMethod != "POST" || ctx.Request.Url.AbsolutePath != "/api/plik")
                 {
                     response.StatusCode = 404;
-                    return;
+                    return Task.CompletedTask;
                 }
                 using (var reader = new StreamReader(ctx.Request.InputStream))
                     LastRequest = reader.ReadToEnd();
@@ -72,11 +42,7 @@ namespace CloudAdmin
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);
             }
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stands in for the cloud admin service (see ConfigurationServer.cs): serves one configuration
 // archive on 127.0.0.1 until stopped, so that the program can be pointed at it with CloudAdminUrl or -c.
 using System;
-using System.Threading;
 
 namespace CloudAdmin
 {
@@ -16,13 +15,7 @@ namespace CloudAdmin
                 Environment.Exit(2);
             }
             using (var server = new ConfigurationServer(args[0], args.Length > 1 ? int.Parse(args[1]) : 0))
-            {
-                Console.WriteLine(server.BaseAddress);
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-                stop.Wait();
-            }
+                server.ServeUntilStopped();
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stands in for the trusted-list publisher (see Publisher.cs): serves a folder of lists on 127.0.0.1
 // until stopped, so that the program can be pointed at it with DSS_LOTL_URL.
 using System;
-using System.Threading;
 
 namespace TrustedListPublisher
 {
@@ -16,13 +15,7 @@ namespace TrustedListPublisher
                 Environment.Exit(2);
             }
             using (var publisher = new Publisher(args[0], args.Length > 1 ? int.Parse(args[1]) : 0))
-            {
-                Console.WriteLine(publisher.BaseAddress);
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-                stop.Wait();
-            }
+                publisher.ServeUntilStopped();
         }
     }
 }

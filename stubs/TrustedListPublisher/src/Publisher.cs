@@ -5,55 +5,25 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
+using Stubs;
 
 namespace TrustedListPublisher
 {
-    public sealed class Publisher : IDisposable
+    public sealed class Publisher : LoopbackServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
-
-        public Uri BaseAddress { get; }
 
         // port 0: a free port on 127.0.0.1
         public Publisher(string folder, int port = 0)
         {
             _folder = Path.GetFullPath(folder);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-            _listener.Prefixes.Add(BaseAddress.ToString());
-            _listener.Start();
-            Task.Run(serve);
+            Listen(port);
         }
 
         public Uri Address(string file) => new Uri(BaseAddress, file);
 
-        private async Task serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-                _ = Task.Run(() => answer(ctx));
-            }
-        }
-
-        private void answer(HttpListenerContext ctx)
+        protected override Task Answer(HttpListenerContext ctx)
         {
             using (var response = ctx.Response)
             {
@@ -62,18 +32,14 @@ namespace TrustedListPublisher
                 if (ctx.Request.HttpMethod != "GET" || !path.StartsWith(_folder + Path.DirectorySeparatorChar) || !File.Exists(path))
                 {
                     response.StatusCode = 404;
-                    return;
+                    return Task.CompletedTask;
                 }
                 byte[] body = File.ReadAllBytes(path);
                 response.ContentType = path.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) ? "application/vnd.etsi.tsl+xml" : "application/octet-stream";
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);
             }
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
+            return Task.CompletedTask;
         }
     }
 }

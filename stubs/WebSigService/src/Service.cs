@@ -14,7 +14,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -29,17 +28,15 @@ using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using Attribute = Org.BouncyCastle.Asn1.Cms.Attribute;
+using Stubs;
 
 namespace WebSigService
 {
-    public sealed class Service : IDisposable
+    public sealed class Service : LoopbackServer
     {
         private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly AsymmetricCipherKeyPair _key;
-
-        public Uri BaseAddress { get; }
 
         // port 0: a free port on 127.0.0.1
         public Service(int port = 0)
@@ -47,37 +44,10 @@ namespace WebSigService
             var gen = new RsaKeyPairGenerator();
             gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
             _key = gen.GenerateKeyPair();
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-            _listener.Prefixes.Add(BaseAddress.ToString());
-            _listener.Start();
-            Task.Run(serve);
+            Listen(port);
         }
 
-        private async Task serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-                _ = Task.Run(() => answer(ctx));
-            }
-        }
-
-        private void answer(HttpListenerContext ctx)
+        protected override Task Answer(HttpListenerContext ctx)
         {
             using (var response = ctx.Response)
             {
@@ -93,7 +63,7 @@ namespace WebSigService
                         case "assemble": reply = Assemble(JsonSerializer.Deserialize<AssembleRequest>(body, Json)); break;
                         default:
                             response.StatusCode = 404;
-                            return;
+                            return Task.CompletedTask;
                     }
                 }
                 catch (Exception e)
@@ -105,6 +75,7 @@ namespace WebSigService
                 response.ContentLength64 = json.Length;
                 response.OutputStream.Write(json, 0, json.Length);
             }
+            return Task.CompletedTask;
         }
 
         private object Prepare(PrepareRequest request)
@@ -185,11 +156,6 @@ namespace WebSigService
                 Name = Path.GetFileName(document.Name ?? "document") + ".p7s",
                 MimeType = "application/pkcs7-signature"
             };
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
 
         // The JSON the client sends and gets back (003 WebSig.DTO and quavirio.common.RemoteDocument)

@@ -11,21 +11,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Stubs;
 
 namespace WebSocketHub
 {
-    public sealed class Hub : IDisposable
+    public sealed class Hub : LoopbackServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly List<System.Net.WebSockets.WebSocket> _connections = new List<System.Net.WebSockets.WebSocket>();
         private readonly List<string> _replies = new List<string>();
-
-        public Uri BaseAddress { get; }
 
         // the address for WEBSOCKET_HUB
         public string HubAddress => "ws://" + BaseAddress.Authority + "/hub";
@@ -33,17 +30,7 @@ namespace WebSocketHub
         // port 0: a free port on 127.0.0.1
         public Hub(int port = 0)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-            _listener.Prefixes.Add(BaseAddress.ToString());
-            _listener.Start();
-            Task.Run(serve);
+            Listen(port);
         }
 
         public int Connections
@@ -67,24 +54,7 @@ namespace WebSocketHub
             return open.Length;
         }
 
-        private async Task serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-                _ = Task.Run(() => answer(ctx));
-            }
-        }
-
-        private async Task answer(HttpListenerContext ctx)
+        protected override async Task Answer(HttpListenerContext ctx)
         {
             string path = ctx.Request.Url.AbsolutePath;
             if (path == "/hub" && ctx.Request.IsWebSocketRequest)
@@ -148,11 +118,6 @@ namespace WebSocketHub
                 lock (_connections) _connections.Remove(socket);
                 socket.Dispose();
             }
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }

@@ -1,7 +1,5 @@
 // Stands in for the websocket hub (see Hub.cs): serves it on 127.0.0.1 until stopped, so that the seal
 // role can be pointed at it with WEBSOCKET_HUB=ws://127.0.0.1:<port>/hub.
-using System;
-using System.Threading;
 
 namespace WebSocketHub
 {
@@ -11,13 +9,7 @@ namespace WebSocketHub
         public static void Main(string[] args)
         {
             using (var hub = new Hub(args.Length > 0 ? int.Parse(args[0]) : 0))
-            {
-                Console.WriteLine(hub.BaseAddress);
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-                stop.Wait();
-            }
+                hub.ServeUntilStopped();
         }
     }
 }

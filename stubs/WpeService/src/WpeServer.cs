@@ -18,7 +18,6 @@ using System.Formats.Asn1;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
@@ -30,15 +29,15 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
+using Stubs;
 
 namespace WpeService
 {
-    public sealed class WpeServer : IDisposable
+    public sealed class WpeServer : LoopbackServer
     {
         private static readonly JsonNodeOptions NodeOptions = new JsonNodeOptions { PropertyNameCaseInsensitive = true };
         private const string TimeFormat = "yyyy-MM-ddTHH:mm:ss";
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly ConcurrentDictionary<string, Job> _jobs = new ConcurrentDictionary<string, Job>();
 
         private sealed class Job
@@ -48,42 +47,13 @@ namespace WpeService
             public bool Answered;
         }
 
-        public Uri BaseAddress { get; }
-
         // port 0: a free port on 127.0.0.1
         public WpeServer(int port = 0)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-            _listener.Prefixes.Add(BaseAddress.ToString());
-            _listener.Start();
-            Task.Run(serve);
+            Listen(port);
         }
 
-        private async Task serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-                _ = Task.Run(() => answer(ctx));
-            }
-        }
-
-        private void answer(HttpListenerContext ctx)
+        protected override Task Answer(HttpListenerContext ctx)
         {
             JsonNode reply;
             try
@@ -103,6 +73,7 @@ namespace WpeService
             ctx.Response.ContentLength64 = bytes.Length;
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
+            return Task.CompletedTask;
         }
 
         private JsonNode Handle(string function, JsonNode body)
@@ -495,12 +466,6 @@ namespace WpeService
                 pdf.Append($"{offset:D10} 00000 n \n");
             pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
             return Encoding.ASCII.GetBytes(pdf.ToString());
-        }
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
         }
     }
 }

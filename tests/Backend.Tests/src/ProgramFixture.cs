@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using BELLAREN.App.Host;
 using Xunit;
@@ -11,23 +13,27 @@ namespace Backend.Tests
     /// <summary>
     /// Starts the program once for the test run, through the builder that Program.Main uses, on a
     /// free port of 127.0.0.1, and waits until GET / answers. A derived fixture (in a test project of
-    /// its own, so the process is its own) may set environment variables (BELLAREN_*, …) first.
+    /// its own, so the process is its own) may set environment variables (BELLAREN_*, …) first, and
+    /// may keep what the program writes to the console.
     /// </summary>
     public class ProgramFixture : IDisposable
     {
         private readonly IBellarenApp app;
         private readonly Thread thread;
         private Exception failure;
+        private readonly ConsoleCopy console;
 
         public ProgramFixture() : this(null)
         {
         }
 
-        protected ProgramFixture(System.Collections.Generic.IDictionary<string, string> environment)
+        protected ProgramFixture(System.Collections.Generic.IDictionary<string, string> environment, bool keepConsole = false)
         {
             if (environment != null)
                 foreach (var pair in environment)
                     Environment.SetEnvironmentVariable(pair.Key, pair.Value);
+            if (keepConsole)
+                System.Console.SetOut(console = new ConsoleCopy(System.Console.Out));
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -68,10 +74,41 @@ namespace Backend.Tests
 
         public HttpClient Client { get; }
 
+        /// <summary> What the program has written to the console so far (null unless the fixture keeps it) </summary>
+        public string Console => console?.ToString();
+
         public virtual void Dispose()
         {
             Client.Dispose();
             (app as IDisposable)?.Dispose();
+        }
+
+        /// <summary> Passes what is written to the console on and keeps it </summary>
+        private sealed class ConsoleCopy : TextWriter
+        {
+            private readonly TextWriter inner;
+            private readonly StringBuilder text = new StringBuilder();
+
+            public ConsoleCopy(TextWriter inner) => this.inner = inner;
+
+            public override Encoding Encoding => inner.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (text) text.Append(value);
+                inner.Write(value);
+            }
+
+            public override void Write(string value)
+            {
+                lock (text) text.Append(value);
+                inner.Write(value);
+            }
+
+            public override string ToString()
+            {
+                lock (text) return text.ToString();
+            }
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Text;
 using Backend.Tests;
 using CloudAdmin;
 using Xunit;
@@ -19,20 +18,14 @@ namespace Host.Tests
     {
         public const string TracingOptionsFile = "S26175.json";
         private static readonly string Folder = AppContext.BaseDirectory;
-        private static readonly StringBuilder console = new StringBuilder();
         private static ConfigurationServer server;
 
-        public HostFixture() : base(Prepare())
+        public HostFixture() : base(Prepare(), keepConsole: true)
         {
             Server = server;
         }
 
         public ConfigurationServer Server { get; }
-
-        public string Console
-        {
-            get { lock (console) return console.ToString(); }
-        }
 
         private static IDictionary<string, string> Prepare()
         {
@@ -47,7 +40,6 @@ namespace Host.Tests
                              "\"Sources\": { \"Enabled\": [ \"AspNetCore\" ] } }");
             server = new ConfigurationServer(archive);
 
-            System.Console.SetOut(new CapturingWriter(System.Console.Out));
             return new Dictionary<string, string>
             {
                 ["CloudAdminUrl"] = server.BaseAddress.ToString(),
@@ -62,30 +54,6 @@ namespace Host.Tests
             base.Dispose();
             Server.Dispose();
             File.Delete(Path.Combine(Folder, "S18019.json"));
-        }
-
-        /// <summary>
-        /// Keeps what is written to the console and passes it on.
-        /// </summary>
-        private class CapturingWriter : TextWriter
-        {
-            private readonly TextWriter inner;
-
-            public CapturingWriter(TextWriter inner) => this.inner = inner;
-
-            public override Encoding Encoding => inner.Encoding;
-
-            public override void Write(char value)
-            {
-                lock (console) console.Append(value);
-                inner.Write(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (console) console.Append(value);
-                inner.Write(value);
-            }
         }
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
 using Backend.Tests;
 using Xunit;
 
@@ -23,17 +22,14 @@ namespace Queue.Tests
 
         public static readonly ConcurrentQueue<Activity> Spans = new ConcurrentQueue<Activity>();
 
-        public static readonly ConsoleTee Console = new ConsoleTee();
-
         private static ActivityListener listener;
 
-        public QueueProgramFixture() : base(Prepare())
+        public QueueProgramFixture() : base(Prepare(), keepConsole: true)
         {
         }
 
         private static IDictionary<string, string> Prepare()
         {
-            System.Console.SetOut(Console);
             listener = new ActivityListener
             {
                 ShouldListenTo = source => source.Name == ActivitySourceName,
@@ -62,34 +58,6 @@ namespace Queue.Tests
         {
             base.Dispose();
             listener.Dispose();
-        }
-    }
-
-    /// <summary>
-    /// Console output goes on to the real console and is kept for the tests to read.
-    /// </summary>
-    public class ConsoleTee : TextWriter
-    {
-        private readonly TextWriter original = System.Console.Out;
-        private readonly StringBuilder text = new StringBuilder();
-
-        public override Encoding Encoding => original.Encoding;
-
-        public override void Write(char value)
-        {
-            lock (text) text.Append(value);
-            original.Write(value);
-        }
-
-        public override void Write(string value)
-        {
-            lock (text) text.Append(value);
-            original.Write(value);
-        }
-
-        public string Text
-        {
-            get { lock (text) return text.ToString(); }
         }
     }
 

@@ -109,7 +109,7 @@ namespace Queue.Tests
 
             await gateway.Send(new ContextCommandMessageDto { CommandFullType = type, Body = new byte[] { 0xc0 }, Route = "unknown" });
 
-            Assert.True(await Until(() => QueueProgramFixture.Console.Text.Contains(type)));
+            Assert.True(await Until(() => program.Console.Contains(type)));
             await using var connection = await Connect();
             await using var channel = await connection.CreateChannelAsync();
             Assert.True(await Until(() => channel.QueueDeclarePassiveAsync("bellaren.inbox").GetAwaiter().GetResult().MessageCount == 0));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using Backend.Tests;
 using TrustedListPublisher;
 using Xunit;
@@ -15,17 +14,10 @@ namespace Seal.Tests
     /// </summary>
     public class SealFixture : ProgramFixture
     {
-        private static readonly StringWriter log = new StringWriter();
         private static Publisher publisher;
 
-        public SealFixture() : base(Prepare())
+        public SealFixture() : base(Prepare(), keepConsole: true)
         {
-        }
-
-        /// <summary> What the program has logged so far </summary>
-        public string Log
-        {
-            get { lock (log) return log.ToString(); }
         }
 
         private static IDictionary<string, string> Prepare()
@@ -40,8 +32,6 @@ namespace Seal.Tests
                 File.WriteAllText(Path.Combine(folder, Path.GetFileName(file)),
                     File.ReadAllText(file).Replace("http://127.0.0.1:5091/", publisher.BaseAddress.ToString()));
 
-            var tee = new Tee(Console.Out);
-            Console.SetOut(tee);
             return new Dictionary<string, string> { ["DSS_LOTL_URL"] = publisher.Address("lotl.xml").ToString() };
         }
 
@@ -49,30 +39,6 @@ namespace Seal.Tests
         {
             base.Dispose();
             publisher.Dispose();
-        }
-
-        private sealed class Tee : TextWriter
-        {
-            private readonly TextWriter console;
-
-            public Tee(TextWriter console)
-            {
-                this.console = console;
-            }
-
-            public override Encoding Encoding => console.Encoding;
-
-            public override void Write(char value)
-            {
-                lock (log) log.Write(value);
-                console.Write(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (log) log.Write(value);
-                console.Write(value);
-            }
         }
     }
 

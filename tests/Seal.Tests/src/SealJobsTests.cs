@@ -97,7 +97,7 @@ namespace Seal.Tests
         [Fact]
         public async Task ValidationSendsTheVerifyInfoRequestToTheSealRole()
         {
-            int Refusals() => Regex.Matches(program.Log, "Błąd serwisu Info").Count;
+            int Refusals() => Regex.Matches(program.Console, "Błąd serwisu Info").Count;
             // the hourly job's first run, at start, ends at the same refusal: it is waited for first
             for (int i = 0; i < 100 && Refusals() == 0; i++)
                 await Task.Delay(100);
