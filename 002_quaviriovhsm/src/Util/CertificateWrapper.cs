@@ -28,9 +28,11 @@ namespace quavirio.vhsm.Util
         /// <returns></returns>
         public byte[] GetSubjectKeyInfo()
         {
-            // Null when the certificate has no Subject Key Identifier extension, so the next line
-            // then throws.
+            // Null when the certificate has no Subject Key Identifier extension; null is then
+            // returned.
             Asn1OctetString keyInfo = _cert.GetExtensionValue(X509Extensions.SubjectKeyIdentifier);
+            if (keyInfo == null)
+                return null;
             // Returns the DER-encoded extension value, including its OCTET STRING wrapper, not the
             // bare key identifier.
             return keyInfo.GetDerEncoded();
