@@ -96,9 +96,9 @@ namespace quavirio.vhsm.Util
                     }
                     if (Cn != null)
                     {
-                        // Only the first CN of the subject is compared; a subject with no CN makes
-                        // First throw.
-                        if (Cn.Equals(cert.SubjectDN.GetValueList(X509Name.CN).Cast<string>().First()))
+                        // Only the first CN of the subject is compared; a subject with no CN does
+                        // not match.
+                        if (Cn.Equals(cert.SubjectDN.GetValueList(X509Name.CN).Cast<string>().FirstOrDefault()))
                         {
                             choose[cert]++;
                         }
