@@ -38,19 +38,19 @@ namespace quavirio.vhsm.Util
             Boolean check = false;
             foreach (String c in line)
             {
-                // Removes all whitespace, including spaces inside values, so "a b = c d" is stored
-                // as "ab"="cd".
-                string lines = Regex.Replace(c, @"\s+", "");
+                // Trims surrounding whitespace; whitespace is removed from keys only, so "a b = c d"
+                // is stored as "ab"="c d".
+                string lines = c.Trim();
                 check = checkSyntax(lines);
                 if (check)
                 {
-                    // Only the text between the first and second '=' is kept, so "k=a=b" stores
-                    // "a".
-                    String[] keyvalue = lines.Split('=');
+                    // Everything after the first '=' is kept as the value, so "k=a=b" stores
+                    // "a=b".
+                    String[] keyvalue = lines.Split(new[] { '=' }, 2);
                     try
                     {
                         // A duplicate key keeps its first value; the second is only logged.
-                        ht.Add(keyvalue[0].ToLower(), keyvalue[1]);
+                        ht.Add(Regex.Replace(keyvalue[0], @"\s+", "").ToLower(), keyvalue[1].Trim());
                     }
                     catch (ArgumentException a)
                     {
