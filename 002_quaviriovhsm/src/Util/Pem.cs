@@ -114,7 +114,7 @@ namespace quavirio.vhsm.Util
 
         public static byte[] ToPem(Pkcs10CertificationRequest p10)
         {
-            PemObject pemObj = new PemObject("PKCS10", p10.GetEncoded());
+            PemObject pemObj = new PemObject("CERTIFICATE REQUEST", p10.GetEncoded());
             return toPem(pemObj);
         }
 
