@@ -65,7 +65,7 @@ namespace quavirio.websig.SB
     {
       AdesSignatureParameters adesParms;
       {
-        if (document.Mime == "application/pdf" || FileUtils.IsPdf(Convert.FromBase64String(document.BytesBase64))) {
+        if (document.Mime == "application/pdf" || (document.BytesBase64 != null && FileUtils.IsPdf(Convert.FromBase64String(document.BytesBase64)))) {
           adesParms = new PadesSignatureParameters();
         }
         else {
