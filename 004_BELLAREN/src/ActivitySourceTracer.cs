@@ -43,7 +43,7 @@ internal class ActivitySourceTracer : ITracer
 			name,
 			kind,
 			spanAttributes,
-			null);
+			links?.OfType<SpanLink>());
 	}
 
 	public ISpan StartRootSpan(string name, SpanKind kind = SpanKind.Internal, ISpanAttributes attributes = null,
@@ -57,7 +57,7 @@ internal class ActivitySourceTracer : ITracer
 			name,
 			kind,
 			spanAttributes,
-			null,
+			links?.OfType<SpanLink>(),
 			startTimestamp);
 	}
 
@@ -72,7 +72,7 @@ internal class ActivitySourceTracer : ITracer
 			name,
 			kind,
 			spanAttributes,
-			null);
+			links?.OfType<SpanLink>());
 	}
 
 	public ISpan StartSpan(string name, SpanKind kind = SpanKind.Internal, ISpan parent = null, ISpanAttributes attributes = null,
@@ -86,7 +86,7 @@ internal class ActivitySourceTracer : ITracer
 			name,
 			kind,
 			spanAttributes,
-			null,
+			links?.OfType<SpanLink>(),
 			startTimestamp);
 	}
 
