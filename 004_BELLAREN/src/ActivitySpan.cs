@@ -9,6 +9,7 @@ internal class ActivitySpan : ISpan
 {
 	private readonly Activity _activity;
 	private readonly bool _isRootSpan;
+	private Activity _previousActivity;
 
 	public ISpanContext Context => new SpanContext(_activity.Context);
 	public bool IsRecording => _activity.IsAllDataRequested;
@@ -186,6 +187,7 @@ internal class ActivitySpan : ISpan
 		// root span begins its own trace.
 		if (_isRootSpan)
 		{
+			_previousActivity = Activity.Current;
 			Activity.Current = default;
 			_activity.Start();
 			return;
@@ -196,14 +198,24 @@ internal class ActivitySpan : ISpan
 
 	public void End()
 	{
+		StopActivity();
+	}
+
+	private void StopActivity()
+	{
+		var wasCurrent = Activity.Current == _activity;
 		_activity.Stop();
+		if (_isRootSpan && wasCurrent)
+		{
+			Activity.Current = _previousActivity;
+		}
 	}
 
 	public void End(DateTimeOffset endTimestamp)
 	{
 		// The end time must be set before Stop. Stop only fills in the end time when none is set.
 		_activity.SetEndTime(endTimestamp.UtcDateTime);
-		_activity.Stop();
+		StopActivity();
 	}
 
 	/// <summary>
