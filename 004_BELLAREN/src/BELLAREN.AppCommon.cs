@@ -79,8 +79,8 @@ internal class EfCoreTracingConfigurer : ITracerProviderConfigurer
     private static void AlterActivityFromDbCommand(TracingOptions options, EntityFrameworkInstrumentationOptions configureEfInstrumentationOptions)
     {
         TracingEfCoreInstrumentationOptions efCoreOptions = options.Sources.EfCore;
-        if (efCoreOptions is not null &&
-            !efCoreOptions.SetOperationAttribute && !efCoreOptions.SetStatementAttribute)
+        if (efCoreOptions is null ||
+            (!efCoreOptions.SetOperationAttribute && !efCoreOptions.SetStatementAttribute))
         {
             return;
         }
