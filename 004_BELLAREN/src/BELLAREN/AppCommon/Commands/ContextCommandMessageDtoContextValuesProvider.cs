@@ -51,6 +51,8 @@ public class ContextCommandMessageDtoContextValuesProvider : IContextValuesProvi
                 return this.context.TransactionOwner;
             case "TRD":
                 return this.context.TransactionDate;
+            case "TRQ":
+                return this.context.TransactionQueue;
             case "TRT":
                 // A missing timeout yields null rather than "0".
                 int? transactionTimeout = this.context.TransactionTimeout;
