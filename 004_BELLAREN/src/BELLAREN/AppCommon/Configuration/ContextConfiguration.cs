@@ -31,9 +31,12 @@ namespace BELLAREN.AppCommon.Configuration
         public ICloudDataSource GetDataSourceSync(string containerKey = null)
         {
  
-            var podmiotContainer = serviceConfiguration.GetDataSourceMapSync(context.PodmiotId, containerKey);
-            if (podmiotContainer != null)
-                return  serviceConfiguration.GetDataSourceSync(podmiotContainer);
+            if (context != null && !string.IsNullOrEmpty(context.PodmiotId))
+            {
+                var podmiotContainer = serviceConfiguration.GetDataSourceMapSync(context.PodmiotId, containerKey);
+                if (podmiotContainer != null)
+                    return  serviceConfiguration.GetDataSourceSync(podmiotContainer);
+            }
             
 
             return  serviceConfiguration.GetDataSourceSync(containerKey);
