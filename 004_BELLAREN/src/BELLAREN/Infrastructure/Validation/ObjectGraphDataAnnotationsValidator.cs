@@ -32,9 +32,8 @@ namespace BELLAREN.Infrastructure.Validation
                 validationResults = new List<ValidationResult>();
             }
 
-            // Tracks visited objects by their Equals, so equal but distinct objects are validated
-            // only once.
-            HashSet<object> validatedObjects = new HashSet<object>();
+            // Tracks visited objects by reference, so each distinct object is validated once.
+            HashSet<object> validatedObjects = new HashSet<object>(ReferenceEqualityComparer.Instance);
 
             // Holds the path of property names and indexes from the root, used to prefix member
             // names in results.
