@@ -15,9 +15,14 @@ internal class ExceptionSerializerFactory : IExceptionSerializerFactory
     /// SerializationConstructor; types not seen here are checked lazily.
     /// </summary>
     private static readonly ConcurrentDictionary<Type, bool> CachedIsMatched = new(
-        AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).Where(IsMatched).ToDictionary(t => t, t => true)
+        AppDomain.CurrentDomain.GetAssemblies().SelectMany(GetLoadableTypes).Where(IsMatched).ToDictionary(t => t, t => true)
     );
     private static bool IsMatched(Type t) => typeof(Exception).IsAssignableFrom(t) && t.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Any(ci => ci.CustomAttributes.Any(ca => ca.AttributeType == typeof(SerializationConstructorAttribute)));
+    private static IEnumerable<Type> GetLoadableTypes(Assembly a)
+    {
+        try { return a.GetTypes(); }
+        catch (ReflectionTypeLoadException e) { return e.Types.OfType<Type>(); }
+    }
     
     private readonly ConcurrentDictionary<Type, ISpecificExceptionSerializer> _cachedSerializersMap;
     private readonly IExceptionSerializer _exceptionSerializer;
