@@ -115,10 +115,8 @@ internal class GraceContainerAdapter : IContainer, IResolver, IDisposable
     /// <returns>True if the type is registered for the service type otherwise false.</returns>
     public bool TryResolve<TService>(out TService service)
     {
-        // Resolve is called with no key, so any exception from Grace for an unresolvable type
-        // comes out of this call.
-        service = Resolve<TService>();
-        return false;
+        // Grace is asked with no key, so an unresolvable type yields false and a default service.
+        return container.TryLocate(out service);
     }
 
     /// <summary>
@@ -135,7 +133,7 @@ internal class GraceContainerAdapter : IContainer, IResolver, IDisposable
 
     public object TryResolve(Type type)
     {
-        return this.container.Locate(type);
+        return this.container.LocateOrDefault(type, null);
     }
 
     #endregion IContainer Members
