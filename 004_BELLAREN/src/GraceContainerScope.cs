@@ -93,10 +93,10 @@ internal class GraceContainerScope : IContainerScope
     {
         try
         {
-            // This returns true even when GetService gives null for an unregistered type; false
-            // comes only from an exception.
+            // This returns false when GetService gives null for an unregistered type or when
+            // it throws.
             serv = _serviceProvider.GetService<TService>();
-            return true;
+            return serv != null;
         }
         catch { }
 
