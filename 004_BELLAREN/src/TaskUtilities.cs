@@ -30,7 +30,7 @@ internal static class TaskUtilities
             {
                 return action();
             }
-            return Task.Delay(delay).ContinueWith(t => action(), TaskContinuationOptions.OnlyOnRanToCompletion);
+            return Task.Delay(delay).ContinueWith(t => action(), TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap();
         });
     }
 
