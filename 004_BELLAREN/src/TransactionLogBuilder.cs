@@ -76,7 +76,7 @@ internal class TransactionLogBuilder : ITransactionLogBuilder
             DataUtworzenia = _clock.UtcNow,
 
             TransactionId = _commandContext.TransactionId,
-            TransactionDate = _commandContext.TransactionDate?.ToString(dataFormats.Guid),
+            TransactionDate = _commandContext.TransactionDate?.ToString(dataFormats.DateTime),
 
             TransactionOwner = _commandContext.TransactionOwner,
             TransactionQueue = _commandContext.TransactionQueue,
