@@ -60,6 +60,8 @@ internal class ZipCompression : ICompression
             ZipCompression.LogMessage("Create folder: " + directoryName);
             Directory.CreateDirectory(directoryName);
         }
+        if (string.IsNullOrEmpty(fileToExtract.Name))
+            return;
         switch (overwriteMethod)
         {
             case Overwrite.Always:
