@@ -19,9 +19,9 @@ namespace BELLAREN.Data
             var registerModelMappingToBuilderMethod = typeof(RegistrationBuilderDomainMappingExtensions)
                 .GetMethod("RegisterModelMappingToBuilder", BindingFlags.NonPublic | BindingFlags.Static);
 
-            // Every type assignable to the interface matches, including the interface itself and
-            // any abstract implementations. All of them are registered as below.
-            var maps = assembly.GetTypes().Where(t => modelMappingInterface.IsAssignableFrom(t));
+            // Every concrete type assignable to the interface matches; the interface itself and
+            // any abstract implementations are skipped. All matches are registered as below.
+            var maps = assembly.GetTypes().Where(t => modelMappingInterface.IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
 
             foreach (var type in maps)
             {
