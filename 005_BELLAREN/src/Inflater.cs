@@ -381,9 +381,17 @@ internal sealed class Inflater
 
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            // A single Read may return fewer bytes than asked. The shortfall is not retried.
-            int bytesRead = stream.Read(buffer, offset, count);
-            TotalBitCount += bytesRead << 3;
+            // A single Read may return fewer bytes than asked, so keep reading until count bytes
+            // arrive.
+            while (count > 0)
+            {
+                int bytesRead = stream.Read(buffer, offset, count);
+                if (bytesRead <= 0)
+                    throw new EndOfStreamException("Compressed data ended inside a stored block.");
+                TotalBitCount += (long)bytesRead << 3;
+                offset += bytesRead;
+                count -= bytesRead;
+            }
         }
     }
 
@@ -415,10 +423,10 @@ internal sealed class Inflater
         internal void AppendBytes(byte[] data, int offset, int count)
         {
             bytesWritten += count;
-            // A chunk at least as large as the window keeps only its first windowSize bytes.
+            // A chunk at least as large as the window keeps only its last windowSize bytes.
             if (count >= windowSize)
             {
-                Array.Copy(data, offset, buffer, 0, windowSize);
+                Array.Copy(data, offset + count - windowSize, buffer, 0, windowSize);
                 position = 0;
                 return;
             }
