@@ -52,6 +52,7 @@ namespace BELLAREN.Infrastructure.Swagger
             _additionalTypes.ForEach(x => tempTypes.Add(x));
             foreach (var type in tempTypes)
             {
+                if (definition.ContainsKey(type.Name ?? "")) continue;
                 var x1 = GetModel(type);
                 if (!definition.ContainsKey(x1.Item1))
                     definition.Add(x1.Item1, x1.Item2);
@@ -325,11 +326,13 @@ namespace BELLAREN.Infrastructure.Swagger
                                             }
 
                                             // Adds definitions for types queued by this command's
-                                            // response only once. Types those definitions queue
-                                            // stay pending until the next command's do-while loop
-                                            // or a later call, so the last command's nested
-                                            // response types can be left out of the file.
-                                            var types = SprawdzAdditionalTypes(definitions);
+                                            // response, repeating until nothing is left queued,
+                                            // so nested response types reach the file too.
+                                            while (_additionalTypes.Any())
+                                            {
+                                                var types = SprawdzAdditionalTypes(definitions);
+                                                _additionalTypes = _additionalTypes.Except(types).ToList();
+                                            }
                                         }
                                     }
                             }
