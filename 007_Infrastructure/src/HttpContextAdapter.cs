@@ -163,6 +163,7 @@ internal class HttpContextAdapter : IHttpContext, IHttpContextAccessor, IHttpCon
     {
         if (_HttpContextParent != null) return _HttpContextParent.ReturnHtml(html);
         HttpContext.Response.ContentType = "text/html; charset=UTF-8";
+        _isHandled = true;
         return HttpContext.Response.WriteAsync(html, System.Text.Encoding.UTF8);
     }
     public async Task ReturnStream(Stream stream)
