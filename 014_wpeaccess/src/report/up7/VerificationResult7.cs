@@ -55,7 +55,8 @@ namespace wpe.access.report.up7
             "\tOpis : " + Opis + "\n" +
             "\tTyp : " + Typ + "\n" +
             "\tZakres:\n";
-            // Zakres has no default value, so a null list throws here.
+            // Zakres has no default value, so a null list is skipped here.
+            if (Zakres != null)
             foreach (SignatureReference sigRef in Zakres)
             {
                 info += "\t\t" + sigRef + "\n";
