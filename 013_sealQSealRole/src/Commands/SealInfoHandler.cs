@@ -63,9 +63,8 @@ public class SealInfoHandler : BaseSealHandler<SealInfoCommand>
                     continue;
 
                 var x500 = cert.SubjectDN;
-                // First() throws when the subject has no CN; the outer catch then turns the whole
-                // request into FAILURE.
-                string cn = x500.GetValueList(X509Name.CN).Cast<string>().First();
+                // A subject with no CN gives a null Cn.
+                string cn = x500.GetValueList(X509Name.CN).Cast<string>().FirstOrDefault();
                 
                 CertificateReport verify;
                 // Validation runs only when Info is "VERIFY" in any letter case; any other value

@@ -73,8 +73,8 @@ namespace seal.QSealRole.Websocket
                     }
                     
                     X509Name x500 = cert.SubjectDN;
-                    // First() throws when the subject has no CN, and that fails the whole request.
-                    string cn = x500.GetValueList(X509Name.CN).Cast<string>().First();
+                    // A subject with no CN gives a null Cn.
+                    string cn = x500.GetValueList(X509Name.CN).Cast<string>().FirstOrDefault();
                     CertificateReport verify = null;
                     if (string.Equals(input.Info, "VERIFY", StringComparison.OrdinalIgnoreCase))
                     {
