@@ -12,7 +12,8 @@ namespace Host.Tests
     /// Starts the program with the setup tier turned on: the setup module list (S18019.json) names
     /// CloudAdminConfigSetupModule, and CloudAdminUrl points at the cloud admin stand-in, which
     /// serves an archive holding the tracing options (S26175.json: console exporter, ASP.NET Core
-    /// spans). A CORS policy comes from the environment. The console is captured for the spans.
+    /// spans). A CORS policy comes from the environment, and this assembly's role (HostTestRole) is
+    /// loaded beside the shipped ones. The console is captured for the spans.
     /// </summary>
     public class HostFixture : ProgramFixture
     {
@@ -30,6 +31,7 @@ namespace Host.Tests
         private static IDictionary<string, string> Prepare()
         {
             File.Delete(Path.Combine(Folder, TracingOptionsFile));
+            File.Delete(Path.Combine(Folder, "Swagger.json"));
             File.WriteAllText(Path.Combine(Folder, "S18019.json"),
                 "{ \"CloudModules\": { \"BellarenModules\": [ \"BELLAREN.AppCommon.ConfigLoader.CloudAdminConfigSetupModule, BELLAREN\" ] } }");
 
@@ -46,6 +48,8 @@ namespace Host.Tests
                 ["Cors__Origins__0"] = "http://client.test",
                 ["Cors__Methods__0"] = "POST",
                 ["Cors__Headers__0"] = "Content-Type",
+                ["BELLAREN_RuntimeServices__ApplicationServices__2__ServiceName"] = "Host.Tests",
+                ["BELLAREN_RuntimeServices__ApplicationServices__2__AssemblyPath"] = "Host.Tests.dll",
             };
         }
 

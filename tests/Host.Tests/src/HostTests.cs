@@ -41,6 +41,11 @@ namespace Host.Tests
                 .GetProperty("properties").GetProperty("atr1");
             Assert.Equal("string", atr1.GetProperty("type").GetString());
             Assert.StartsWith("Nazwa Prop1", atr1.GetProperty("description").GetString());
+
+            // Model types that refer to each other, and a type reached only through a response.
+            var definitions = doc.GetProperty("definitions");
+            foreach (var type in new[] { "TreeCommand", "TreeNode", "TreeLeaf", "TreeAnswer", "TreeReply" })
+                Assert.True(definitions.TryGetProperty(type, out _), type);
         }
 
         [Fact]
