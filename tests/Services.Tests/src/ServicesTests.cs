@@ -58,6 +58,9 @@ namespace Services.Tests
             try
             {
                 var zip = WriteZip(folder, "config/settings.json", "{}");
+                // Archives often list a folder as an entry of its own.
+                using (var archive = ZipFile.Open(zip, ZipArchiveMode.Update))
+                    archive.CreateEntry("config/");
                 var target = Path.Combine(folder, "target");
                 using var scope = program.Container.CreateScope();
 

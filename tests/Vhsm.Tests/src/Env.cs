@@ -25,11 +25,11 @@ namespace Vhsm.Tests
             return dir;
         }
 
-        /// <summary> vhsm.json of a PKCS12FOLDER hsm whose tokens live in dir/tokens </summary>
+        /// <summary> vhsm.json of a PKCS12FOLDER hsm whose tokens live in "dir/my tokens" </summary>
         public static string FolderConfig(string dir)
         {
             string conf = Path.Combine(dir, "p12folder.conf");
-            File.WriteAllText(conf, "directories.tokendir=" + Path.Combine(dir, "tokens") + "\n");
+            File.WriteAllText(conf, "directories.tokendir = " + Path.Combine(dir, "my tokens") + "\n");
             return WriteJson(dir, new { Type = "PKCS12FOLDER", Config = conf });
         }
 

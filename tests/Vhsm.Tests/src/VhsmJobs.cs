@@ -213,7 +213,7 @@ namespace Vhsm.Tests
 
         protected override Type WrongPinException => typeof(CryptographicException);
 
-        protected override string Address => Path.Combine(F.Dir, "tokens");
+        protected override string Address => Path.Combine(F.Dir, "my tokens");
 
         /// <summary> a configuration named without a folder is read from the working directory </summary>
         [Fact]
