@@ -43,6 +43,10 @@ namespace Library.Tests
 
             Assert.IsType<XadesDetachedParameters>(signer.Parameters);
             Assert.Equal("SHA384", signer.Parameters.HashAlgorithm);
+
+            // A document given by its address carries no content.
+            signer.Sign(new RemoteDocument { Name = "b.xml", Mime = "text/xml", Url = "http://127.0.0.1/b.xml" }, Pem.ToPem(_chain[0]));
+            Assert.IsType<XadesDetachedParameters>(signer.Parameters);
         }
 
         private class ParametersOnly : PASigner
