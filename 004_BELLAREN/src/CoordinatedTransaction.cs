@@ -20,17 +20,17 @@ internal class CoordinatedTransaction : ITransaction, IDisposable
 
    public Task Commit()
    {
-       return SingletonHolder126.Invoke(_controller);
+       return TransactionControllerActions.Commit(_controller);
    }
 
    public Task Rollback()
    {
-       return SingletonHolder127.Invoke(_controller);
+       return TransactionControllerActions.Rollback(_controller);
    }
 
    public Task ScheduleCommit()
    {
-       return SingletonHolder128.Invoke(_controller);
+       return TransactionControllerActions.CommitIfActive(_controller);
    }
 
    #region IDisposable Members

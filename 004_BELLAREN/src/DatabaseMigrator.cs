@@ -43,7 +43,7 @@ internal class DatabaseMigrator
         migrationContext.ContainerKey = containerKey;
         migrationContext.MigrationModule = module;
 
-        SingletonHolder059.eek().Each(startupModule => GetModule<IMigrationModule>(startupModule)?.BeforeUpgrade(migrationContext), StringTable.GetString(26656));
+        ApplicationStartupModules.GetInstance().Each(startupModule => GetModule<IMigrationModule>(startupModule)?.BeforeUpgrade(migrationContext), StringTable.GetString(26656));
 
         using (var upgradeScope = _containerAccess.Container.CreateScope())
         {
@@ -62,7 +62,7 @@ internal class DatabaseMigrator
             }
         }
 
-        SingletonHolder059.eek().Each(startupModule => GetModule<IMigrationModule>(startupModule)?.AfterUpgrade(migrationContext), StringTable.GetString(26694));
+        ApplicationStartupModules.GetInstance().Each(startupModule => GetModule<IMigrationModule>(startupModule)?.AfterUpgrade(migrationContext), StringTable.GetString(26694));
     }
 
     private T GetModule<T>(IStartupModule startupModule)

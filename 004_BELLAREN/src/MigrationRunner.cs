@@ -51,7 +51,7 @@ internal class MigrationRunner {
             await _lifecycleHook.EndAsync(scope);
 
             stopWatch.Stop();
-            SingletonHolder039.Info(
+            StartupMetrics.Info(
                 "Migration Log/Upgrade finished",
                 stopWatch.ElapsedMilliseconds);
         }

@@ -38,7 +38,7 @@ internal class RollbackTransactionHandler : CommandHandler<RollbackTransactionCo
       var transaction = await _transactionStore.GetWithCommandsInProgressOrFail(_context.TransactionId);
 
       if (transaction == null)
-         throw new System.Transactions.TransactionException(SingletonHolder113.Invoke());
+         throw new System.Transactions.TransactionException(TransactionMessages.NotExists());
 
       // The state is marked before participants are notified, so it is already ROLLBACKING while
       // the log is sent.

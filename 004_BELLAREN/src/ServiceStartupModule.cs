@@ -196,7 +196,7 @@ class ServiceStartupModule : StartupModuleBase
         builder.Register<MessageGatewayRegistry>().As<IMessageGatewayRegistry>().Singleton();
         // The startup module list is supplied as an existing instance, so modules enlisted
         // elsewhere and the container share one object.
-        builder.RegisterInstanceAs<IStartupModules>((IStartupModules)SingletonHolder059.GetInstance());
+        builder.RegisterInstanceAs<IStartupModules>((IStartupModules)ApplicationStartupModules.GetInstance());
         // Two formatters share IMessageFormatter. The resolver and factory registered next choose
         // between them.
         builder.Register<SerializerMessageFormatter>().As<IMessageFormatter>().Singleton();
@@ -230,7 +230,7 @@ class ServiceStartupModule : StartupModuleBase
     static void RegisterServiceDiscoveryServices(IRegistrationBuilder builder)
     {
         builder.Register<ServiceDiscoveryProvider>().As<IServiceDiscovery>().Singleton();
-        builder.RegisterInstanceAs<ServiceDiscovery>(SingletonHolder072.GetInstance());
+        builder.RegisterInstanceAs<ServiceDiscovery>(ServiceDiscoveryInstance.GetInstance());
     }
 
     static void RegisterWorkerServices(IRegistrationBuilder builder)

@@ -46,7 +46,7 @@ class StartupModuleRunner : IDisposable
         logger.Trace("StartupModuleController.Run()");
 
         // This runs before any stage starts.
-        SingletonHolder138.SetupComplete(SingletonHolder137.GetInstance());
+        SetupTier.SetupComplete(SetupModulesInstance.GetInstance());
         // The stage name is set before iterating, so modules added during this stage are brought
         // up to the same point by CallModule.
         this.currentActionName = StringTable.GetString(18707);
@@ -197,7 +197,7 @@ class StartupModuleRunner : IDisposable
 
          
         // The elapsed time of the whole stage is recorded under the stage name.
-        SingletonHolder039.AddCounter(actionName, s.ElapsedMilliseconds);
+        StartupMetrics.AddCounter(actionName, s.ElapsedMilliseconds);
     }
 
     public void RunAfterActions(IStartupModule module, string actionName)
@@ -257,7 +257,7 @@ class StartupModuleRunner : IDisposable
 
         // The counter name gets a suffix, keeping it apart from the counter EachModule writes for
         // the same action name.
-        SingletonHolder039.AddCounter(actionName + StringTable.GetString(23919), s.ElapsedMilliseconds);
+        StartupMetrics.AddCounter(actionName + StringTable.GetString(23919), s.ElapsedMilliseconds);
     }
 
     public void Dispose()

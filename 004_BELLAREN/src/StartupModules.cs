@@ -16,7 +16,7 @@ internal class TransactionsStartupModule: StartupModuleBase
         builder.Register<TransactionController>().As<BELLAREN.Infrastructure.Transactions.ITransactionController>().Scoped();
         builder.Register<TransactionLogRegistrar>().As<BELLAREN.AppCommon.Transactions.ITransactionLog>().Scoped();
         builder.Register<TransactionLogBuilder>().As<BELLAREN.AppCommon.Transactions.Client.ITransactionLogBuilder>().Scoped();
-        // Registered as a singleton, so the instance passed to SingletonHolder079 at start is the
+        // Registered as a singleton, so the instance passed to CommandRetryPolicyStartup at start is the
         // same one the container hands out.
         builder.Register<TransactionCommandPolicy>().As<ICommandRetryPolicy>().Singleton();
         builder.Register<TransactionIdGenerator>().As<ITextNormalizer>().Singleton();
@@ -30,7 +30,7 @@ internal class TransactionsStartupModule: StartupModuleBase
     public override Task StartAsync(IStartupContext context)
     {
         // Runs after Configure, once the container can resolve the registered policy.
-        SingletonHolder079.Initialize(context.Container.Resolve<ICommandRetryPolicy>());
+        CommandRetryPolicyStartup.Initialize(context.Container.Resolve<ICommandRetryPolicy>());
         return Task.CompletedTask;
     }
 }

@@ -35,10 +35,10 @@ class StartupService : IStartupService
 
         long ls_elapsed = 0;
         // With no stopwatch held, the timing table and the completion log are both skipped.
-        if (SingletonHolder078.GetStopwatch() != null)
+        if (StartupStopwatch.GetStopwatch() != null)
         {
-            SingletonHolder078.GetStopwatch().Stop();
-            ls_elapsed = SingletonHolder078.GetStopwatch().ElapsedMilliseconds;
+            StartupStopwatch.GetStopwatch().Stop();
+            ls_elapsed = StartupStopwatch.GetStopwatch().ElapsedMilliseconds;
             ServiceStartupComplete(ls_elapsed);
         }
 

@@ -44,7 +44,7 @@ namespace BELLAREN.AppCommon.Startup
 
         public void Run()
         {           
-            SingletonHolder139.Initialize(this.moduleController);
+            StartupModuleRunnerStages.RunAllStages(this.moduleController);
         }
 
         public void AddStartupModule(IStartupModule module)

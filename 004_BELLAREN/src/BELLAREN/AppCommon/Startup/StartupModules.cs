@@ -27,7 +27,7 @@ namespace BELLAREN.AppCommon.Startup
             // These null checks guard against a missing runner.
             if (this.moduleController != null)
             {
-                SingletonHolder140.Initialize(this.moduleController);
+                StartupModuleRunnerStages.Initialize(this.moduleController);
             }
         }
 
@@ -35,7 +35,7 @@ namespace BELLAREN.AppCommon.Startup
         {
             if (this.moduleController != null)
             {
-                SingletonHolder141.SetupComplete(this.moduleController);
+                StartupModuleRunnerStages.RunAllStages(this.moduleController);
             }
         }
 
@@ -61,7 +61,7 @@ namespace BELLAREN.AppCommon.Startup
             {
                 // Dispose only passes the runner to an uninitialize call and does not dispose the
                 // runner here.
-                SingletonHolder142.Uninitialize(this.moduleController);
+                StartupModuleRunnerStages.Uninitialize(this.moduleController);
             }
         }
 

@@ -9,7 +9,7 @@ namespace BELLAREN.Infrastructure.Runtimes.StartupConfiguration
         {
             public static void TotalTime(string name, long elapsedMilliseconds)
             {
-                SingletonHolder039.AddCounter(name, elapsedMilliseconds);
+                StartupMetrics.AddCounter(name, elapsedMilliseconds);
             }
         }
     }

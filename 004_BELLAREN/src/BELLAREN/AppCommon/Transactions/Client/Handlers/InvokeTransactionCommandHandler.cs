@@ -43,7 +43,7 @@ namespace BELLAREN.AppCommon.Transactions.Client.Handlers
 
                 // The context is set before sending, so the dispatched command runs in the logged
                 // transaction.
-                intputAccess.Set(new TransactionContextValues2(input.Command, input.CommandType));
+                intputAccess.Set(new TransactionLogContextValues(input.Command, input.CommandType));
 
                 await _commandGateway.Send(dto);
             }

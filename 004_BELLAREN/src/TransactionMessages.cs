@@ -1,9 +1,9 @@
 /// <summary>
 /// Message of a rollback whose transaction is not in the store (<see cref="RollbackTransactionHandler"/>).
 /// </summary>
-internal static class SingletonHolder113
+internal static class TransactionMessages
 {
-    public static string Invoke()
+    public static string NotExists()
     {
         return "Transaction not exists";
     }

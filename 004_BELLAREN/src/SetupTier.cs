@@ -4,7 +4,7 @@ using BELLAREN.Infrastructure;
 /// Loads and runs the setup tier once, before the first stages of any runner. Every runner calls
 /// it, the setup tier's own included, so later calls return at once.
 /// </summary>
-internal static class SingletonHolder138
+internal static class SetupTier
 {
     private static readonly object syncRoot = new object();
     private static bool complete;

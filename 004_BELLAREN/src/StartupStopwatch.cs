@@ -4,7 +4,7 @@ using BELLAREN.AppCommon.Hosts;
 /// <summary>
 /// The start-up timer of the host (null before a host was created).
 /// </summary>
-internal static class SingletonHolder078
+internal static class StartupStopwatch
 {
     public static Stopwatch GetStopwatch()
     {

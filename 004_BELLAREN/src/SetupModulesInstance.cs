@@ -4,7 +4,7 @@ using BELLAREN.Infrastructure;
 /// <summary>
 /// The setup tier of startup modules (<see cref="SetupModules.Instance"/>).
 /// </summary>
-internal static class SingletonHolder137
+internal static class SetupModulesInstance
 {
     public static IStartupModules GetInstance()
     {

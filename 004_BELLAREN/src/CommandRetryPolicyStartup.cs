@@ -2,7 +2,7 @@
 /// Fills the transaction command policy from the command handler map once the container is built
 /// (<see cref="TransactionsStartupModule"/>).
 /// </summary>
-internal static class SingletonHolder079
+internal static class CommandRetryPolicyStartup
 {
     public static void Initialize(ICommandRetryPolicy policy)
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// The one <see cref="ServiceDiscovery"/> over <see cref="ServiceRegistry.Instance"/>.
 /// </summary>
-internal static class SingletonHolder072
+internal static class ServiceDiscoveryInstance
 {
     private static readonly object syncRoot = new object();
     private static ServiceDiscovery instance;

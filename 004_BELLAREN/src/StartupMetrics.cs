@@ -3,7 +3,7 @@ using BELLAREN.AppCommon.Hosts;
 /// <summary>
 /// Start-up metrics (milliseconds by step name), kept in <see cref="BellarenHost"/>.
 /// </summary>
-internal static class SingletonHolder039
+internal static class StartupMetrics
 {
     public static void AddCounter(string name, long elapsedMilliseconds)
     {

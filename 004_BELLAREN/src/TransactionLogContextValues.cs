@@ -10,7 +10,7 @@ using BELLAREN.Infrastructure;
 /// <summary>
 /// Remote command trasaction context provider containing transaction log values.
 /// </summary>
-internal class TransactionContextValues2 : IContextValuesProvider, IDisposable, IContextValuesProviderAccess
+internal class TransactionLogContextValues : IContextValuesProvider, IDisposable, IContextValuesProviderAccess
 {
    private readonly CommandTransactionLog _command;
    /// <summary>
@@ -18,7 +18,7 @@ internal class TransactionContextValues2 : IContextValuesProvider, IDisposable, 
    /// </summary>
    private string _transactionCommandFullType;
 
-   public TransactionContextValues2(CommandTransactionLog command, string transactionCommandFullType)
+   public TransactionLogContextValues(CommandTransactionLog command, string transactionCommandFullType)
    {
       _command = command;
       _transactionCommandFullType = transactionCommandFullType;
@@ -36,23 +36,23 @@ internal class TransactionContextValues2 : IContextValuesProvider, IDisposable, 
    public string GetValue(string name)
    {
       if (name == StringTable.GetString(31861))
-         return SingletonHolder118.Invoke(_command);
+         return CommandTransactionLogValues.TransactionId(_command);
       if (name == StringTable.GetString(31852))
-         return SingletonHolder119.Invoke(_command);
+         return CommandTransactionLogValues.TransactionDate(_command);
       if (name == StringTable.GetString(31840))
-         return SingletonHolder120.Invoke(_command);
+         return CommandTransactionLogValues.TransactionTimeout(_command);
       if (name == StringTable.GetString(31874))
-         return SingletonHolder121.Invoke(_command);
+         return CommandTransactionLogValues.TransactionOwner(_command);
       if (name == StringTable.GetString(31922))
-         return SingletonHolder122.Invoke(_command);
+         return CommandTransactionLogValues.TransactionQueue(_command);
       if (name == StringTable.GetString(31954))
-         return SingletonHolder123.Invoke(_command);
+         return CommandTransactionLogValues.PodmiotId(_command);
       if (name == StringTable.GetString(30736))
-         return SingletonHolder124.Invoke(_command);
+         return CommandTransactionLogValues.UzytkownikId(_command);
       if (name == StringTable.GetString(30825))
          return _transactionCommandFullType;
       if (name == StringTable.GetString(30866))
-         return SingletonHolder125.Invoke(_command);
+         return CommandTransactionLogValues.CommandId(_command);
 
       return null!;
    }
