@@ -7,7 +7,7 @@ namespace Library.Tests
 {
     public class ChallengeTests
     {
-        // J15: the challenge encrypted with the shared password is accepted with that password only.
+        // The challenge encrypted with the shared password is accepted with that password only.
         [Fact]
         public void ChallengeIsAcceptedWithTheSharedPasswordOnly()
         {

@@ -23,7 +23,7 @@ namespace Library.Tests
             _chain = seal.Token.GetChain(seal.Token.GetCertificate());
         }
 
-        // J14: the DC-auth request reaches the signing library, which refuses it without a licence key.
+        // The DC-auth request reaches the signing library, which refuses it without a licence key.
         [Fact]
         public void HashRequestStopsAtTheLicenceCheck()
         {

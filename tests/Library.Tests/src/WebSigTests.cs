@@ -47,7 +47,7 @@ namespace Library.Tests
             _seal = seal;
         }
 
-        // J13: prepare on the service, sign locally with the token, assemble on the service; the file is kept
+        // Prepare on the service, sign locally with the token, assemble on the service; the file is kept
         // in the working directory.
         [Fact]
         public async Task TwoStepSigningWithATokenGivesASignatureThatVerifies()

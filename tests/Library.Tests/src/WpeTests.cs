@@ -39,7 +39,7 @@ namespace Library.Tests
             }
         }
 
-        // J10 then J11: the verification of a signed document, polled past WAITING, and its report as a PDF.
+        // The verification of a signed document, polled past WAITING, and its report as a PDF.
         [Fact]
         public async Task VerificationAndItsReport()
         {
@@ -56,7 +56,7 @@ namespace Library.Tests
             Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf.Bytes, 0, 4));
         }
 
-        // J12 with no poll left: an answer still WAITING is marked TIMEOUT.
+        // With no poll left: an answer still WAITING is marked TIMEOUT.
         [Fact]
         public async Task AnswerStillWaitingWhenThePollsRunOutIsTimeout()
         {

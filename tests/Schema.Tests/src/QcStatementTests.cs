@@ -22,7 +22,7 @@ namespace Schema.Tests
             }
         }
 
-        // J17: the QC statements of a seal certificate.
+        // The QC statements of a seal certificate.
         [Fact]
         public void SealCertificateReadsAsSeal()
         {

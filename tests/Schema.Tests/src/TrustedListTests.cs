@@ -13,7 +13,7 @@ namespace Schema.Tests
     {
         static string[] Hex(IEnumerable<byte[]> certs) => certs.Select(Convert.ToHexString).OrderBy(s => s).ToArray();
 
-        // J15: the list of trusted lists that DSS_LOTL_URL names, and the national lists it points at.
+        // The list of trusted lists that DSS_LOTL_URL names, and the national lists it points at.
         [Fact]
         public async Task ListOfTrustedListsAndNationalListParse()
         {
@@ -38,7 +38,7 @@ namespace Schema.Tests
             Assert.Equal(new[] { "DE", "PL", "PL" }, all.Select(p => p.Country).OrderBy(c => c));
         }
 
-        // J16, as 003's CertificateVerification asks: the qualified CA certificates of a country.
+        // As 003's CertificateVerification asks: the qualified CA certificates of a country.
         [Fact]
         public async Task CountryQcCaCertificatesAreTheNationalListOnes()
         {
