@@ -101,9 +101,9 @@ internal class CommandDispatcher : ICommandDispatcher {
         return DoCommandHandlerRollback(commandDto, headers, commandHandler);
     }
 
-    // When ShouldSkip returns true, the handler runs inside a transaction from DoTransaction.
+    // When IsAutoTransaction returns true, the handler runs inside a transaction from DoTransaction.
     // Otherwise it runs directly with no transaction.
-    return commandRetryPolicy.ShouldSkip(commandDto)
+    return commandRetryPolicy.IsAutoTransaction(commandDto)
       ? DoTransaction(commandDto, headers, commandHandlerType, commandHandler)
       : DoHandleImpl(commandDto, headers, commandHandlerType, commandHandler);
   }

@@ -55,7 +55,7 @@ internal class TransactionCommandPolicy : ICommandRetryPolicy
    public bool IsTransaction(ICommandDto? cmd) =>
       cmd != null && HandledTypes.Contains(cmd.GetType());
 
-   public bool ShouldSkip(ICommandDto? cmd) =>
+   public bool IsAutoTransaction(ICommandDto? cmd) =>
       cmd != null && _timeoutMap.ContainsKey(cmd.GetType());
 
    public int? GetRetryDelay(ICommandDto? cmd)
