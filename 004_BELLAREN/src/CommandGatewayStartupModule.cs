@@ -16,7 +16,7 @@ internal class CommandGatewayStartupModule : StartupModuleBase
     {
         // The gateway, the channel manager and the channels are scoped per container scope.
         // Resolvers, caches, maps and serializers are singletons shared by all scopes.
-        builder.Register<CommandGateway2>().As<ICommandGateway>().Scoped();
+        builder.Register<CommandGateway>().As<ICommandGateway>().Scoped();
         builder.Register<CommandServiceNameResolver>().As<ICommandServiceNameResolver>().Singleton();
 
         builder.Register<ChannelDescriptorCache>().As<ChannelDescriptorCache>().Singleton();

@@ -31,21 +31,21 @@ internal class DbTransactionFactory : IDbTransactionFactory
 	/// </summary>
 	public IDbTransaction Create()
 	{
-		return new DbTransaction2(_assignableDbTransaction, IsolationLevel.ReadCommitted, _transactionDomainsLog, _transactionScopeOption);
+		return new ScopedDbTransaction(_assignableDbTransaction, IsolationLevel.ReadCommitted, _transactionDomainsLog, _transactionScopeOption);
 	}
 
 	public IDbTransaction CreateReadUncommitted()
 	{
-		return new DbTransaction2(_assignableDbTransaction, IsolationLevel.ReadUncommitted, _transactionDomainsLog, _transactionScopeOption);
+		return new ScopedDbTransaction(_assignableDbTransaction, IsolationLevel.ReadUncommitted, _transactionDomainsLog, _transactionScopeOption);
 	}
 
 	public IDbTransaction CreateRepeatableRead()
 	{
-		return new DbTransaction2(_assignableDbTransaction, System.Transactions.IsolationLevel.RepeatableRead, _transactionDomainsLog, _transactionScopeOption);
+		return new ScopedDbTransaction(_assignableDbTransaction, System.Transactions.IsolationLevel.RepeatableRead, _transactionDomainsLog, _transactionScopeOption);
 	}
 
 	public IDbTransaction CreateSerializable()
 	{
-		return new DbTransaction2(_assignableDbTransaction, System.Transactions.IsolationLevel.Serializable, _transactionDomainsLog, _transactionScopeOption);
+		return new ScopedDbTransaction(_assignableDbTransaction, System.Transactions.IsolationLevel.Serializable, _transactionDomainsLog, _transactionScopeOption);
 	}
 }

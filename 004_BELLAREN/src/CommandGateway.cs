@@ -13,7 +13,7 @@ using BELLAREN.Infrastructure.Logging;
 /// Sends a command by resolving its channel, running pre-send interceptors, then handing it to that
 /// channel.
 /// </summary>
-internal class CommandGateway2 : ICommandGateway {
+internal class CommandGateway : ICommandGateway {
 	private static readonly ILogger Logger = LogManager.Get(StringTable.GetString(20823));
 
 	private IChannelResolver channelResolver;
@@ -27,7 +27,7 @@ internal class CommandGateway2 : ICommandGateway {
 	private readonly
 		ICommandGatewayInterceptors interceptors;
 
-	public CommandGateway2(IChannelResolver resolver, IServiceChannelManager serviceChannelManager, IContext context, ICommandContext commandContext, IContainerScope containerScope, ICommandGatewayInterceptors interceptors) {
+	public CommandGateway(IChannelResolver resolver, IServiceChannelManager serviceChannelManager, IContext context, ICommandContext commandContext, IContainerScope containerScope, ICommandGatewayInterceptors interceptors) {
 		channelResolver = resolver;
 		this.serviceChannelManager = serviceChannelManager;
 		this.context = context;

@@ -7,7 +7,7 @@ using BELLAREN.Data.Core;
 using BELLAREN.Data.Transaction;
 using BELLAREN.Infrastructure.Logging;
 
-internal class DbTransaction2 : IDbTransaction
+internal class ScopedDbTransaction : IDbTransaction
 {
 	private readonly TransactionCallbacks _assignableDbTransaction;
     private readonly ITransactionDomainsLog _transactionDomainsLog;
@@ -19,7 +19,7 @@ internal class DbTransaction2 : IDbTransaction
 	private IList<Func<Task>> _rollbackList = new List<Func<Task>>();
 	private IsolationLevel _isolationLevel = IsolationLevel.ReadCommitted;
 	
-	public DbTransaction2(TransactionCallbacks assignableDbTransaction, IsolationLevel isolationLevel, ITransactionDomainsLog transactionDomainsLog, TransactionScopeOption transactionScopeOption = TransactionScopeOption.Required)
+	public ScopedDbTransaction(TransactionCallbacks assignableDbTransaction, IsolationLevel isolationLevel, ITransactionDomainsLog transactionDomainsLog, TransactionScopeOption transactionScopeOption = TransactionScopeOption.Required)
 	{
 		_assignableDbTransaction = assignableDbTransaction;
 		_isolationLevel = isolationLevel;
