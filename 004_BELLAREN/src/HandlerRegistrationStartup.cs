@@ -62,6 +62,6 @@ internal class HandlerRegistrationStartup : StartupModuleBase
         // Matching by name and namespace catches any closed generic of the listed bases, since for
         // example "CommandHandler`1" is the same name for every T; the first generic argument is
         // the message type.
-        return ((IEnumerable<Type>) HandlerRegistrationStartup.handlerTypes).Any<Type>((Func<Type, bool>) (x => type.Name == x.Name && type.Namespace == x.Namespace)) ? type.GenericTypeArguments[0] : this.GetBaseType(type.BaseType);
+        return HandlerRegistrationStartup.handlerTypes.Any(x => type.Name == x.Name && type.Namespace == x.Namespace) ? type.GenericTypeArguments[0] : this.GetBaseType(type.BaseType);
     }
 }

@@ -57,15 +57,13 @@ public class ContextCommandMessageDtoContextValuesProvider : IContextValuesProvi
                 // A missing timeout yields null rather than "0".
                 int? transactionTimeout = this.context.TransactionTimeout;
                 if (!transactionTimeout.HasValue)
-                    return (string) null;
-                transactionTimeout = this.context.TransactionTimeout;
-                int num = transactionTimeout.GetValueOrDefault();
-                return num.ToString();
+                    return null;
+                return transactionTimeout.Value.ToString();
             default:
                 KeyValuePair<string, string>[] additionalData = this.context.AdditionalData;
                 // FirstOrDefault on pairs returns a default pair with a null Key when nothing
                 // matches, and the null check below relies on that.
-                KeyValuePair<string, string>? nullable = additionalData != null ? new KeyValuePair<string, string>?(((IEnumerable<KeyValuePair<string, string>>) additionalData).FirstOrDefault<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (x => x.Key == key))) : new KeyValuePair<string, string>?();
+                KeyValuePair<string, string>? nullable = additionalData != null ? additionalData.FirstOrDefault(x => x.Key == key) : null;
                 // A null messageContext makes unknown keys return null.
                 return nullable?.Key != null ? nullable.Value.Value : this.messageContext?.GetValue(key);
         }
@@ -91,7 +89,7 @@ public class ContextCommandMessageDtoContextValuesProvider : IContextValuesProvi
             case "TRT":
                 if (string.IsNullOrWhiteSpace(value))
                     break;
-                ((MessageBaseDto) this.context).TransactionTimeout = new int?(int.Parse(value));
+                this.context.TransactionTimeout = int.Parse(value);
                 break;
             case "TRQ":
                 this.context.TransactionQueue = value;
@@ -114,6 +112,6 @@ public class ContextCommandMessageDtoContextValuesProvider : IContextValuesProvi
     /// </summary>
     public void Dispose()
     {
-        this.Disposed?.Invoke((object) this, EventArgs.Empty);
+        this.Disposed?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -36,6 +36,6 @@ public class OverridedContextValuesProvider : IContextValuesProvider, IDisposabl
     /// </summary>
     public void Dispose()
     {
-        this.Disposed?.Invoke((object) this, EventArgs.Empty);
+        this.Disposed?.Invoke(this, EventArgs.Empty);
     }
 }
