@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -35,12 +36,7 @@ namespace Backend.Tests
             if (keepConsole)
                 System.Console.SetOut(console = new ConsoleCopy(System.Console.Out));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
-            Url = $"http://127.0.0.1:{port}";
+            Url = FreeUrl();
             Client = new HttpClient { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromSeconds(60) };
 
             app = IBellarenAppBuilder.CreateDefaultBuilder().SetArgs(new[] { "--urls", Url }).Build();
@@ -71,6 +67,32 @@ namespace Backend.Tests
         }
 
         public string Url { get; }
+
+        /// <summary> The address of a free port of 127.0.0.1 </summary>
+        public static string FreeUrl()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return $"http://127.0.0.1:{port}";
+        }
+
+        /// <summary> The program (Program.Main) in a process of its own, from the test output folder, on url </summary>
+        public static ProcessStartInfo ProgramProcess(string url)
+        {
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "BELLAREN.ConsoleWebServiceApp.dll"));
+            start.ArgumentList.Add("--urls");
+            start.ArgumentList.Add(url);
+            return start;
+        }
 
         public HttpClient Client { get; }
 

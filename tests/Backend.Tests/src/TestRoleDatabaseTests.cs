@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -112,23 +111,10 @@ namespace Backend.Tests
             ConnectionString = Environment.GetEnvironmentVariable("BELLAREN_TEST_DB")
                 ?? throw new InvalidOperationException("BELLAREN_TEST_DB is not set: source .ci/postgres.sh first");
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var url = $"http://127.0.0.1:{port}";
+            var url = ProgramFixture.FreeUrl();
             Client = new HttpClient { BaseAddress = new Uri(url), Timeout = TimeSpan.FromSeconds(120) };
 
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "BELLAREN.ConsoleWebServiceApp.dll"));
-            start.ArgumentList.Add("--urls");
-            start.ArgumentList.Add(url);
+            var start = ProgramFixture.ProgramProcess(url);
             start.Environment["BELLAREN_container__0__Key"] = "TEST";
             start.Environment["BELLAREN_container__0__DataSourceType"] = "S26729";
             start.Environment["BELLAREN_container__0__DataSourceConfiguration"] = ConnectionString;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
+using Backend.Tests;
 using BELLAREN.Infrastructure.Configuration;
 using BELLAREN.Infrastructure.Locking;
 using Xunit;
@@ -91,16 +92,7 @@ namespace Services.Tests
         [Fact]
         public async Task StartStopsWhenALockGroupHasNoDataSource()
         {
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "BELLAREN.ConsoleWebServiceApp.dll"));
-            start.ArgumentList.Add("--urls");
-            start.ArgumentList.Add("http://127.0.0.1:0");
+            var start = ProgramFixture.ProgramProcess("http://127.0.0.1:0");
             start.Environment["BELLAREN_container__REDIS__Key"] = "OTHER";
             using var process = Process.Start(start);
             var output = process.StandardOutput.ReadToEndAsync();
