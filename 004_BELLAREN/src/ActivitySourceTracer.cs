@@ -72,7 +72,8 @@ internal class ActivitySourceTracer : ITracer
 			name,
 			kind,
 			spanAttributes,
-			links?.OfType<SpanLink>());
+			links?.OfType<SpanLink>(),
+			parent: parent);
 	}
 
 	public ISpan StartSpan(string name, SpanKind kind = SpanKind.Internal, ISpan parent = null, ISpanAttributes attributes = null,
@@ -87,7 +88,8 @@ internal class ActivitySourceTracer : ITracer
 			kind,
 			spanAttributes,
 			links?.OfType<SpanLink>(),
-			startTimestamp);
+			startTimestamp,
+			parent);
 	}
 
 	public void Dispose() => _activitySource.Dispose();
@@ -110,7 +112,7 @@ internal class ActivitySourceTracer : ITracer
 
 	private ISpan CreateSpan(bool start, bool isRootSpan, string name,
 		SpanKind kind = SpanKind.Internal, SpanAttributes attributes = null, 
-		IEnumerable<SpanLink> links = null, DateTimeOffset startTimestamp = default)
+		IEnumerable<SpanLink> links = null, DateTimeOffset startTimestamp = default, ISpan parent = null)
 	{
 		// Returns null with no listener, so callers must handle a null span.
 		if (!_activitySource.HasListeners())
@@ -122,12 +124,12 @@ internal class ActivitySourceTracer : ITracer
 		var openTelemetryLinks = links?.Select(link => link.NativeLink);
 
 		// Root spans pass a default parent context so they start a new trace. Other spans use the
-		// current activity's context, or a default one when none is current. CreateActivity also
-		// returns null when sampling drops the span.
+		// given parent's context, else the current activity's, or a default one when none is
+		// current. CreateActivity also returns null when sampling drops the span.
 		var activity = _activitySource.CreateActivity(
 			name, 
 			activityKind, 
-			isRootSpan ? default : Activity.Current?.Context ?? default, 
+			isRootSpan ? default : (parent?.Context as SpanContext)?.NativeContext ?? Activity.Current?.Context ?? default, 
 			tags: attributes?.Tags, 
 			links: openTelemetryLinks);
 

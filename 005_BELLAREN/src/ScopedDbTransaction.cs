@@ -65,8 +65,10 @@ internal class ScopedDbTransaction : IDbTransaction
 				{
 					await ProcessesPipeLine(_beforeCommitList, true);
 					scope.Complete();
-					_scopeCompleted = true;
 				}
+				// Set only once the scope's disposal has committed; an abort or timeout there
+				// throws first.
+				_scopeCompleted = true;
 			}
 			catch (Exception)
 			{
