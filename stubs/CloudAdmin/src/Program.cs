@@ -1,5 +1,5 @@
 // Stands in for the cloud admin service (see ConfigurationServer.cs): serves one configuration
-// archive on 127.0.0.1 until stopped, so that the program can be pointed at it with CloudAdminUrl or -c.
+// archive on 127.0.0.1 until stopped, so that the program can be pointed at it with CLOUD_ADMIN_URL or -c.
 using System;
 
 namespace CloudAdmin

@@ -10,7 +10,7 @@ namespace Host.Tests
 {
     /// <summary>
     /// Starts the program with the setup tier turned on: the setup module list (S18019.json) names
-    /// CloudAdminConfigSetupModule, and CloudAdminUrl points at the cloud admin stand-in, which
+    /// CloudAdminConfigSetupModule, and CLOUD_ADMIN_URL points at the cloud admin stand-in, which
     /// serves an archive holding the tracing options (S26175.json: console exporter, ASP.NET Core
     /// spans). A CORS policy comes from the environment, and this assembly's role (HostTestRole) is
     /// loaded beside the shipped ones. The console is captured for the spans.
@@ -44,7 +44,7 @@ namespace Host.Tests
 
             return new Dictionary<string, string>
             {
-                ["CloudAdminUrl"] = server.BaseAddress.ToString(),
+                ["CLOUD_ADMIN_URL"] = server.BaseAddress.ToString(),
                 ["Cors__Origins__0"] = "http://client.test",
                 ["Cors__Methods__0"] = "POST",
                 ["Cors__Headers__0"] = "Content-Type",

@@ -84,7 +84,7 @@ namespace Host.Tests
             // the working folder and deletes it; the tracing options it held are read by TracingModule
             // (CommandProducesSpanOnTheConsoleExporter).
             var sent = JsonDocument.Parse(fixture.Server.LastRequest).RootElement;
-            Assert.Equal(fixture.Server.BaseAddress.ToString(), sent.GetProperty("ENV_PROCESS_CloudAdminUrl").GetString());
+            Assert.Equal(fixture.Server.BaseAddress.ToString(), sent.GetProperty("ENV_PROCESS_CLOUD_ADMIN_URL").GetString());
             Assert.True(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), HostFixture.TracingOptionsFile)));
             Assert.False(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "iceconfig.zip")));
         }

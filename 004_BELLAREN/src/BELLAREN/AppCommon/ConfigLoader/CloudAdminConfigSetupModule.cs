@@ -62,7 +62,7 @@ namespace BELLAREN.AppCommon.ConfigLoader
 
         private string CloudAdminUrl => CloudAdminUrlEnv ?? CloudAdminUrlArg;
 
-        string CloudAdminUrlEnv => this.environment.GetEnvironmentVariable("CloudAdminUrl");
+        string CloudAdminUrlEnv => this.environment.GetEnvironmentVariable(BellarenEnviromentVariableOptions.CloudAdminUrl);
 
         static string CloudAdminUrlArg => ConfigFileHelper.CommandLineArgs.Get("-c")?.GetValue();
 
