@@ -18,8 +18,9 @@ internal class FileStreamResultWriter : IResultWriter
 
 	private static void Verify(CommandFileStreamResult x)
 	{
-		// A stream already at position 0 is used as it is, even when it cannot seek.
-		if (x.FileContents.Position == 0)
+		// A stream already at position 0 is used as it is. A stream that cannot seek cannot tell its
+		// position either, so it is sent from where it stands.
+		if (x.FileContents.CanSeek == false || x.FileContents.Position == 0)
 		{
 			return;
 		}

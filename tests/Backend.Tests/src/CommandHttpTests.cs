@@ -82,6 +82,15 @@ namespace Backend.Tests
             Assert.Contains("attachment", context.Response.Headers.ContentDisposition.ToString());
             Assert.Contains("report.txt", context.Response.Headers.ContentDisposition.ToString());
             Assert.Equal("report", Encoding.UTF8.GetString(body.ToArray()));
+
+            // A stream that cannot seek (a pipe) is sent as it stands.
+            var pipe = new System.IO.Pipelines.Pipe();
+            await pipe.Writer.WriteAsync(Encoding.UTF8.GetBytes("piped"));
+            await pipe.Writer.CompleteAsync();
+            var piped = new DefaultHttpContext();
+            piped.Response.Body = new MemoryStream();
+            await writer.InvokeAsync(new CommandFileStreamResult(pipe.Reader.AsStream(), "text/plain", "piped.txt"), piped);
+            Assert.Equal("piped", Encoding.UTF8.GetString(((MemoryStream)piped.Response.Body).ToArray()));
         }
     }
 }
