@@ -219,8 +219,8 @@ namespace quavirio.vhsm.Util
         }
 
         /// <summary>
-        /// A null crl starts a new list numbered 1 with no entries. Otherwise the number is taken
-        /// from the old list's extension and reused unchanged, unlike ClearCrl, which adds one.
+        /// A null crl starts a new list numbered 1 with no entries. Otherwise the new list is
+        /// numbered one above the old list's number, as in ClearCrl.
         /// </summary>
         public X509Crl UpdateCrl(X509Crl crl, BigInteger serialRevoced = null, int reason = -1)
         {
@@ -234,7 +234,7 @@ namespace quavirio.vhsm.Util
             {
                 BigInteger lastCrlNum = crlNumber(crl);
                 return UpdateCrl(serialRevoced != null ? serialRevoced : BigInteger.One.Negate(), reason,
-                    getCrlEntries(crl), lastCrlNum);
+                    getCrlEntries(crl), lastCrlNum.Add(BigInteger.One));
             }
         }
 
@@ -324,8 +324,7 @@ namespace quavirio.vhsm.Util
         }
 
         /// <summary>
-        /// Sets the key usage profile; User and Other share a profile. A CA keeps whatever extended
-        /// key usage an earlier call set.
+        /// Sets the key usage profile; User and Other share a profile.
         /// </summary>
         private void setCertType(CertType certType)
         {
@@ -350,6 +349,7 @@ namespace quavirio.vhsm.Util
                 {
                     isCA = true;
                     keyUsageExtension = CA_KEY_USAGE;
+                    extendedKeyUsageExtension = CA_EXT_KEY_USAGE;
                     break;
                 }
                 default:

@@ -32,7 +32,7 @@ namespace Vhsm.Tests
 
         protected abstract Type WrongPinException { get; }
 
-        private X509Certificate Stored(string id) => new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(F.Dir, id + ".der")));
+        protected X509Certificate Stored(string id) => new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(F.Dir, id + ".der")));
 
         [Fact]
         public void CeremonyIssuesChainWhoseSignaturesVerify()
@@ -60,6 +60,8 @@ namespace Vhsm.Tests
             Assert.True(Env.Verifies(pub, DATA, sig, "SHA256WITHECDSA"));
             Assert.True(leaf.Verification(DATA, sig, pub, HashAlgorithmName.SHA256));
             Assert.False(leaf.Verification(Encoding.UTF8.GetBytes("inne dane"), sig, pub, HashAlgorithmName.SHA256));
+            Assert.True(leaf.HasPrivKey(pub));
+            Assert.False(leaf.HasPrivKey(Stored(F.Root).GetPublicKey()));
         }
 
         [Fact]
@@ -158,12 +160,16 @@ namespace Vhsm.Tests
             X509Certificate ca = inter.GetCertificate();
             AsymmetricKeyParameter userKey = Stored(F.Leaf).GetPublicKey();
 
-            X509Certificate cert = new SignFactory(inter).Sign(new X509Name("CN=Uzytkownik,C=PL"), userKey, CertType.User, BigInteger.ValueOf(1001));
+            SignFactory factory = new SignFactory(inter);
+            X509Certificate cert = factory.Sign(new X509Name("CN=Uzytkownik,C=PL"), userKey, CertType.User, BigInteger.ValueOf(1001));
 
             Assert.True(Certs.Verify(cert, ca.GetPublicKey()));
             Assert.Equal(ca.SubjectDN, cert.IssuerDN);
             // the CA's CRL distribution point is carried over
             Assert.NotNull(cert.GetExtensionValue(X509Extensions.CrlDistributionPoints));
+            // a CA signed next by the same factory gets the CA profile, not the user's key purposes
+            X509Certificate sub = factory.Sign(new X509Name("CN=Podrzedny,C=PL"), userKey, CertType.CA, BigInteger.ValueOf(1002));
+            Assert.Equal(new[] { KeyPurposeID.IdKPOcspSigning.Id }, sub.GetExtendedKeyUsage().Cast<string>());
         }
 
         [Fact]
@@ -183,8 +189,8 @@ namespace Vhsm.Tests
                 crl.Verify(ca.GetPublicKey());
                 Assert.Equal(ca.SubjectDN, crl.IssuerDN);
             }
-            Assert.Equal(BigInteger.One, CrlNumber(revoked));
-            Assert.Equal(BigInteger.Two, CrlNumber(cleared));
+            // each new list is numbered one above the list it replaces
+            Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { first, revoked, twice, cleared }.Select(c => CrlNumber(c).IntValue));
             Assert.Equal(CrlReason.KeyCompromise, Reason(twice.GetRevokedCertificate(BigInteger.ValueOf(1001))));
             Assert.Null(cleared.GetRevokedCertificate(BigInteger.ValueOf(1001)));
             Assert.Equal(CrlReason.Superseded, Reason(cleared.GetRevokedCertificate(BigInteger.ValueOf(1002))));
@@ -225,6 +231,23 @@ namespace Vhsm.Tests
 
             Assert.Contains(Path.GetFileName(F.Dir), vhsm.Configuration());
             Assert.NotNull(vhsm.GetToken(F.Root, Env.PIN));
+        }
+
+        /// <summary> a store holding certificates and no key opens as a token without a key </summary>
+        [Fact]
+        public void StoreWithoutKeyOpensAsTokenWithoutKey()
+        {
+            string label = F.Prefix + "-certs";
+            F.Vhsm.CreateToken(21, label, Env.PIN);
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            store.SetCertificateEntry("ca", new X509CertificateEntry(Stored(F.Root)));
+            using (FileStream fs = File.Create(Path.Combine(Address, "21", label + ".p12")))
+                store.Save(fs, Env.PIN.ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+
+            IToken token = F.Vhsm.GetToken(label, Env.PIN);
+
+            Assert.False(token.HasPrivKey(Stored(F.Root).GetPublicKey()));
+            F.Vhsm.DeleteToken(token);
         }
     }
 

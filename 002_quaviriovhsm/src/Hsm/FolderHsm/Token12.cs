@@ -46,9 +46,9 @@ namespace quavirio.vhsm.Hsm.FolderHsm
 
         private Pkcs12Folder _pkcs12Folder;
         /// <summary>
-        /// A null store from the folder leaves certificate, chain and key pair unset, so
-        /// GetPublicKey, GetPrivateKey and GetKeyType will throw until a key is generated or
-        /// loaded.
+        /// A null store from the folder, or one without a key entry, leaves certificate, chain
+        /// and key pair unset, so GetPublicKey, GetPrivateKey and GetKeyType will throw until a
+        /// key is generated or loaded.
         /// </summary>
         internal Token12(Pkcs12Folder p12Hsm, ulong slot, string label, string upin)
         {
@@ -58,10 +58,10 @@ namespace quavirio.vhsm.Hsm.FolderHsm
             this._label = label;
 
             Pkcs12Store p12 = p12Hsm.LoadPkcs12Store(slot, label, upin);
-            if(p12 != null) // brak uwierzytelnienia
+            if(p12 != null && firstAlias(p12) != null) // brak uwierzytelnienia lub klucza
             {
-                // Only the first key entry is used; if the store has no key entry, alias stays
-                // null and the lookups below get a null alias.
+                // Only the first key entry is used; a store with no key entry leaves the token
+                // without certificate and key pair.
                 string alias = firstAlias(p12);
                 _certificate = p12.GetCertificate(alias);
                 _chain = p12.GetCertificateChain(alias);
@@ -279,11 +279,11 @@ namespace quavirio.vhsm.Hsm.FolderHsm
         }
 
         /// <summary>
-        /// The public key argument is not compared; any loaded private key gives true.
+        /// True only when the loaded key pair is the one of the given public key.
         /// </summary>
         public bool HasPrivKey(AsymmetricKeyParameter pubKey)
         {
-            return GetPrivateKey() != null;
+            return _keyPair != null && _keyPair.Public.Equals(pubKey);
         }
 
         /// <summary>
