@@ -25,8 +25,8 @@ internal class FileStreamResultWriter : IResultWriter
 			return;
 		}
 
-		// A stream that has moved on and cannot seek would send a truncated file, so it is
-		// rejected.
+		// Streams that cannot seek have returned above, since their position cannot be read, so
+		// this rejects none of them.
 		if (x.FileContents.CanSeek == false)
 		{
 			throw new System.InvalidOperationException(FileStreamMustStartFromTheBeginning);

@@ -58,11 +58,11 @@ namespace quavirio.vhsm.Hsm.FolderHsm
             this._label = label;
 
             Pkcs12Store p12 = p12Hsm.LoadPkcs12Store(slot, label, upin);
-            if(p12 != null && firstAlias(p12) != null) // brak uwierzytelnienia lub klucza
+            // Only the first key entry is used; a store with no key entry leaves the token without
+            // certificate and key pair.
+            string alias = p12 == null ? null : firstAlias(p12);
+            if(alias != null) // brak uwierzytelnienia lub klucza
             {
-                // Only the first key entry is used; a store with no key entry leaves the token
-                // without certificate and key pair.
-                string alias = firstAlias(p12);
                 _certificate = p12.GetCertificate(alias);
                 _chain = p12.GetCertificateChain(alias);
                 AsymmetricKeyEntry priv = p12.GetKey(alias);
